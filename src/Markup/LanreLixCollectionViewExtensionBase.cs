@@ -1,0 +1,52 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+using System.Windows.Markup;
+
+namespace FenraNo.Markup
+{
+   public abstract class LanreLixCollectionViewExtensionBase : MarkupExtension
+   {
+      /// <summary>
+      /// May be a Binding, another markup extension, or a literal collection.
+      /// </summary>
+      public object Items { get; set; }
+      public string SearchPath { get; set; }
+      public string ValuePath { get; set; }
+      public SiECollectionViewReturnValue ReturnValue { get; set; }
+
+      internal LanreLixCollectionViewExpression CreateExpression(IServiceProvider serviceProvider)
+      {
+         var items = Items;
+         if(items == null)
+            throw new NullReferenceException(string.Format("{0}: Items is Null", GetType().FullName));
+
+         // Bindings are attached later so the view tracks the source; other markup extensions are
+         // evaluated once right away.
+         var bindingBase = items as BindingBase;
+         if (bindingBase == null)
+         {
+            var x = items as MarkupExtension;
+            if (x != null)
+               items = x.ProvideValue(serviceProvider);
+            if (items == null)
+               throw new NullReferenceException(string.Format("{0}: Items is Null", GetType().FullName));
+         }
+
+         var expr = CreateExpressionOverrideable(serviceProvider);
+         if (bindingBase != null)
+         {
+            // ProvideValue on a Binding with this provider yields the value for the expression's
+            // property.
+            expr.SetValue(LanreLixCollectionViewExpression.ItemsSourceProperty, bindingBase.ProvideValue(serviceProvider));
+         }
+         else
+         {
+            expr.ItemsSource = items;
+         }
+         return expr;
+      }
+
+      internal abstract LanreLixCollectionViewExpression CreateExpressionOverrideable(IServiceProvider serviceProvider);
+   }
+}
