@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace FenraNo.Example
+{
+    /// <summary>
+    /// The example application.
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
