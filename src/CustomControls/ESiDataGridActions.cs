@@ -36,4 +36,11 @@ namespace FenraNo.CustomControls
         Geometry CheckedContentGeometry { get; }
         bool IsChecked { get; set; }
     }
+
+    /// <summary>
+    /// Action shown as a plain button; the data grid makes a button column for such a property.
+    /// </summary>
+    public interface SiIDataGridActionButton : SiIDataGridAction
+    {
+    }
 }

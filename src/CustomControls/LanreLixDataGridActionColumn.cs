@@ -4,7 +4,6 @@ using System.Windows;
 using System.ComponentModel;
 using System.Windows.Data;
 using System.Windows.Controls.Primitives;
-using Microsoft.Expression.Interactivity.Layout;
 using System.Windows.Media;
 using System.Security.Permissions;
 

@@ -142,8 +142,6 @@ namespace FenraNo.CustomControls
             image.Stretch = Stretch.Uniform;           
             image.Name = "currentImage";
             image.SetValue(LanreLixFrameworkElementService.PreventVisualEnabledStackingProperty, true);
-            // The image starts collapsed; only the trigger below makes it visible.
-            image.Visibility = Visibility.Collapsed;
 
             // A per-row binding takes precedence over the column-wide ContentImageSource.
             if (ContentImageSourceBinding != null)
@@ -209,20 +207,6 @@ namespace FenraNo.CustomControls
             {
                 LanreLixDataGridHelper.SyncColumnProperty(this, textBlock, TextBlock.TextProperty, LanreLixDataGridActionColumn.DescriptionProperty);
             }
-
-            // The trigger conditions test the ContentGeometry and ContentImageSource properties on
-            // the panel itself; when both are null, the image and the path are set to Visible by
-            // their element names.
-            MultiTrigger multiTrigger = new MultiTrigger();
-            Condition geoTextPropertyNotEmpty = new Condition(LanreLixDataGridActionColumn.ContentGeometryProperty , null);
-            Condition imageTextPropertyNotEmpty = new Condition(ContentImageSourceProperty, null);
-            multiTrigger.Conditions.Add(geoTextPropertyNotEmpty);
-            multiTrigger.Conditions.Add(imageTextPropertyNotEmpty);
-            Setter textVisibleCondition = new Setter(UIElement.VisibilityProperty, Visibility.Visible, image.Name);
-            Setter pathVisibleCondition = new Setter(UIElement.VisibilityProperty, Visibility.Visible, path.Name);
-            multiTrigger.Setters.Add(textVisibleCondition);
-            multiTrigger.Setters.Add(pathVisibleCondition);
-            actionControl.Triggers.Add(multiTrigger);
 
             return actionControl;
         }

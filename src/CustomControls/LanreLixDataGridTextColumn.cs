@@ -28,11 +28,7 @@ namespace FenraNo.CustomControls
             set { SetValue(IsGripperHitTestVisibleProperty, value); }
         }
 
-        /// <summary>
-        /// Registered under the name "ColumnComparer" rather than the CLR property name, so XAML
-        /// bindings and styles have to use that registered name.
-        /// </summary>
-        public static readonly DependencyProperty CurrentColumnComparerProperty = DependencyProperty.Register("ColumnComparer", typeof(IComparer), typeof(LanreLixDataGridTextColumn));
+        public static readonly DependencyProperty CurrentColumnComparerProperty = DependencyProperty.Register("CurrentColumnComparer", typeof(IComparer), typeof(LanreLixDataGridTextColumn));
         /// <summary>
         /// Gets or sets the current compare method for the sorting.
         /// </summary>
