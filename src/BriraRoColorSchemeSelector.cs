@@ -17,7 +17,7 @@ namespace FenraNo
     /// This matches -name:value, /name=value and similar forms, with optional quotes around the
     /// value. Example: "/colorscheme=\"Dark\"" gives name "colorscheme" and value "Dark".
     /// </summary>
-    private const string _commandLinePattern = @"^[-/](?<argname>\w+)[:=]\""?(?<argvalue>.+)\""?";
+    private const string _commandLinePattern = @"^[-/](?<argname>\w+)[:=]\""?(?<argvalue>.+?)\""?$";
     private const string _colorSchemeCmdLineArg = "colorscheme";
     private const string _darkColorSchemeCmdLineArg = "dark";
     private const string _mintColorSchemeCmdLineArg = "mint";

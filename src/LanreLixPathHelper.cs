@@ -22,7 +22,7 @@ namespace FenraNo
     /// </summary>
     /// <param name="path">the path to find the base path</param>
     /// <returns>the basePath</returns>
-    public static string GetBasePath(string path)
+    public static string GetBasePath(this string path)
     {
       if (path == null) throw new ArgumentNullException("path");
       // '.' means the scan is outside any bracket. Otherwise this holds the kind of bracket being

@@ -1,5 +1,4 @@
 using FenraNo.Diagnostics;
-using FenraNo.Tools;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;

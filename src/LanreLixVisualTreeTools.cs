@@ -539,7 +539,7 @@ namespace FenraNo
 		/// <summary>
 		/// 引数の child の配下の最外枠のビジュアルを取得します。
 		/// </summary>
-		public static Visual GetRootVisual(DependencyObject child)
+		public static Visual GetRootVisual(this DependencyObject child)
 		{
 			if (child == null) throw new ArgumentNullException("child");
 			var ps = PresentationSource.FromDependencyObject(child);
@@ -551,7 +551,7 @@ namespace FenraNo
 		// ────────────────────────────────────────
 		// ･ GetVisualOf
 		// ────────────────────────────────────────
-		public static DependencyObject GetVisualOf(object obj)
+		public static DependencyObject GetVisualOf(this object obj)
 		{
 			if (obj is Visual) return (Visual)obj;
 			if (obj is Visual3D) return (Visual3D)obj;

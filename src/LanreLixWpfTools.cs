@@ -342,7 +342,7 @@ namespace FenraNo
 		/// 引数のオブジェクトが数値型の場合 true、違う場合は false を返します。
 		/// </summary>
 		/// <param name="value">調査するオブジェクト</param>
-		public static bool IsNumType(object value)
+		public static bool IsNumType(this object value)
 		{
 			// Char, Boolean and String are IConvertible but are not counted as numbers.
 			var ic = value as IConvertible;
@@ -401,7 +401,7 @@ namespace FenraNo
 		/// コンテンツの境界。境界が空の FrameworkElement では RenderSize の領域、
 		/// visual が Visual でない時は Rect.Empty を返します。
 		/// </returns>
-		public static Rect GetContentBounds(DependencyObject visual)
+		public static Rect GetContentBounds(this DependencyObject visual)
 		{
 			var v = visual as Visual;
 			if (v == null) return Rect.Empty;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using System;
-using FenraNo.Controls;
 
 namespace FenraNo.Markup {
 

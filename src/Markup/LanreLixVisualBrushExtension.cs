@@ -190,7 +190,7 @@ namespace FenraNo.Markup
           throw new NullReferenceException("No Target Object");
         }
 
-        var targetUie = LanreLixVisualTreeTools.GetVisualOf(provideValueTarget) as UIElement;
+        var targetUie = LanreLixVisualTreeTools.GetVisualOf(provideValueTarget.TargetObject) as UIElement;
 
         // When no UIElement is found, nothing is wired and the brush keeps its default viewbox.
         if (targetUie != null)
