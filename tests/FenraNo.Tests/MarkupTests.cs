@@ -1,0 +1,24 @@
+using Xunit;
+
+namespace FenraNo.Tests
+{
+    /// <summary>
+    /// The colour-scheme choice from the command line (J32). The markup extensions, selectors and bindings need
+    /// PresentationCore/PresentationFramework and do not load under Mono; the render-target registry rests on a
+    /// property-changed callback, which Mono's WindowsBase does not call.
+    /// </summary>
+    public class MarkupTests
+    {
+        [Theory]
+        [InlineData(new[] { "-colorscheme:dark" }, BriraRoColorSchemeSelector.EColorSchemes.Dark)]
+        [InlineData(new[] { "/ColorScheme=Mint", "-x:y" }, BriraRoColorSchemeSelector.EColorSchemes.Mint)]
+        [InlineData(new[] { "/colorscheme=\"Dark\"" }, BriraRoColorSchemeSelector.EColorSchemes.Dark)]
+        [InlineData(new[] { "-colorscheme:dark", "-colorscheme:default" }, BriraRoColorSchemeSelector.EColorSchemes.Default)]
+        [InlineData(new[] { "-colorscheme:purple", "colorscheme:dark", "-theme:dark" }, BriraRoColorSchemeSelector.EColorSchemes.None)]
+        public void ColorSchemeIsTakenFromTheLastRecognisedArgument(string[] args, BriraRoColorSchemeSelector.EColorSchemes expected)
+        {
+            BriraRoColorSchemeSelector.SelectColorScheme(args, BriraRoColorSchemeSelector.EColorSchemes.None);
+            Assert.Equal(expected, BriraRoColorSchemeSelector.CurrentColorScheme);
+        }
+    }
+}
