@@ -8,7 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using PritaTia.Behavior;
+using SiEffects.Behavior;
 
 namespace FenraNo.CustomControls
 {

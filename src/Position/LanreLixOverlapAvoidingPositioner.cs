@@ -528,8 +528,8 @@ namespace FenraNo.Position
                 Point location = forElement.PointToScreen(new Point(0, 0));
 
                 result = new Rect(
-                    location.X / FenraNo.SiEffects.LanreLixEffectsHelper.SystemDpiFactors.X,
-                    location.Y / FenraNo.SiEffects.LanreLixEffectsHelper.SystemDpiFactors.Y,
+                    location.X / SiEffects.LanreLixEffectsHelper.SystemDpiFactors.X,
+                    location.Y / SiEffects.LanreLixEffectsHelper.SystemDpiFactors.Y,
                     forElement.RenderSize.Width,
                     forElement.RenderSize.Height);
 
