@@ -1,0 +1,23 @@
+using FenraNo.Position;
+using Xunit;
+
+namespace FenraNo.Tests
+{
+    public class PositionTests
+    {
+        [Fact]
+        public void PositionKeyMatchesExactByTypeAndValueAndLooseByText()
+        {
+            var key = new LanreLixPositionKey("1");
+            Assert.True(key.IsMatchTo(new LanreLixPositionKey("1"), true));
+            Assert.False(key.IsMatchTo(new LanreLixPositionKey(1), true));
+            Assert.True(key.IsMatchTo(new LanreLixPositionKey(1), false));
+            Assert.True(key.IsMatchTo(new LanreLixPositionKey(" 1 "), false));
+            Assert.False(key.IsMatchTo(new LanreLixPositionKey("2"), false));
+            Assert.False(key.IsMatchTo(null, false));
+            Assert.False(key.IsMatchTo(null, true));
+            Assert.Equal(new LanreLixPositionKey("1"), key);
+            Assert.Equal("1", key.ToString());
+        }
+    }
+}
