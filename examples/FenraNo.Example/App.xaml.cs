@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace FenraNo.Example
@@ -7,5 +8,10 @@ namespace FenraNo.Example
     /// </summary>
     public partial class App : Application
     {
+        public App()
+        {
+            // Before InitializeComponent loads App.xaml, whose resources ask for the chosen scheme.
+            BriraRoColorSchemeSelector.SelectColorScheme(Environment.GetCommandLineArgs(), BriraRoColorSchemeSelector.EColorSchemes.Default);
+        }
     }
 }
