@@ -71,6 +71,10 @@ namespace FenraNo.Data {
         /// Keeps a dictionary for key lookup and an observable list of groups in creation order.
         /// Every add or remove must change both together.
         /// </summary>
+        private Dictionary<TGroupProperty, LanreLixGroup<TGroupProperty, TItem>> _groupedItems;
+        private ObservableCollection<LanreLixGroup<TGroupProperty, TItem>> _groups;
+        private object _groupKeysLock;
+        private Func<TItem, bool> _filter;
         TCollection _observedCollection;
         /// <summary>
         /// Delegate, der die Eigenschaft holt, auf dem die Elemente Gruppen-Weise angeordnet werden.
@@ -123,6 +127,8 @@ namespace FenraNo.Data {
             // Subscribes only after both arguments are checked, so a constructor that throws
             // leaves no handler behind.
             _observedCollection.CollectionChanged += m_observedCollection_CollectionChanged;
+            // Items already in the collection are grouped as on a Reset.
+            HandleReset();
         }
 
         /// <summary>

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using FenraNo.Collections;
+using FenraNo.Data;
+using Xunit;
+
+namespace FenraNo.Tests
+{
+    /// <summary>
+    /// J11 following a collection and J12 the grouping view.
+    /// </summary>
+    public class CollectionsTests
+    {
+        [Fact]
+        public void ItemHelperReportsAddRemoveReplaceAndDispose()
+        {
+            var list = new ObservableCollection<int> { 1, 2 };
+            var log = new List<string>();
+            var helper = list.RegisterItemHelper(i => log.Add("+" + i), i => log.Add("-" + i));
+            list.Add(3);
+            list.Remove(1);
+            list[0] = 9;
+            helper.Dispose();
+            helper.Dispose();
+            Assert.Equal(new[] { "+1", "+2", "+3", "-1", "-2", "+9", "-9", "-3" }, log);
+
+            Assert.Null(new List<int>().RegisterItemHelper(i => { }, i => { }));
+            var input = new[] { 3, 1, 2 };
+            Assert.Equal(new[] { 1, 2, 3 }, input.ToSortedList(null));
+            Assert.Equal(new[] { 3, 1, 2 }, input);
+        }
+
+        private static string Describe(LanreLixGroupingCollectionView<char, string, ObservableCollection<string>> view)
+        {
+            return string.Join(" ", view.Groups.Select(g => g.Key + ":" + string.Join(",", g.Items)));
+        }
+
+        [Fact]
+        public void GroupsFollowAddRemoveAndFilter()
+        {
+            var source = new ObservableCollection<string>();
+            var view = new LanreLixGroupingCollectionView<char, string, ObservableCollection<string>>(source, s => s[0]);
+            source.Add("apple");
+            source.Add("banana");
+            source.Add("avocado");
+            Assert.Equal("a:apple,avocado b:banana", Describe(view));
+
+            source.Remove("banana");
+            Assert.Equal("a:apple,avocado", Describe(view));
+            Assert.Null(view.GetGroup('b'));
+
+            view.Filter = s => s != "apple";
+            Assert.Equal("a:avocado", Describe(view));
+            source.Add("apple");
+            Assert.Equal("a:avocado", Describe(view));
+        }
+
+        [Fact]
+        public void ItemsPresentAtConstructionAreGrouped()
+        {
+            var source = new ObservableCollection<string> { "cherry", "apple", "cranberry" };
+            var view = new LanreLixGroupingCollectionView<char, string, ObservableCollection<string>>(source, s => s[0]);
+            Assert.Equal("c:cherry,cranberry a:apple", Describe(view));
+        }
+
+        [Fact]
+        public void GroupingRejectsNullArgumentsAndNullKeys()
+        {
+            var source = new ObservableCollection<string>();
+            Assert.Throws<System.ArgumentNullException>(() => new LanreLixGroupingCollectionView<string, string, ObservableCollection<string>>(source, null));
+            var view = new LanreLixGroupingCollectionView<string, string, ObservableCollection<string>>(source, s => s.Length > 0 ? s : null);
+            Assert.Throws<System.ArgumentNullException>(() => source.Add(""));
+        }
+    }
+}
