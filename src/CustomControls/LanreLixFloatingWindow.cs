@@ -1574,7 +1574,7 @@ namespace FenraNo.CustomControls
         {
             if (_isHeaderHandlerRegistered && _headerElement != null)
             {
-                _headerElement.PreviewMouseMove -= HeaderElement_MouseMove;
+                _headerElement.MouseMove -= HeaderElement_MouseMove;
                 _isHeaderHandlerRegistered = false;
             }
         }

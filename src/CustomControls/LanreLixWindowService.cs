@@ -194,7 +194,7 @@ namespace FenraNo.CustomControls
         /// </summary>
         /// <param name="window">Window to get the bounds from.</param>
         /// <returns>Window rectangle or Rect.Empty if window is null</returns>
-        public static Rect GetBounds(Window window)
+        public static Rect GetBounds(this Window window)
         {
             if (window == null)
             {
