@@ -19,5 +19,15 @@ namespace FenraNo.Tests
             Assert.Equal(new LanreLixPositionKey("1"), key);
             Assert.Equal("1", key.ToString());
         }
+
+        [Fact]
+        public void FollowerGroupMatchesEveryPositionKeyAndNothingElse()
+        {
+            var group = new LanreLixPositionFollowerGroup();
+            Assert.True(group.IsMatch(new LanreLixPositionKey("any")));
+            Assert.True(group.IsMatch(group));
+            Assert.False(group.IsMatch("any"));
+            Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => group["any"]);
+        }
     }
 }
