@@ -61,7 +61,7 @@ namespace FenraNo
             var style = LanreLixStyleManager.TryFindStyle(styleName, item, null, container);
             // A missing style is only logged when development logging is on.
             if (LanreLixLogger.IsDevelopmentLoggingEnabled && style == null)
-                LanreLixDebugHelper.DebugWithSource("Cannot find Resource '{0}'", styleName);
+                LanreLixDebugHelper.DebugWithSource(new LanreLixCallSiteInfo(), typeof(LanreLixStyleResourceSelector).Name, "Cannot find Resource '{0}'", styleName);
 
             return style;
         }

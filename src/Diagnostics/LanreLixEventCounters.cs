@@ -87,13 +87,13 @@ namespace FenraNo.Diagnostics
 				// The level is set to Debug on every call, so the checks that follow test that
 				// fixed level, not an externally configured one.
 				LanreLixDebugHelper.SetTraceLevel(this, SiEDebugReason.Debug);
-				if (LanreLixDebugHelper.GetTraceLevel(this) <= TraceLevel.Info)
+				if (LanreLixDebugHelper.GetTraceLevel(this) <= SiEDebugReason.Info)
 				{
 					StringBuilder sb = new StringBuilder();
 
 					sb.AppendFormat("{0}: GotoState('{1}', '{2}') = {3} in Group '{4}'", LanreLixDebugHelper.IndentifyObject(control), stateName, useTransitions, doUpdateVisualStateResult, group.Name);
 
-					if (LanreLixDebugHelper.GetTraceLevel(this) <= TraceLevel.Verbose)
+					if (LanreLixDebugHelper.GetTraceLevel(this) <= SiEDebugReason.Debug)
 					{
 						foreach (VisualStateGroup visualStateGroup in VisualStateManager.GetVisualStateGroups(stateGroupsRoot))
 						{

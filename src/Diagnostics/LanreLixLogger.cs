@@ -143,12 +143,10 @@ namespace FenraNo.Diagnostics
         /// <param name="LogMessage"></param>
         private static void LogInternal(SiELogLevel LogLevel, string LoggerName, string LogMessage, string CallerMember = null, string CallerFile = null, int CallerLine = -1)
         {
-            // The caller's member, file and line travel separately as a LogCallSite. They are not
-            // added to the message text.
+            // The caller's member, file and line travel separately as NLog call-site info
+            // (CreateLogEvent). They are not added to the message text.
             string completeMessage = String.Empty;                                  // user message, (optional: object members and values) and sourcefile position
             StringBuilder callsiteInfo = new StringBuilder();                       // used for message part with CallSite information
-
-            var callSite = new LogCallSite(CallerFile, CallerLine, CallerMember);
 
             // callsiteInfo is never appended to, so completeMessage equals LogMessage here.
             completeMessage = String.Format("{0}{1}", LogMessage, callsiteInfo.ToString()); // join log message with message part of object members and values with message part of callsite
@@ -160,7 +158,7 @@ namespace FenraNo.Diagnostics
             {
 
                 LogManager.GetLogger(LoggerName).Log(
-                    new LogEventInfo(SiELogLevelToNLogLogLevel(LogLevel), LoggerName, callSite, completeMessage));
+                    CreateLogEvent(SiELogLevelToNLogLogLevel(LogLevel), LoggerName, CallerMember, CallerFile, CallerLine, completeMessage));
             }
 
             // divide complete message to as many messages, to avoid messages longer the _maxMsgLength. 
@@ -185,7 +183,7 @@ namespace FenraNo.Diagnostics
                     // hardly shorten the rest, so a hard cut is used instead.
                     if (cutPosition < 50) cutPosition = _maxMsgLength; // in case of long cut lines of object values without linebreaks, do not put to much log entries
                     LogManager.GetLogger(LoggerName).Log(
-                        new LogEventInfo(SiELogLevelToNLogLogLevel(LogLevel), LoggerName, callSite,
+                        CreateLogEvent(SiELogLevelToNLogLogLevel(LogLevel), LoggerName, CallerMember, CallerFile, CallerLine,
                         String.Format("{0}\nLog entry was split because of its length. See next entry for remainder.",
                         temp.Substring(0, cutPosition))));
 
@@ -196,9 +194,20 @@ namespace FenraNo.Diagnostics
                 }
                 // The last, or only remaining, piece is logged without the "was split" note.
                 LogManager.GetLogger(LoggerName).Log(
-                        new LogEventInfo(SiELogLevelToNLogLogLevel(LogLevel), LoggerName, callSite,
+                        CreateLogEvent(SiELogLevelToNLogLogLevel(LogLevel), LoggerName, CallerMember, CallerFile, CallerLine,
                         temp));
             }
+        }
+
+        /// <summary>
+        /// Creates the NLog event and hands the caller's member, file and line to NLog as its call site
+        /// (${callsite}, ${callsite-filename}, ${callsite-linenumber}).
+        /// </summary>
+        private static LogEventInfo CreateLogEvent(LogLevel level, string loggerName, string callerMember, string callerFile, int callerLine, string message)
+        {
+            var logEvent = new LogEventInfo(level, loggerName, message);
+            logEvent.SetCallerInfo(null, callerMember, callerFile, callerLine);
+            return logEvent;
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace FenraNo.Markup
             // A part that cannot be found leaves Value null; it is only logged when development
             // logging is on.
             if (LanreLixLogger.IsDevelopmentLoggingEnabled && child == null)
-               LanreLixDebugHelper.Error("LanreLixFindChildExpression Error: Element '{0}' not found in '{1}'", _elementName, LanreLixDebugHelper.IndentifyObject(ctrl));
+               LanreLixDebugHelper.Error(new LanreLixCallSiteInfo(), "LanreLixFindChildExpression Error: Element '{0}' not found in '{1}'", _elementName, LanreLixDebugHelper.IndentifyObject(ctrl));
          }
       }
    }
