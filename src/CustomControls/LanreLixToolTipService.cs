@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
-using Microsoft.Expression.Interactivity.Core;
 using System.Windows.Controls.Primitives;
 
 namespace FenraNo.CustomControls

@@ -30,9 +30,8 @@ namespace FenraNo.Graphics
             if (value != null) return value;
 
             LanreLixValuesGraphControl gc = (LanreLixValuesGraphControl)sender;
-            // The default is an ObservableCollection, not a List<double>, so this coerced value
-            // can fail the casts to List<double> in the getter and in ValuesPropertyChanged.
-            if (gc._defaultList == null) gc._defaultList = new ObservableCollection<double>();
+            // The default is a List<double>, as the getter and ValuesPropertyChanged cast to it.
+            if (gc._defaultList == null) gc._defaultList = new List<double>();
             return gc._defaultList;
         }
 
@@ -156,6 +155,8 @@ namespace FenraNo.Graphics
         protected override void OnRender(DrawingContext drawingContext)
         {
            base.OnRender(drawingContext);
+           // The drawer scales the values itself, so no fixed range is handed on.
+           Drawer?.DrawList(drawingContext, new Rect(RenderSize), Values, MaxValues, double.NaN, double.NaN);
         }
         #endregion
     }
