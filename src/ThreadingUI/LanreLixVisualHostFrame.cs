@@ -490,6 +490,8 @@ namespace FenraNo.ThreadingUI
             {
                 // The source is checked again because DestroyContent may have cleared it before
                 // this queued call runs.
+                if (_source == null)
+                    return;
                 var uiElement = _source.RootVisual as UIElement;
                 if (uiElement != null)
                     uiElement.Arrange(new Rect(finalSize));

@@ -102,12 +102,18 @@ namespace FenraNo.ThreadingUI
 
         /// <summary>
         /// Disconnects the root visual (the content raises Unloaded) and releases the visual
-        /// target; must be called on the content thread.
+        /// target. Called from another thread (the frame's, when the content runs on a given
+        /// dispatcher), it is queued on the content thread.
         /// </summary>
         public void Dispose()
         {
             if (_isDisposed)
                 return;
+            if (!_visualTarget.CheckAccess())
+            {
+                _visualTarget.Dispatcher.BeginInvoke(new Action(Dispose));
+                return;
+            }
             RootVisual = null;
             RemoveSource();
             _visualTarget.Dispose();
