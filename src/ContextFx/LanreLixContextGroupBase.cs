@@ -138,6 +138,9 @@ public abstract class LanreLixContextGroupBase : INotifyPropertyChanged
         if (result)
             {
             node.ContextGroup = null;
+            // A removed node can no longer be selected in this group.
+            if (_wantedAsSelected == node)
+                _wantedAsSelected = null;
             if (node.Anchor != null)
                 {
                 node.Anchor.ContextNode = null;
