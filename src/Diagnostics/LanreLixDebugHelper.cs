@@ -193,7 +193,7 @@ namespace FenraNo.Diagnostics
         /// Builds a short readable label: quoted value for primitives, enums and strings, type and
         /// name for named objects, otherwise the ToString text.
         /// </summary>
-        public static object IndentifyObject(object obj)
+        public static object IndentifyObject(this object obj)
         {
             if (obj == null) { return "-"; }
 
