@@ -579,10 +579,10 @@ namespace FenraNo.Manager
                         // The id-specific translation wins. A null result falls back to the
                         // product translation.
                         result.Header = LanreLixLanguageManager.TranslateString(
-                            $"IDS_Hint_{id}_Header") ?? LanreLixLanguageManager.TranslateString(
-                            $"IDS_Hint_{productId}_Header");
+                            $"IDS_Hint_{id}_Header", null) ?? LanreLixLanguageManager.TranslateString(
+                            $"IDS_Hint_{productId}_Header", null);
                         result.Text = LanreLixLanguageManager.TranslateString(
-                            $"IDS_Hint_{id}_Text") ?? LanreLixLanguageManager.TranslateString($"IDS_Hint_{productId}_Text");
+                            $"IDS_Hint_{id}_Text", null) ?? LanreLixLanguageManager.TranslateString($"IDS_Hint_{productId}_Text", null);
 
                         // A hint with neither header nor text is not shown. Null is still stored
                         // under the id below, so later lookups return null without translating
