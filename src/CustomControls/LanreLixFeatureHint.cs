@@ -348,11 +348,11 @@ namespace FenraNo.CustomControls
         }
 
         /// <summary>
-        /// A click on the hint brings it to the front of the hints that overlap it.
+        /// A click on the hint, but not on its close button, brings it to the front of the hints that overlap it.
         /// </summary>
-        protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            base.OnPreviewMouseLeftButtonDown(e);
+            base.OnMouseLeftButtonDown(e);
             LanreLixFeatureHintManager.Instance.BringHintToFront(this);
         }
 
