@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using FenraNo.Base;
 using FenraNo.Commands;
+using FenraNo.CustomControls;
 using FenraNo.Helper;
 using Xunit;
 
@@ -86,6 +87,22 @@ namespace FenraNo.Tests
         private static LanreLixWeakCommand CreateWeakCommandOfACollectedCommand()
         {
             return new LanreLixWeakCommand(new LanreLixRelayCommand(p => { }));
+        }
+
+        [Fact]
+        public void PopupDefinitionsHandThemselvesToTheirAction()
+        {
+            object got = null;
+            var button = new LanreLixButtonDefinition { ClickAction = o => got = o };
+            button.ClickCommand.Execute("param");
+            Assert.Same(button, got);
+            Assert.True(button.ClosesOnClick);
+
+            var checkBox = new LanreLixCheckBoxDefinition { CanClickActionBeExecuted = d => ((LanreLixCheckBoxDefinition)d).IsChecked };
+            Assert.False(checkBox.ClosesOnClick);
+            Assert.False(checkBox.ClickCommand.CanExecute(null));
+            checkBox.IsChecked = true;
+            Assert.True(checkBox.ClickCommand.CanExecute(null));
         }
 
         [Fact]

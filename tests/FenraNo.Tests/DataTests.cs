@@ -77,6 +77,16 @@ namespace FenraNo.Tests
         }
 
         [Fact]
+        public void OnlyNumbersAreNumTypes()
+        {
+            Assert.True(5.IsNumType());
+            Assert.True(2.5m.IsNumType());
+            Assert.False('c'.IsNumType());
+            Assert.False("5".IsNumType());
+            Assert.False(typeof(int?).IsNumType());
+        }
+
+        [Fact]
         public void BasePathIsCutAtTheLastDotOutsideBrackets()
         {
             Assert.Equal("cMyInstance.aIntAttribute.cTopClass.aString[1].aChar",
