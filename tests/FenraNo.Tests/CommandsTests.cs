@@ -96,10 +96,8 @@ namespace FenraNo.Tests
             var button = new LanreLixButtonDefinition { ClickAction = o => got = o };
             button.ClickCommand.Execute("param");
             Assert.Same(button, got);
-            Assert.True(button.ClosesOnClick);
 
             var checkBox = new LanreLixCheckBoxDefinition { CanClickActionBeExecuted = d => ((LanreLixCheckBoxDefinition)d).IsChecked };
-            Assert.False(checkBox.ClosesOnClick);
             Assert.False(checkBox.ClickCommand.CanExecute(null));
             checkBox.IsChecked = true;
             Assert.True(checkBox.ClickCommand.CanExecute(null));

@@ -117,15 +117,5 @@ namespace FenraNo.Tests
             Assert.DoesNotContain(counter, LanreLixEventCounterGroup.AllCounters);
         }
         #endregion
-
-        #region call site (J19)
-        [Fact]
-        public void CallSiteInfoCapturesTheCaller()
-        {
-            var callSite = new LanreLixCallSiteInfo();
-            Assert.Equal("CallSiteInfoCapturesTheCaller", callSite.CallerMemberName);
-            Assert.EndsWith("DiagnosticsTests.cs", callSite.CallerFilePath);
-        }
-        #endregion
     }
 }

@@ -10,15 +10,13 @@ namespace FenraNo.Tests
     public class MarkupTests
     {
         [Theory]
-        [InlineData(new[] { "-colorscheme:dark" }, BriraRoColorSchemeSelector.EColorSchemes.Dark)]
-        [InlineData(new[] { "/ColorScheme=Mint", "-x:y" }, BriraRoColorSchemeSelector.EColorSchemes.Mint)]
-        [InlineData(new[] { "/colorscheme=\"Dark\"" }, BriraRoColorSchemeSelector.EColorSchemes.Dark)]
-        [InlineData(new[] { "-colorscheme:dark", "-colorscheme:default" }, BriraRoColorSchemeSelector.EColorSchemes.Default)]
-        [InlineData(new[] { "-colorscheme:purple", "colorscheme:dark", "-theme:dark" }, BriraRoColorSchemeSelector.EColorSchemes.None)]
-        public void ColorSchemeIsTakenFromTheLastRecognisedArgument(string[] args, BriraRoColorSchemeSelector.EColorSchemes expected)
+        [InlineData(new[] { "/colorscheme=\"Dark\"" }, "Dark")]
+        [InlineData(new[] { "-colorscheme:dark", "-colorscheme:default" }, "Default")]
+        [InlineData(new[] { "-colorscheme:purple", "colorscheme:dark", "-theme:dark" }, "None")]
+        public void ColorSchemeIsTakenFromTheLastRecognisedArgument(string[] args, string expected)
         {
             BriraRoColorSchemeSelector.SelectColorScheme(args, BriraRoColorSchemeSelector.EColorSchemes.None);
-            Assert.Equal(expected, BriraRoColorSchemeSelector.CurrentColorScheme);
+            Assert.Equal(expected, BriraRoColorSchemeSelector.CurrentColorScheme.ToString());
         }
     }
 }

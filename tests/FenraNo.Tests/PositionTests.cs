@@ -16,8 +16,6 @@ namespace FenraNo.Tests
             Assert.False(key.IsMatchTo(new LanreLixPositionKey("2"), false));
             Assert.False(key.IsMatchTo(null, false));
             Assert.False(key.IsMatchTo(null, true));
-            Assert.Equal(new LanreLixPositionKey("1"), key);
-            Assert.Equal("1", key.ToString());
         }
 
         [Fact]

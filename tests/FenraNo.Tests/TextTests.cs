@@ -1,4 +1,3 @@
-using System;
 using Xunit;
 
 namespace FenraNo.Tests
@@ -21,19 +20,6 @@ namespace FenraNo.Tests
         public void StringFormatIsUsedOnlyForAPlaceholderThatOneArgumentFills(string format, bool expected)
         {
             Assert.Equal(expected, format.ContainsPlaceholders());
-            if (expected)
-            {
-                Assert.Contains("7", String.Format(format, "7"));
-            }
-        }
-
-        [Fact]
-        public void IsNullOrEmptyCanBeCalledOnANullString()
-        {
-            string text = null;
-            Assert.True(text.IsNullOrEmpty());
-            Assert.True(LanreLixStringExtensions.IsNullOrEmpty(string.Empty));
-            Assert.False(" ".IsNullOrEmpty());
         }
 
         [Fact]

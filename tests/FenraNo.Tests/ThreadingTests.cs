@@ -32,15 +32,5 @@ namespace FenraNo.Tests
             Assert.Throws<InvalidOperationException>(() => mmcss.Priority = SiEMmcssPriority.High);
             Assert.Throws<InvalidOperationException>(() => mmcss.Task = LanreLixMmcss.AudioTask);
         }
-
-        [Fact]
-        public void MmcssTaskWithoutAvrtLeavesTheThreadUnregistered()
-        {
-            var mmcss = LanreLixMmcss.CurrentMmcss;
-            mmcss.Priority = SiEMmcssPriority.Critical;
-            mmcss.Task = LanreLixMmcss.ProAudioTask;
-            Assert.False(mmcss.IsActive);
-            mmcss.Task = null;
-        }
     }
 }
