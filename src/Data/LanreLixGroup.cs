@@ -124,11 +124,11 @@ namespace FenraNo.Data {
 
             _observedCollection = collectionToObserve;
             this.GroupPropertyGetter = groupPropertyGetter;
-            // Subscribes only after both arguments are checked, so a constructor that throws
-            // leaves no handler behind.
-            _observedCollection.CollectionChanged += m_observedCollection_CollectionChanged;
             // Items already in the collection are grouped as on a Reset.
             HandleReset();
+            // Subscribes only after both arguments are checked and the present items are grouped,
+            // so a constructor that throws leaves no handler behind.
+            _observedCollection.CollectionChanged += m_observedCollection_CollectionChanged;
         }
 
         /// <summary>

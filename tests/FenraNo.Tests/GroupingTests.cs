@@ -50,6 +50,10 @@ namespace FenraNo.Tests
             Assert.Throws<System.ArgumentNullException>(() => new LanreLixGroupingCollectionView<string, string, ObservableCollection<string>>(source, null));
             var view = new LanreLixGroupingCollectionView<string, string, ObservableCollection<string>>(source, s => s.Length > 0 ? s : null);
             Assert.Throws<System.ArgumentNullException>(() => source.Add(""));
+
+            var holdingNullKey = new ObservableCollection<string> { "" };
+            Assert.Throws<System.ArgumentNullException>(() => new LanreLixGroupingCollectionView<string, string, ObservableCollection<string>>(holdingNullKey, s => s.Length > 0 ? s : null));
+            holdingNullKey.Add("");
         }
     }
 }
