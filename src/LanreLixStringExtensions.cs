@@ -10,10 +10,9 @@ namespace FenraNo
         #region Fields
 
         /// <summary>
-        /// A "{0}" format item, with optional alignment and format string ("{0,5}", "{0:N2}").
-        /// Only index 0 counts: the callers pass exactly one argument to String.Format.
+        /// A format item with its index, optional alignment and format string ("{0,5}", "{1:N2}").
         /// </summary>
-        private static readonly Regex placeholderPattern = new Regex(@"\{0\s*(,\s*-?\d+\s*)?(:[^{}]*)?\}");
+        private static readonly Regex placeholderPattern = new Regex(@"\{(\d+)\s*(,\s*-?\d+\s*)?(:[^{}]*)?\}");
 
         #endregion
 
@@ -28,8 +27,9 @@ namespace FenraNo
         }
 
         /// <summary>
-        /// True when the string holds a "{0}" placeholder that String.Format would fill. Escaped
-        /// braces ("{{0}}") are literal text and do not count.
+        /// True when the string holds placeholders and all of them are "{0}", so that String.Format
+        /// fills them with the one argument the callers pass. Escaped braces ("{{0}}") are literal
+        /// text and do not count.
         /// </summary>
         public static bool ContainsPlaceholders(this string value)
         {
@@ -38,7 +38,15 @@ namespace FenraNo
                 return false;
             }
             string unescaped = value.Replace("{{", string.Empty).Replace("}}", string.Empty);
-            return placeholderPattern.IsMatch(unescaped);
+            MatchCollection placeholders = placeholderPattern.Matches(unescaped);
+            foreach (Match placeholder in placeholders)
+            {
+                if (placeholder.Groups[1].Value.Trim('0').Length > 0)
+                {
+                    return false;
+                }
+            }
+            return placeholders.Count > 0;
         }
 
         #endregion

@@ -15,6 +15,7 @@ namespace FenraNo.Tests
         [InlineData("{{{0}}}", true)]
         [InlineData("{{0}} is literal", false)]
         [InlineData("{1} needs a second argument", false)]
+        [InlineData("{0} of {1}", false)]
         [InlineData("no placeholder", false)]
         [InlineData(null, false)]
         public void StringFormatIsUsedOnlyForAPlaceholderThatOneArgumentFills(string format, bool expected)
