@@ -20,6 +20,7 @@ namespace FenraNo.Diagnostics
         private DateTime _startTime;
         private Stopwatch _stopWatch;
         private string _sourceName, _methodName;
+        private object _sourceObject;
         private EPerformanceOptions _options;
 
         public LanreLixPerformanceCounter(
@@ -28,6 +29,7 @@ namespace FenraNo.Diagnostics
             , EPerformanceOptions options = EPerformanceOptions.Time)
         {
             _sourceName = LanreLixDebugHelper.IndentifyObject(sourceObject).ToString();
+            _sourceObject = sourceObject;
             _methodName = methodName;
             _options = options;
 
@@ -85,8 +87,8 @@ namespace FenraNo.Diagnostics
         }
 
         /// <summary>
-        /// Builds the elapsed-time text for each selected option; Time is measured with UtcNow and
-        /// Stopwatch with the stopwatch.
+        /// Builds the elapsed-time text for each selected option and writes it to the debug output;
+        /// Time is measured with UtcNow and Stopwatch with the stopwatch.
         /// </summary>
         private void WriteCurrentTimeTextInternal(string markText)
         {
@@ -98,6 +100,7 @@ namespace FenraNo.Diagnostics
                 ownText += ", StopwatchTime = " + _stopWatch.Elapsed;
             if ((_options & EPerformanceOptions.Time) != 0)
                 ownText += ", Time = " + (DateTime.UtcNow - _startTime);
+            LanreLixDebugHelper.DebugWithSource(new LanreLixCallSiteInfo(), _sourceObject, "{0} {1}{2}", markText, _methodName, ownText);
         }
     }
 }
