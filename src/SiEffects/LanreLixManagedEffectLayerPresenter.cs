@@ -30,8 +30,16 @@ namespace SiEffects.Behavior
         /// </summary>
         public LanreLixManagedEffectLayerPresenter()
         {
-            // The source may have been registered after the ID reached this presenter.
-            Loaded += (sender, e) => RefreshManagedSources();
+            // The source may have been registered after the ID reached this presenter. Without an ID
+            // the sources are left alone: a presenter such as the floating window's blur layer has
+            // them set by its owner, and a reload must not empty them.
+            Loaded += (sender, e) =>
+            {
+                if (!string.IsNullOrEmpty(GetValue(EffectSourcesProperty) as string))
+                {
+                    RefreshManagedSources();
+                }
+            };
         }
 
         #endregion
