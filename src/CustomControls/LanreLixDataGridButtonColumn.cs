@@ -59,16 +59,12 @@ namespace FenraNo.CustomControls
         #endregion
 
         /// <summary>
-        /// Layout: left separator, optional right separator, then the button filling the remaining
-        /// space. Dock order matters because the last child fills.
+        /// The panel of an action cell, with its left separator and its optional right separator; the
+        /// control that the caller adds last, docked left, fills the space between them.
         /// </summary>
-        protected override FrameworkElement GenerateActionControl()
-        {   
+        protected DockPanel CreateActionPanel()
+        {
             DockPanel panel = new DockPanel();
-            // Mouse handlers are attached on Loaded and removed on Unloaded, so a recycled or
-            // discarded panel does not keep handlers.
-            panel.Loaded += new RoutedEventHandler(newDockPanelPanel_Loaded);
-            panel.Unloaded += new RoutedEventHandler(newDockPanelPanel_Unloaded);
             if (IsVisibleBinding != null)
             {
                 LanreLixDataGridHelper.ApplyBinding(panel, UIElement.VisibilityProperty, IsVisibleBinding);
@@ -106,6 +102,20 @@ namespace FenraNo.CustomControls
             rightSeparator.CurrentOrientation = Orientation.Vertical;
             rightSeparator.SetValue(DockPanel.DockProperty, Dock.Right);
             panel.Children.Add(rightSeparator);
+            return panel;
+        }
+
+        /// <summary>
+        /// Layout: left separator, optional right separator, then the button filling the remaining
+        /// space. Dock order matters because the last child fills.
+        /// </summary>
+        protected override FrameworkElement GenerateActionControl()
+        {   
+            DockPanel panel = CreateActionPanel();
+            // Mouse handlers are attached on Loaded and removed on Unloaded, so a recycled or
+            // discarded panel does not keep handlers.
+            panel.Loaded += new RoutedEventHandler(newDockPanelPanel_Loaded);
+            panel.Unloaded += new RoutedEventHandler(newDockPanelPanel_Unloaded);
 
             // The button is added last and docked left, and the DockPanel's last-child fill lets
             // it take the width between the separators.

@@ -34,39 +34,12 @@ namespace FenraNo.CustomControls
         #region Create engine
 
         /// <summary>
-        /// Same layout as the button column: left separator, optional right separator, then the
-        /// toggle button filling the remaining space.
+        /// Same layout as the button column: the action panel's separators, then the toggle button
+        /// filling the remaining space.
         /// </summary>
         protected override FrameworkElement GenerateActionControl()
         {
-            DockPanel panel = new DockPanel();
-            LanreLixDataGridHelper.ApplyBinding(panel, UIElement.VisibilityProperty, IsVisibleBinding);
-
-            Binding heightBinding = new Binding(FrameworkElement.ActualHeightProperty.Name);
-            heightBinding.RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(LanreLixDataGridRow), 1);
-            LanreLixDataGridHelper.ApplyBinding(panel, FrameworkElement.HeightProperty, heightBinding);
-
-            LanreLixHighPerformanceSeparator leftSeparator = new LanreLixHighPerformanceSeparator();
-            leftSeparator.CurrentOrientation = Orientation.Vertical;
-            leftSeparator.SetValue(DockPanel.DockProperty, Dock.Left);
-            panel.Children.Add(leftSeparator);
-
-            LanreLixHighPerformanceSeparator rightSeparator = new LanreLixHighPerformanceSeparator();
-            BindingBase rightSeparatorBinding = HasAdditionalActionOnTheRightBinding;
-            if (rightSeparatorBinding == null)
-            {
-                rightSeparatorBinding = new Binding(HasAdditionalActionOnTheRightProperty.Name)
-                {
-                    Mode = BindingMode.OneWay,
-                    Source = this,
-                    Converter = new LanreLixUniversalVisibilityConverterExtension(VisibilityConverterMode.BoolToVisibilityInverter),
-                    ConverterParameter = Visibility.Collapsed
-                };
-            }
-            LanreLixDataGridHelper.ApplyBinding(rightSeparator, UIElement.VisibilityProperty, rightSeparatorBinding);
-            rightSeparator.CurrentOrientation = Orientation.Vertical;
-            rightSeparator.SetValue(DockPanel.DockProperty, Dock.Right);
-            panel.Children.Add(rightSeparator);
+            DockPanel panel = CreateActionPanel();
 
             ToggleButton toggleButton = new ToggleButton();
             toggleButton.IsTabStop = false;
