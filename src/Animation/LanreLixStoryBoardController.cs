@@ -37,8 +37,11 @@ namespace FenraNo.Animation
     /// </summary>
     private static void StoryboardPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      ((Storyboard)e.NewValue).Begin((LanreLixStoryBoardController)d, true);
-      ((Storyboard)e.NewValue).Pause();
+      if (e.NewValue != null)
+      {
+        ((Storyboard)e.NewValue).Begin((LanreLixStoryBoardController)d, true);
+        ((Storyboard)e.NewValue).Pause();
+      }
       ((LanreLixStoryBoardController)d).UpdateTimeSpan();
     }
 
