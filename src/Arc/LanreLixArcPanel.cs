@@ -727,7 +727,7 @@ namespace FenraNo.Arc
             {
                 var fe = child as FrameworkElement;
                 bool horzCenter = true, vertCenter = true;
-                if (fe == null)
+                if (fe != null)
                 {
                     horzCenter = fe.HorizontalAlignment == HorizontalAlignment.Center;
                     vertCenter = fe.VerticalAlignment == VerticalAlignment.Center;
