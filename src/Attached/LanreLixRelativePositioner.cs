@@ -377,9 +377,11 @@ namespace FenraNo.Attached
       // a GroupId but no group leaves an empty new group.
       LanreLixPositionerGroup group = GetGroup(groupId, true);
 
+      element.LayoutUpdated -= TargetLayoutUpdated;
       if (isTarget)
       {
         group.TargetElement = element;
+        element.LayoutUpdated += TargetLayoutUpdated;
         UpdatePosition(group);
       }
       else if (group.TargetElement != null && group.TargetElement == element)
@@ -389,6 +391,16 @@ namespace FenraNo.Attached
         if (group.RootElement != null)
         {
           SetIsPositionAvailable(group.RootElement, false);
+        }
+      }
+    }
+    private static void TargetLayoutUpdated(object sender, EventArgs e)
+    {
+      foreach (LanreLixPositionerGroup group in _groups.Values.ToList())
+      {
+        if (group != null && group.RootElement != null && group.TargetElement != null)
+        {
+          UpdatePosition(group);
         }
       }
     }
@@ -402,9 +414,17 @@ namespace FenraNo.Attached
 
       if (rootElement != null && targetElement != null)
       {
-        // TranslatePoint gives the target's top-left corner in root coordinates; it can fail if
-        // the two elements share no visual ancestor.
-        Point pTarget = targetElement.TranslatePoint(new Point(0, 0), rootElement);
+        // TranslatePoint gives the target's top-left corner in root coordinates; it fails if the
+        // two elements share no visual ancestor, and the root then keeps its last position.
+        Point pTarget;
+        try
+        {
+          pTarget = targetElement.TranslatePoint(new Point(0, 0), rootElement);
+        }
+        catch (InvalidOperationException)
+        {
+          return;
+        }
         double horizontalOffset = GetHorizontalOffset(rootElement);
         double verticalOffset = GetVerticalOffset(rootElement);
         var horizontalAlignment = GetHorizontalPositionAlignment(rootElement);
