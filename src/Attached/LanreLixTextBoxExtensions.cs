@@ -88,12 +88,30 @@ namespace FenraNo.Attached
             }
         }
         /// <summary>
-        /// After unload the handlers are gone even though the property is still true; they come
-        /// back only when the property changes again.
+        /// After unload the handlers are gone; they come back when the box is loaded again and
+        /// the property is still true.
         /// </summary>
         private static void selectAllTextBox_Unloaded(object sender, RoutedEventArgs e)
         {
-            UnregisterSelectAllEvents(sender as TextBox);
+            var selectAllTextBox = sender as TextBox;
+            UnregisterSelectAllEvents(selectAllTextBox);
+            if (selectAllTextBox != null)
+            {
+                selectAllTextBox.Loaded -= selectAllTextBox_Loaded;
+                selectAllTextBox.Loaded += selectAllTextBox_Loaded;
+            }
+        }
+        private static void selectAllTextBox_Loaded(object sender, RoutedEventArgs e)
+        {
+            var selectAllTextBox = sender as TextBox;
+            if (selectAllTextBox == null)
+                return;
+            selectAllTextBox.Loaded -= selectAllTextBox_Loaded;
+            if (GetSelectsAllOnFocus(selectAllTextBox))
+            {
+                UnregisterSelectAllEvents(selectAllTextBox);
+                RegisterSelectAllEvents(selectAllTextBox);
+            }
         }
         /// <summary>
         /// Selects all only when focus arrives by keyboard, so a mouse click can still place the
@@ -222,7 +240,22 @@ namespace FenraNo.Attached
         /// </summary>
         private static void enterKeyTextBox_Unloaded(object sender, RoutedEventArgs e)
         {
-            UnregisterEnterKeyEvents(sender as TextBox);
+            var enterKeyTextBox = sender as TextBox;
+            UnregisterEnterKeyEvents(enterKeyTextBox);
+            enterKeyTextBox.Loaded -= enterKeyTextBox_Loaded;
+            enterKeyTextBox.Loaded += enterKeyTextBox_Loaded;
+        }
+        private static void enterKeyTextBox_Loaded(object sender, RoutedEventArgs e)
+        {
+            var enterKeyTextBox = sender as TextBox;
+            if (enterKeyTextBox == null)
+                return;
+            enterKeyTextBox.Loaded -= enterKeyTextBox_Loaded;
+            if (GetUpdatesBindingSourceOnEnterKey(enterKeyTextBox))
+            {
+                UnregisterEnterKeyEvents(enterKeyTextBox);
+                RegisterEnterKeyEvents(enterKeyTextBox);
+            }
         }
         /// <summary>
         /// Pushes the typed text to the source on Enter, which matters when the binding only
