@@ -292,9 +292,9 @@ namespace FenraNo.Base
 				if (dic2 != null)
 				{
 					object merger;
-					if (dic2.TryGetValue(DataMergerKey, out merger))
+					if (value != null && dic2.TryGetValue(DataMergerKey, out merger))
 						((SiIDataMerger)merger).Update(value);
-					else
+					else if (value != null)
 						Update(value, dic2);
 				}
 				else if (orgValue is SiIDataMerger)
