@@ -55,7 +55,7 @@ namespace FenraNo.Base
 			{
 				_selectedItems.Clear();
 			}
-			else if (e.Action == NotifyCollectionChangedAction.Remove)
+			else if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
 			{
 				IEnumerable<TItem> deleteItems = e.OldItems.OfType<TItem>();
 				foreach (TItem item in deleteItems)
