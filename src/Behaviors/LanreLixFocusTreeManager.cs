@@ -395,6 +395,7 @@ namespace FenraNo.Behaviors
         if (uie != null) uie.LayoutUpdated -= uie_LayoutUpdated;
         if (_rootManager != null) _rootManager.Unregister(this);
         _rootManager = null;
+        if (_newFocus == this) _newFocus = null;
         _attachObject = null;
       }
 
