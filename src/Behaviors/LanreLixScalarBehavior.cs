@@ -272,7 +272,8 @@ namespace FenraNo.Behaviors {
             if(behavior != null) {
                 int newValue = (int)args.NewValue;
                 behavior.factorProperty = null;
-                behavior.SetFactorInternal((double)behavior.GetValue(behavior.FactorProperty));
+                DependencyObject source = behavior.AssociatedObject ?? (DependencyObject)behavior;
+                behavior.SetFactorInternal((double)source.GetValue(behavior.FactorProperty));
             }
         }
 
