@@ -58,8 +58,8 @@ namespace FenraNo.Collections
                     break;
 
                 case NotifyCollectionChangedAction.Reset:
-                    // The Reset raised by Clear supplies no OldItems, so logical children are
-                    // removed only when the event lists them. The layers are always emptied.
+                    // The Reset raised by Clear supplies no OldItems; ClearItems removes those
+                    // logical children beforehand. The layers are always emptied.
                     if (e.OldItems != null)
                     {
                         foreach (var item in e.OldItems)
@@ -70,6 +70,14 @@ namespace FenraNo.Collections
                     break;
             }
             base.OnCollectionChanged(e);
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (var item in this)
+                layerSource.RemoveLogicalChild(item);
+
+            base.ClearItems();
         }
 
         private void ClearLayers()
