@@ -41,6 +41,12 @@ namespace FenraNo.Collections
         private IEnumerable<SiIMultiSelectableItem> _cachedFlatItems;
 
 
+        /// <summary>
+        ///     All items whose <see cref="SiIMultiSelectableItem.SelectionRequested"/> event is currently hooked.
+        /// </summary>
+        private readonly HashSet<SiIMultiSelectableItem> _hookedItems = new HashSet<SiIMultiSelectableItem>();
+
+
         #region Constructors
 
 
@@ -138,6 +144,23 @@ namespace FenraNo.Collections
         /// </param>
         private void items_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                // A reset carries no item lists, so every hooked item is released and the current
+                // items are hooked again.
+                var activeItem = this._activeItem;
+                foreach (var item in this._hookedItems.ToList())
+                {
+                    this.HandleItemRemoved(item);
+                }
+                this.HandleItemsChanged(_originalItems, _originalItems);
+                if (activeItem != null && this.GetFlatItems().Contains(activeItem))
+                {
+                    this._activeItem = activeItem;
+                }
+                return;
+            }
+
             this.HandleItemsAdded(e.NewItems);
             this.HandleItemsRemoved(e.OldItems);
         }
@@ -210,6 +233,7 @@ namespace FenraNo.Collections
             if (addedItem != null)
             {
                 addedItem.SelectionRequested += this.item_SelectionRequested;
+                this._hookedItems.Add(addedItem);
 
                 var subItems = addedItem.GetSubItems();
                 // GetSubItems may return null, and HandleItemsAdded ignores a null collection.
@@ -232,6 +256,7 @@ namespace FenraNo.Collections
             if (removedItem != null)
             {
                 removedItem.SelectionRequested -= this.item_SelectionRequested;
+                this._hookedItems.Remove(removedItem);
 
                 var subItems = removedItem.GetSubItems();
                 this.HandleItemsRemoved(subItems);
