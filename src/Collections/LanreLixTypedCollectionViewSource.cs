@@ -43,8 +43,12 @@ namespace FenraNo.Collections
                 // The typed copy is kept because base.Source is untyped. Assigning base.Source
                 // runs OnSourceChanged, which rejects any other type.
                 _source = value;
+                if (View != null)
+                    View.CurrentChanged -= View_CurrentChanged;
                 // sets the base source but only of type IEnumerable<TCurrentType>
                 base.Source = value;
+                if (View != null)
+                    View.CurrentChanged += View_CurrentChanged;
             }
         }
 
@@ -74,10 +78,11 @@ namespace FenraNo.Collections
             // as the old index.
             _oldCurrentPosition = -1;
 
-            // The handler is attached only to the view that exists at construction time. Without
-            // one, CurrentItemChanged is not raised.
+            // The handler is attached to the current view once; the Source setter moves it to
+            // each new view. Without a view, CurrentItemChanged is not raised.
             if (View != null)
             {
+                View.CurrentChanged -= View_CurrentChanged;
                 View.CurrentChanged += View_CurrentChanged;
             }
         }
@@ -165,7 +170,7 @@ namespace FenraNo.Collections
                 (_oldCurrentItem as SiISelectable).IsSelected = false;
 
             // get new current item and cast to be able to select
-            TCurrentType item = (TCurrentType)View.CurrentItem;
+            TCurrentType item = View.CurrentItem is TCurrentType ? (TCurrentType)View.CurrentItem : default(TCurrentType);
             // The old item is deselected before the new one is selected, so when the same item
             // becomes current again it ends up selected.
             if (item is SiISelectable)
