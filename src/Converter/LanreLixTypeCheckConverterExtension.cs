@@ -60,8 +60,9 @@ namespace FenraNo.Converter
             {
                 var valType = value.GetType();
                 // True for the type itself, for derived types and for implemented interfaces. For
-                // example, CompareType FrameworkElement gives true for a Button value.
-                convertedValue = CompareType.IsAssignableFrom(valType);
+                // example, CompareType FrameworkElement gives true for a Button value. With
+                // IsExactMatchRequired only the type itself gives true.
+                convertedValue = IsExactMatchRequired ? valType == CompareType : CompareType.IsAssignableFrom(valType);
             }
             return convertedValue;
         }
