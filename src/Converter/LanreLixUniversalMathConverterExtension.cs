@@ -234,10 +234,10 @@ namespace FenraNo.Converter
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
       object returnType = DependencyProperty.UnsetValue;
-      //replace . with , for optimal converting
-      if (parameter != null)
+      //replace . with the current decimal separator for optimal converting of numbers
+      if (parameter != null && !(value is Thickness))
       {
-        parameter = parameter.ToString().Replace('.', ',');
+        parameter = parameter.ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
       }
       if (value is Thickness)
       {
