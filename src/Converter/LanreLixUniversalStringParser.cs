@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Globalization;
+using System.Windows;
 
 namespace FenraNo.Converter
 {
@@ -26,7 +27,9 @@ namespace FenraNo.Converter
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Every branch parses this text, so a null value fails here before any conversion.
+            // Every branch parses this text, so a null value yields the binding's fallback instead.
+            if (value == null)
+                return DependencyProperty.UnsetValue;
             var val = value.ToString();
             if (targetType == typeof (string))
                 return val;
