@@ -47,7 +47,7 @@ namespace FenraNo.Converter
     /// </summary>
     private Func<bool, bool, bool, bool> ANDORComparator = new Func<bool, bool, bool, bool>((left, middle, right) =>
     {
-      return left && middle | right;
+      return (left && middle) | right;
     });
 
     #endregion Comparators
