@@ -70,6 +70,15 @@ namespace FenraNo.CustomControls
             // HasValue alone already covers the null check.
             if (currentDate != null && currentDate.HasValue)
             {
+                // Selected dates inside the new range are deselected first.
+                for (int i = SelectedDates.Count - 1; i >= 0; i--)
+                {
+                    if (SelectedDates[i] < ((DateTime)currentDate).Date)
+                    {
+                        SelectedDates.RemoveAt(i);
+                    }
+                }
+
                 // Range from DateTime.MinValue up to the day before; for example 10 March blocks
                 // everything up to 9 March.
                 BlackoutDates.Add(new CalendarDateRange(DateTime.MinValue, ((DateTime)currentDate).AddDays(-1)));
