@@ -282,7 +282,7 @@ namespace FenraNo.CustomControls
 
             if (lanrelixComboBox != null && lanrelixComboBox._currentTextBox != null)
             {
-                lanrelixComboBox._currentTextBox.SelectionStart = lanrelixComboBox.SelectionStart;
+                lanrelixComboBox._currentTextBox.SelectionStart = (int)args.NewValue;
             }
         }
 
@@ -331,7 +331,7 @@ namespace FenraNo.CustomControls
 
             if (lanrelixComboBox != null && lanrelixComboBox._currentTextBox != null)
             {
-                lanrelixComboBox._currentTextBox.SelectionLength = lanrelixComboBox.SelectionLength;
+                lanrelixComboBox._currentTextBox.SelectionLength = (int)args.NewValue;
             }
         }
 
