@@ -294,6 +294,7 @@ namespace FenraNo.CustomControls
 
         public LanreLixDataGrid()
         {
+            SetCurrentValue(GroupStyleWrapperProperty, new System.Collections.ObjectModel.ObservableCollection<System.Windows.Controls.GroupStyle>());
             Loaded += LanreLixDataGrid_Loaded;
             Unloaded += LanreLixDataGrid_Unloaded;
             MouseLeave += LanreLixDataGrid_MouseLeave;
@@ -303,8 +304,8 @@ namespace FenraNo.CustomControls
         {
             IsOneClickEditProperty = System.Windows.DependencyProperty.Register("IsOneClickEdit", typeof(bool), typeof(LanreLixDataGrid), new System.Windows.FrameworkPropertyMetadata(false));
 
-            // The default collection is one static instance shared by every grid that never sets
-            // GroupStyleWrapper, so adding to it changes all of them.
+            // The default collection is one static instance; each grid gets its own collection in
+            // the instance constructor.
             GroupStyleWrapperProperty = System.Windows.DependencyProperty.Register("GroupStyleWrapper", typeof(System.Collections.ObjectModel.ObservableCollection<System.Windows.Controls.GroupStyle>),
                                                                                    typeof(LanreLixDataGrid), new System.Windows.PropertyMetadata(new System.Collections.ObjectModel.ObservableCollection<System.Windows.Controls.GroupStyle>()));
 
@@ -384,9 +385,9 @@ namespace FenraNo.CustomControls
                     // state becomes Ascending.
                     direction = column.SortDirection == ListSortDirection.Ascending ? ListSortDirection.Descending : ListSortDirection.Ascending;
                 }
-                // The cast throws InvalidCastException when the default view of ItemsSource is not
-                // a ListCollectionView, such as a plain IEnumerable; only a null view is handled.
-                System.Windows.Data.ListCollectionView lv = (System.Windows.Data.ListCollectionView)(System.Windows.Data.CollectionViewSource.GetDefaultView(ItemsSource));
+                // When the default view of ItemsSource is not a ListCollectionView, such as a plain
+                // IEnumerable, lv is null and nothing is changed.
+                System.Windows.Data.ListCollectionView lv = System.Windows.Data.CollectionViewSource.GetDefaultView(ItemsSource) as System.Windows.Data.ListCollectionView;
                 if (lv != null)
                 {
                     string propertyName = columnComparer.ComparePropertyName;
@@ -463,9 +464,11 @@ namespace FenraNo.CustomControls
                     // Only the first entry with a sort direction is applied, because of the break
                     // below; a grid keeps a single sort column.
                     var sortColumn = Columns.Where(x => column.Name.Equals(x.GetValue(ColumnNameProperty))).FirstOrDefault();
-                    // If no column carries that ColumnName, sortColumn is null and SortDataGrid
-                    // throws a NullReferenceException when it sets SortDirection.
-                    SortDataGrid(sortColumn, direction);
+                    // If no column carries that ColumnName, sortColumn is null and no sort is applied.
+                    if (sortColumn != null)
+                    {
+                        SortDataGrid(sortColumn, direction);
+                    }
                     break;
                 }
             }
@@ -473,6 +476,10 @@ namespace FenraNo.CustomControls
 
         private void ColumnInfoChanged()
         {
+            if (ColumnInfo == null)
+            {
+                return;
+            }
             // Button columns are counted but not repositioned, so the highest position handed to
             // Apply excludes them. With 6 columns including 1 button column the limit is 5.
             var offset = 0;
@@ -574,9 +581,9 @@ namespace FenraNo.CustomControls
 
         private string SerializeObjectToXML<T>(T item)
         {
-            // FromTypes is used because the returned serializer is cached per type, unlike a new
-            // XmlSerializer each time.
-            System.Xml.Serialization.XmlSerializer x = System.Xml.Serialization.XmlSerializer.FromTypes(new Type[] { typeof(T) })[0];
+            // The XmlSerializer(Type) constructor is used because its generated serializer is
+            // cached per type.
+            System.Xml.Serialization.XmlSerializer x = new System.Xml.Serialization.XmlSerializer(typeof(T));
             using (var sw = new System.IO.StringWriter())
             {
                 x.Serialize(sw, item);
@@ -588,7 +595,7 @@ namespace FenraNo.CustomControls
         private T DeserializeFromXml<T>(string xml)
         {
             T result;
-            System.Xml.Serialization.XmlSerializer ser = System.Xml.Serialization.XmlSerializer.FromTypes(new Type[] { typeof(T) })[0];
+            System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(T));
 
             using (System.IO.TextReader tr = new System.IO.StringReader(xml))
             using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(tr, new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Prohibit, XmlResolver = null }))
@@ -771,8 +778,17 @@ namespace FenraNo.CustomControls
                 var focusableElement = e.OriginalSource as System.Windows.Controls.Control;
                 if (focusableElement != null)
                 {
-                    // Refocusing the source control pushes bindings that update on LostFocus
-                    // before handlers of ReturnPressed run.
+                    // A text box source pushes its Text binding to the source before handlers of
+                    // ReturnPressed run.
+                    var textBox = focusableElement as System.Windows.Controls.TextBox;
+                    if (textBox != null)
+                    {
+                        var bindingExpression = textBox.GetBindingExpression(System.Windows.Controls.TextBox.TextProperty);
+                        if (bindingExpression != null)
+                        {
+                            bindingExpression.UpdateSource();
+                        }
+                    }
                     focusableElement.Focus();
                 }
                 else
@@ -1116,8 +1132,8 @@ namespace FenraNo.CustomControls
 
         protected override void OnItemsSourceChanged(System.Collections.IEnumerable oldValue, System.Collections.IEnumerable newValue)
         {
-            // The saved sort is reapplied only when one source replaces another. The base class is
-            // not called here.
+            // The saved sort is reapplied only when one source replaces another.
+            base.OnItemsSourceChanged(oldValue, newValue);
             if (oldValue != null && newValue != null)
             {
                 if (SaveGridSortSettings)
