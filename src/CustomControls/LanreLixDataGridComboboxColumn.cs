@@ -99,9 +99,9 @@ namespace FenraNo.CustomControls
             if (ItemsSource == null)
             {
                 LanreLixDataGridHelper.ApplyBinding(comboBox, ItemsControl.ItemsSourceProperty, ItemsSourceBinding);
-                // When the items come from the binding, the selection follows the current item of
-                // the bound collection view.
-                comboBox.IsSynchronizedWithCurrentItem = true;
+                // When the items come from the binding, the selection does not follow the current
+                // item of the bound collection view, so each row keeps its own selection.
+                comboBox.IsSynchronizedWithCurrentItem = false;
             }
             else
             {
