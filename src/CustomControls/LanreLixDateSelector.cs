@@ -320,7 +320,7 @@ namespace FenraNo.CustomControls
             }
 
             // data fetch
-            var comboString = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern.Split(CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator.ToCharArray());
+            var comboString = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern.Split(CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             var dayWatermark = LanreLixLanguageManager.TranslateString("IDS_Date_Day", "dd");
             var monthWatermark = LanreLixLanguageManager.TranslateString("IDS_Date_Month", "MM");
             var yearWatermark = LanreLixLanguageManager.TranslateString("IDS_Date_Year", "yyyy");
@@ -434,7 +434,7 @@ namespace FenraNo.CustomControls
             if (IsValid)
             {
                 string[] values = new string[3];
-                var comboBoxTexts = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern.Split(CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator.ToCharArray());
+                var comboBoxTexts = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern.Split(CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < 3; i++)
                 {
                     // A part that starts with none of d, M or y leaves its slot null.
@@ -613,6 +613,8 @@ namespace FenraNo.CustomControls
         protected override void OnGotFocus(RoutedEventArgs e)
         {
             base.OnGotFocus(e);
+            if (e.OriginalSource != this)
+                return;
             Input.TraversalRequest tRequest = new Input.TraversalRequest(Input.FocusNavigationDirection.Next);
             this.MoveFocus(tRequest);
         }
