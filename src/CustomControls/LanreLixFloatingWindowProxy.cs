@@ -621,13 +621,14 @@ namespace FenraNo.CustomControls
         }
 
         /// <summary>
-        /// Runs when the window is closed by the user; the proxy forgets it but IsWindowOpen is not
-        /// reset here.
+        /// Runs when the window is closed by the user; the proxy forgets it and resets IsWindowOpen
+        /// to false.
         /// </summary>
         private void OnWindowClosed(object sender, EventArgs e)
         {
             UnregisterWindowEvents();
             _currentWindow = null;
+            SetCurrentValue(IsWindowOpenProperty, false);
         }
 
         #endregion //Window Events
