@@ -308,7 +308,7 @@ namespace FenraNo.CustomControls
                 // overwrite the new value with the old position.
                 if (tempIsPlaying)
                 {
-                    _positionRefreshTimer.Stop();
+                    if (_positionRefreshTimer != null) _positionRefreshTimer.Stop();
                     base.Pause();
                 }
                 // Calculation
@@ -325,7 +325,7 @@ namespace FenraNo.CustomControls
                 // Restire Playing
                 if (tempIsPlaying)
                 {
-                    _positionRefreshTimer.Start();
+                    if (_positionRefreshTimer != null) _positionRefreshTimer.Start();
                     base.Play();
                 }
                 // Raise Rewind-Event
@@ -348,7 +348,7 @@ namespace FenraNo.CustomControls
                 bool tempIsPlaying = IsPlaying;
                 if (tempIsPlaying)
                 {
-                    _positionRefreshTimer.Stop();
+                    if (_positionRefreshTimer != null) _positionRefreshTimer.Stop();
                     base.Pause();
                 }
                 // Calculation
@@ -364,7 +364,7 @@ namespace FenraNo.CustomControls
                 // Restire Playing
                 if (tempIsPlaying)
                 {
-                    _positionRefreshTimer.Start();
+                    if (_positionRefreshTimer != null) _positionRefreshTimer.Start();
                     base.Play();
                 }
                 // Raise Forward-Event
