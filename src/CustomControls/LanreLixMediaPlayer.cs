@@ -147,11 +147,12 @@ namespace FenraNo.CustomControls
         private void Save()
         {
             // Gets the given File extension
-            string extension = System.IO.Path.GetExtension(Source.OriginalString);
+            string sourcePath = (Source.IsAbsoluteUri && Source.IsFile) ? Source.LocalPath : Source.OriginalString;
+            string extension = System.IO.Path.GetExtension(sourcePath);
 
-            string mediaFilename = System.IO.Path.GetFileName(Source.OriginalString);
+            string mediaFilename = System.IO.Path.GetFileName(sourcePath);
             // Relative sources resolve against the process's current directory.
-            string sourceFile = System.IO.Path.GetFullPath(Source.OriginalString);
+            string sourceFile = System.IO.Path.GetFullPath(sourcePath);
 
             // Save File Dialog
             var saveFileDialog = new Microsoft.Win32.SaveFileDialog();
