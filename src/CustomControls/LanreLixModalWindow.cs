@@ -581,7 +581,7 @@ namespace FenraNo.CustomControls
             if (modalWnd != null)
             {
                 //  Window mittels BringIntoView anzeigen!
-                modalWnd.Close();
+                modalWnd.BringIntoView();
                 if (modalWnd.Owner != null)
                 {
                     modalWnd.Owner.BringIntoView();
