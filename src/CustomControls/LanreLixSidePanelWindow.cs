@@ -526,7 +526,7 @@ namespace FenraNo.CustomControls
 
     public Size GetDesiredSize()
     {
-      if (_childDesiredMaxSize.IsEmpty)
+      if (_childDesiredMaxSize.IsEmpty || _childDesiredMaxSize.Equals(default(Size)))
         UpdateMaxChildDesiredSize();
 
       return _childDesiredMaxSize;
@@ -663,7 +663,7 @@ namespace FenraNo.CustomControls
         // flag when it runs.
         if (!_isRefreshChildMaxDesiredSizeQueued)
         {
-          this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() => UpdateMaxChildDesiredSize()));
+          this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() => { _isRefreshChildMaxDesiredSizeQueued = false; UpdateMaxChildDesiredSize(); }));
           _isRefreshChildMaxDesiredSizeQueued = true;
         }
       }
@@ -763,6 +763,9 @@ namespace FenraNo.CustomControls
 
     bool IsElementUnderThisWindow(FrameworkElement element)
     {
+      if (PresentationSource.FromVisual(element) == null)
+        return false;
+
       Point elementPosOnScreen = element.PointToScreen(new Point(0.0, 0.0));
       // PointToScreen returns device pixels. Dividing by the system DPI factor converts the point
       // to the units of Bounds. At a factor of 1.5, pixel 300 becomes 200.
@@ -828,6 +831,11 @@ namespace FenraNo.CustomControls
 
     void UpdateSize(bool isAfterIdle)
     {
+      // Only the queued call clears the pending flag. It does so even when DataContext is null or
+      // a drag is running, so later enqueues are not skipped.
+      if (isAfterIdle)
+        _isUpdateSizeQueued = false;
+
       if (DataContext != null && !IsInDragMove)
       {
         if (IsDocked && UserDefinedSize.HasValue)
@@ -835,11 +843,6 @@ namespace FenraNo.CustomControls
         else if (!IsDocked && FloatingSize.HasValue)
           SetSize(FloatingSize.Value);
         else ResizeToContent();
-
-        // Only the queued call clears the pending flag. When DataContext is null or a drag is
-        // running, the flag stays set and later enqueues are skipped.
-        if (isAfterIdle)
-          _isUpdateSizeQueued = false;
       }
     }
     void EnqueueLowPriorityUpdateSize()
