@@ -558,7 +558,7 @@ namespace FenraNo.CustomControls
 
       // Fraction of the range from the left edge, 0 at one end and 1 at the other; with Minimum
       // -10 and Maximum 10 the range is 20 and the value 5 gives (5 + 10) / 20 = 0.75.
-      var temp = value / minimum;
+      var temp = (value - Minimum) / minimum;
       // Range lies wholly above zero, so the fraction is measured from Minimum, e.g. 10..30 with
       // value 20 gives 10 / 20 = 0.5.
       if (Minimum > 0 && Maximum > 0)
@@ -567,8 +567,8 @@ namespace FenraNo.CustomControls
       }
       else if (Minimum < 0 && Maximum < 0)
       {
-        // Range lies wholly below zero; the value is offset by Maximum here, not Minimum.
-        temp = Math.Abs(value + Maximum) / minimum;
+        // Range lies wholly below zero; the value is offset by Minimum.
+        temp = Math.Abs(value - Minimum) / minimum;
       }
       else if (Minimum < 0 && Maximum > 0)
       {
@@ -759,7 +759,7 @@ namespace FenraNo.CustomControls
 
     /// <summary>
     /// Scales DefaultValue to pixels over the whole control width; a zero range gives 0. The value
-    /// is not shifted by Minimum, e.g. width 200, range 0..10, default 5 gives 100.
+    /// is shifted by Minimum, e.g. width 200, range 0..10, default 5 gives 100.
     /// </summary>
     private double GetDefaultOffset()
     {
@@ -770,7 +770,7 @@ namespace FenraNo.CustomControls
         if (currentRange != 0.0)
         {
           var widthScale = this.ActualWidth / currentRange;
-          defaultOffset = widthScale * DefaultValue;
+          defaultOffset = widthScale * (DefaultValue - this.Minimum);
         }
       }
 
