@@ -172,9 +172,9 @@ namespace FenraNo.CustomControls
     private static void OnEvaluatedTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       LanreLixTextBlock element = d as LanreLixTextBlock;
-      // The ".+" groups are greedy, so two links on one line are taken as one match whose ref and
-      // content run across both. Quotes around the ref are optional.
-      const string pattern = @"<link ref=""?(?<ref>.+)""?>(?<content>.+)</link>";
+      // The ".+?" groups are lazy, so each link on a line is its own match and a closing quote is
+      // not taken into the ref. Quotes around the ref are optional.
+      const string pattern = @"<link ref=""?(?<ref>.+?)""?>(?<content>.+?)</link>";
 
       int index = 0;
 
