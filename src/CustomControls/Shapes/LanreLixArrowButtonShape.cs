@@ -207,8 +207,9 @@ namespace FenraNo.CustomControls.Shapes {
         private static void ShrinkChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             LanreLixArrowButtonShape ctrl = d as LanreLixArrowButtonShape;
             if (ctrl != null) {
-                // Shrink does not clear ShapeGeometry here; the cached path is rebuilt only when
-                // another shape property changes, although CreateGeometry reads Shrink.
+                // CreateGeometry reads Shrink, so the cached path is cleared and rebuilt.
+                ctrl.ShapeGeometry = null;
+                ctrl.InvalidateMeasure();
                 ctrl.CoerceValue(FrameworkElement.MarginProperty);
             }
         }
