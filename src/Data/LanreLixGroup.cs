@@ -159,11 +159,12 @@ namespace FenraNo.Data {
         }
 
         /// <summary>
-        /// Only Add, Remove and Reset change the groups; other actions leave them as they are.
+        /// Only Add, Remove, Replace and Reset change the groups; other actions leave them as they are.
         /// </summary>
         private void m_observedCollection_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
             switch(e.Action) {
                 case NotifyCollectionChangedAction.Add: HandleItemsAdded(e.NewItems); break;
+                case NotifyCollectionChangedAction.Replace: HandleItemsRemoved(e.OldItems); HandleItemsAdded(e.NewItems); break;
                 case NotifyCollectionChangedAction.Remove: HandleItemsRemoved(e.OldItems); break;
                 case NotifyCollectionChangedAction.Reset: HandleReset(); break;
             }
