@@ -159,7 +159,7 @@ namespace FenraNo.DataTemplateSelectors
         if (!filterItemType.IsInstanceOfType(item))
         {
           // An ExpandoObject may stand for another type through a Type stored under
-          // "__SourceDataType"; a non-expando item of the wrong type still passes here.
+          // "__SourceDataType"; a non-expando item of the wrong type is rejected.
           if (item is ExpandoObject)
           {
             object val;
@@ -167,6 +167,7 @@ namespace FenraNo.DataTemplateSelectors
               filterItemType.IsAssignableFrom((Type)val)))
               return false;
           }
+          else return false;
         }
       }
       return true;
