@@ -78,6 +78,8 @@ namespace FenraNo.Decorators
         /// the source element.
         /// </summary>
         private DependencyPropertyDescriptor s_isSelectedDescriptor = DependencyPropertyDescriptor.FromProperty(Selector.IsSelectedProperty, typeof(Selector));
+        private DependencyPropertyDescriptor s_isPressedDescriptor = DependencyPropertyDescriptor.FromProperty(ButtonBase.IsPressedProperty, typeof(ButtonBase));
+        private DependencyPropertyDescriptor s_isCheckedDescriptor = DependencyPropertyDescriptor.FromProperty(ToggleButton.IsCheckedProperty, typeof(ToggleButton));
 
         /// <summary>
         /// Handlers are attached on Loaded and detached on Unloaded, so the source element does not
@@ -146,7 +148,8 @@ namespace FenraNo.Decorators
         /// </summary>
         private void OnStateSourceElementChanged(DependencyObject oldValue, DependencyObject newValue)
         {
-            UnregisterEvents(oldValue);
+            // Without an old source, the handlers were attached to the logical child.
+            UnregisterEvents(oldValue ?? Content as DependencyObject);
             RegisterEvents(newValue);
         }
 
@@ -156,6 +159,7 @@ namespace FenraNo.Decorators
         /// </summary>
         protected void RegisterEvents(DependencyObject uie)
         {
+            if (uie == null) uie = GetStateSourceElement();
             if (IsLoaded)
                 if (uie is UIElement) RegisterEventsOverride((UIElement)uie);
             UpdateVisualStates(false);
@@ -167,13 +171,13 @@ namespace FenraNo.Decorators
         /// </summary>
         protected void UnregisterEvents(DependencyObject uie)
         {
+            if (uie == null) uie = GetStateSourceElement();
             if (uie is UIElement) UnregisterEventsOverride((UIElement)uie);
             UpdateVisualStates(false);
         }
 
         /// <summary>
-        /// Focus and toggle-check changes are not subscribed to, so they show only when another
-        /// event refreshes the states.
+        /// Mouse, enable, selection, focus, pressed and toggle-check changes refresh the states.
         /// </summary>
         protected virtual void RegisterEventsOverride(UIElement uie)
         {
@@ -181,6 +185,10 @@ namespace FenraNo.Decorators
             uie.MouseLeave += uie_MouseEnterLeave;
             uie.IsEnabledChanged += uie_IsEnabledChanged;
             s_isSelectedDescriptor.AddValueChanged(uie, OnSelectedChanged);
+            uie.GotFocus += OnSourceStateChanged;
+            uie.LostFocus += OnSourceStateChanged;
+            if (uie is ButtonBase) s_isPressedDescriptor.AddValueChanged(uie, OnSourceStateChanged);
+            if (uie is ToggleButton) s_isCheckedDescriptor.AddValueChanged(uie, OnSourceStateChanged);
         }
 
         protected virtual void UnregisterEventsOverride(UIElement uie)
@@ -189,6 +197,15 @@ namespace FenraNo.Decorators
             uie.MouseLeave -= uie_MouseEnterLeave;
             uie.IsEnabledChanged -= uie_IsEnabledChanged;
             s_isSelectedDescriptor.RemoveValueChanged(uie, OnSelectedChanged);
+            uie.GotFocus -= OnSourceStateChanged;
+            uie.LostFocus -= OnSourceStateChanged;
+            if (uie is ButtonBase) s_isPressedDescriptor.RemoveValueChanged(uie, OnSourceStateChanged);
+            if (uie is ToggleButton) s_isCheckedDescriptor.RemoveValueChanged(uie, OnSourceStateChanged);
+        }
+
+        private void OnSourceStateChanged(object sender, EventArgs e)
+        {
+            UpdateVisualStates(true);
         }
 
         private void uie_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -243,10 +260,10 @@ namespace FenraNo.Decorators
             GotoState(commonState.ToString(), useTransactions);
 
             EVisualFocusStates focusState = FocusState;
-            // Automatic focus starts from the property value itself. The state name it then
-            // requests is Automatic, which no template state group declares.
+            // Automatic focus starts from Unfocused.
             if (focusState == EVisualFocusStates.Automatic)
             {
+                focusState = EVisualFocusStates.Unfocused;
                 if (GetStateSourceElement(ref child, ref flag))
                 {
                     if (child.IsFocused) focusState = EVisualFocusStates.Focused;
@@ -257,13 +274,14 @@ namespace FenraNo.Decorators
             EVisualCheckStates checkState = CheckState;
             if (checkState == EVisualCheckStates.Automatic)
             {
+                checkState = EVisualCheckStates.Unchecked;
                 if (GetStateSourceElement(ref child, ref flag))
                 {
                     ToggleButton toggleButton = child as ToggleButton;
                     if (toggleButton != null)
                     {
                         // A null IsChecked maps to Indeterminate. For non-toggle sources, or when
-                        // IsChecked is false, Automatic is kept as the state.
+                        // IsChecked is false, Unchecked is kept as the state.
                         if (!toggleButton.IsChecked.HasValue) checkState = EVisualCheckStates.Indeterminate;
                         else if (toggleButton.IsChecked.Value) checkState = EVisualCheckStates.Checked;
                     }
