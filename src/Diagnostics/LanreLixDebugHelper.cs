@@ -180,8 +180,9 @@ namespace FenraNo.Diagnostics
                 case SiEDebugReason.Info: return SiELogLevel.Info;
                 case SiEDebugReason.Warning: return SiELogLevel.Warning;
                 case SiEDebugReason.Error: return SiELogLevel.Error;
+                case SiEDebugReason.Fatal: return SiELogLevel.Fatal;
             }
-            // Fatal and any reason not listed map to Trace.
+            // Any reason not listed maps to Trace.
             return SiELogLevel.Trace;
         }
 
