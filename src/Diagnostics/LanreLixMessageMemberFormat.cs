@@ -94,8 +94,8 @@ namespace FenraNo.Diagnostics
         }
         /// <summary>
         /// Writes one header line with the item count followed by every item's dump. Nothing is
-        /// written for a null or empty sequence. A null item throws because its type name is read
-        /// before it is dumped.
+        /// written for a null or empty sequence. A null item writes nothing but still takes an
+        /// item number.
         /// </summary>
         static private void ListToString(StringBuilder sb, string name, string parentObjectName, object value, IEnumerable ienum, string itemPrefix, string itemSuffix, string indentString, bool sourceCodeMode, bool verboseMode)
         {
@@ -110,7 +110,7 @@ namespace FenraNo.Diagnostics
                     // become my_Items0, my_Items1 and so on.
                     string nextItemPrefix = $"{itemPrefix}{numItems}";
                     MemberToStringInternal(outStrBldr, item, nextItemPrefix, itemSuffix,
-                                GenerateListItemObjectHeader(name, indentString, nextIndentString, numItems, item.GetType().Name, sourceCodeMode),
+                                GenerateListItemObjectHeader(name, indentString, nextIndentString, numItems, item?.GetType().Name, sourceCodeMode),
                                 GenerateListItemObjectFooter(nextItemPrefix, name, itemSuffix, indentString, parentObjectName, sourceCodeMode),
                                 $"{indentString}\t", sourceCodeMode, verboseMode);
                     numItems++;
@@ -139,10 +139,10 @@ namespace FenraNo.Diagnostics
                     StringBuilder outValue = new StringBuilder();
                     StringBuilder outList = new StringBuilder();
                     StringBuilder outObject = new StringBuilder();
-                    // Activator.CreateInstance needs a public parameterless constructor, so
-                    // dumping a class without one throws here. The instance created is not used
+                    // Activator.CreateInstance needs a public parameterless constructor, so it is
+                    // only called when the class has one. The instance created is not used
                     // afterwards.
-                    object defaultValueObj = Activator.CreateInstance(obj.GetType());
+                    object defaultValueObj = obj.GetType().GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(obj.GetType()) : null;
                     bool wrotePropertyName = false;
                     int wrotePropertyNamePosition = 0;
                     MemberInfo[] propMembers = obj.GetType().GetMembers();
