@@ -543,7 +543,7 @@ namespace FenraNo.DragDrop
                         // get position of mouse in respect to drop target
                         Vector p = Point.Subtract(
                             e.GetPosition(_adorner),
-                            e.GetPosition((System.Windows.Controls.Control)_dragTarget));              
+                            e.GetPosition((FrameworkElement)_dragTarget));              
                    
                         // get predefined storyboard for animation
                         Storyboard storyboard =
