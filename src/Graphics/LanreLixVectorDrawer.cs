@@ -25,7 +25,7 @@ namespace FenraNo.Graphics
         #region Drawing
         /// <summary>
         /// The minimum and maximum parameters are not used; scaling comes from Calc. Y is measured
-        /// from rc's top edge, not from rc.Y, so larger values are drawn lower.
+        /// from rc.Y, rc's top edge, so larger values are drawn lower.
         /// </summary>
         public void DrawList(DrawingContext dc, Rect rc, IList<double> values, int maxValues, double minimum, double maximum)
         {
@@ -50,12 +50,12 @@ namespace FenraNo.Graphics
             double horzOffset = rc.Width / maxValues;
 
             double horz = rc.X;
-            Point p1 = new Point(horz, ((double)values[0] - minValue) * vert);
+            Point p1 = new Point(horz, rc.Y + ((double)values[0] - minValue) * vert);
 
             for (int i = 1; i < itemCount; i++)
             {
                 horz += horzOffset;
-                Point p2 = new Point(horz, ((double)values[i] - minValue) * vert);
+                Point p2 = new Point(horz, rc.Y + ((double)values[i] - minValue) * vert);
                 dc.DrawLine(pen, p1, p2);
                 p1 = p2;
             }
