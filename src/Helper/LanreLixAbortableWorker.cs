@@ -58,7 +58,10 @@ namespace FenraNo.Helper
         {
             // After Abort, no completion event is raised.
             if (isAborted)
+            {
+                isAborted = false;
                 return;
+            }
 
             base.OnRunWorkerCompleted(e);
         }
