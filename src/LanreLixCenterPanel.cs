@@ -78,10 +78,50 @@ namespace FenraNo
 		private DependencyPropertyDescriptor horizontalAligmentDescriptor;
 		private DependencyPropertyDescriptor verticalAligmentDescriptor;
 
+		public LanreLixCenterPanel()
+		{
+			Loaded += OnPanelLoaded;
+			Unloaded += OnPanelUnloaded;
+		}
+
+		private void OnPanelLoaded(object sender, RoutedEventArgs e)
+		{
+			SetChildAligmentHooks(true);
+			// Alignment changes made while unloaded were not seen, so arrange again.
+			Invalidate(SiEInvalidateFlags.Arrange);
+		}
+
+		private void OnPanelUnloaded(object sender, RoutedEventArgs e)
+		{
+			SetChildAligmentHooks(false);
+		}
+
+		private void SetChildAligmentHooks(bool hook)
+		{
+			if(horizontalAligmentDescriptor == null)
+				return;
+
+			foreach(UIElement child in InternalChildren)
+			{
+				var fe = child as FrameworkElement;
+				if(fe == null)
+					continue;
+
+				horizontalAligmentDescriptor.RemoveValueChanged(fe, OnChildAligmentChanged);
+				verticalAligmentDescriptor.RemoveValueChanged(fe, OnChildAligmentChanged);
+				if(hook)
+				{
+					horizontalAligmentDescriptor.AddValueChanged(fe, OnChildAligmentChanged);
+					verticalAligmentDescriptor.AddValueChanged(fe, OnChildAligmentChanged);
+				}
+			}
+		}
+
 		/// <summary>
 		/// The panel watches each child's HorizontalAlignment and VerticalAlignment, because those
 		/// choose where the child sits relative to the anchor and a change has to trigger a new
-		/// arrange.
+		/// arrange. The hooks are dropped on Unloaded and set again on Loaded, so a discarded
+		/// panel and its children can be collected.
 		/// </summary>
 		protected override void OnVisualChildrenChanged(DependencyObject visualAdded, DependencyObject visualRemoved)
 		{
