@@ -241,7 +241,7 @@ namespace FenraNo
     /// <summary>
     /// The arc spans the full 360 degrees over the range Minimum..Maximum. Example: range 0..10 and
     /// value 2.5 give 2.5 * 36 = 90 degrees. A zero range is skipped to avoid dividing by zero. A
-    /// result of exactly 0 leaves the previous angle in place.
+    /// result of exactly 0 sets an empty arc.
     /// </summary>
     private void InvalidateSweepAngle()
     {
@@ -249,7 +249,7 @@ namespace FenraNo
       {
         var sweepRatio = 360.0 / (SliderMaximum - SliderMinimum);
         var temp = (SliderValue - SliderMinimum)*sweepRatio;
-        if (temp != 0)
+        if (temp != SweepAngle)
         {
           SweepAngle=temp;
         }
