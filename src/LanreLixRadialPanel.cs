@@ -119,7 +119,9 @@ namespace FenraNo
 
 		protected override Size MeasureOverride(Size availableSize)
 		{
-			return RadialChildren.Count == 0 ? availableSize : Make(availableSize, true);
+			return RadialChildren.Count == 0
+				? new Size(double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width, double.IsInfinity(availableSize.Height) ? 0 : availableSize.Height)
+				: Make(availableSize, true);
 		}
 
 		protected override Size ArrangeOverride(Size finalSize)
