@@ -210,7 +210,7 @@ namespace FenraNo
         {
             if (ResizeMode == ResizeModes.FixedAspect)
             {
-                if (_resizableContainer != null && _panelContent != null)
+                if (_resizableContainer != null && _panelContent != null && _splitterColumn != null)
                 {
                     var mySize = _resizableContainer.DesiredSize;
                     double zf = 0.0;
@@ -219,7 +219,10 @@ namespace FenraNo
                     // zf 1.5 and MaxWidth 600.
                     if (_panelContent.ActualHeight <= ActualHeight)
                     {
-                        _InnerContent.MaxHeight = Double.PositiveInfinity;
+                        if (_InnerContent != null)
+                        {
+                            _InnerContent.MaxHeight = Double.PositiveInfinity;
+                        }
 
                         // If the desired height is zero or the width is under MinBubbleWidth, zf
                         // stays zero, breite is 0, and the positive check below keeps the old
@@ -258,7 +261,10 @@ namespace FenraNo
                             // shrunk (zf at least 1).
                             if (breite >= MinBubbleWidth || zf >= 1.0)
                             {
-                                _InnerContent.MaxHeight = Double.PositiveInfinity;
+                                if (_InnerContent != null)
+                                {
+                                    _InnerContent.MaxHeight = Double.PositiveInfinity;
+                                }
 
                                 if (breite != _splitterColumn.MaxWidth)
                                 {
@@ -269,9 +275,12 @@ namespace FenraNo
                             {
                                // Here the bubble keeps MinBubbleWidth and limits the content
                                // height instead. The footer height and a fixed 49 are taken off
-                               // the control height.
+                               // the control height, and the limit never goes below 0.
                                _splitterColumn.MaxWidth = MinBubbleWidth;
-                               _InnerContent.MaxHeight = this.ActualHeight - _footerContent.ActualHeight - 49;
+                               if (_InnerContent != null && _footerContent != null)
+                               {
+                                   _InnerContent.MaxHeight = Math.Max(0.0, this.ActualHeight - _footerContent.ActualHeight - 49);
+                               }
                             }
                         }
                     }
@@ -492,7 +501,10 @@ namespace FenraNo
             if (_resizableContainer != null)
             {
                 _resizableContainer.SizeChanged -= ResizableContainer_SizeChanged;
-                _panelContent.SizeChanged -= ResizableContainer_SizeChanged;
+                if (_panelContent != null)
+                {
+                    _panelContent.SizeChanged -= ResizableContainer_SizeChanged;
+                }
             }
         }
 
