@@ -19,7 +19,7 @@ namespace FenraNo
         }
         #endregion enums
 
-        public static readonly DependencyProperty ButtonDirectionPropery = DependencyProperty.Register("ButtonDirection", typeof(SiEButtonDirections), typeof(LanreLixScrollViewerButtonSmall));
+        public static readonly DependencyProperty ButtonDirectionPropery = DependencyProperty.Register("ButtonDirection", typeof(SiEButtonDirections), typeof(LanreLixScrollViewerButtonBase));
 
         public SiEButtonDirections ButtonDirection
         {
