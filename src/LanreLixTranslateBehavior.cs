@@ -235,7 +235,7 @@ namespace FenraNo
         /// </summary>
         public void SetPosition(Point endPoint, SiEAnimateOptions animate)
         {
-            SetPosition(GetCurrentPoint(), endPoint, animate);
+            SetPosition(GetCurrentPoint() + (Vector)this.RelationPoint, endPoint, animate);
         }
 
         public void SetPosition(System.Windows.Point startPoint, System.Windows.Point endPoint, SiEAnimateOptions animate)
