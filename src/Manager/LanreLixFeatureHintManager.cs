@@ -52,7 +52,8 @@ namespace FenraNo.Manager
 
         private static void OnHintIdChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var id = e.NewValue.ToString();
+            var id = e.NewValue?.ToString();
+            if (id == null) return;
 
             // Only framework elements get a hint. Other dependency objects are ignored.
             if (sender is FrameworkElement owner)
