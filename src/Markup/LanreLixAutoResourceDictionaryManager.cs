@@ -2,6 +2,8 @@ using System;
 using System.Windows;
 using System.Collections.Generic;
 using System.Reflection;
+using System.IO;
+using System.Windows.Threading;
 
 namespace FenraNo.Markup
 {
@@ -20,6 +22,11 @@ namespace FenraNo.Markup
         /// A list of handled assemblies.
         /// </summary>
         private List<Assembly> handeldAssemblies = new List<Assembly>();
+
+        /// <summary>
+        /// The dispatcher of the thread that created the manager.
+        /// </summary>
+        private Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
 
         #endregion
 
@@ -69,7 +76,20 @@ namespace FenraNo.Markup
                 // Assembly.Load loads referenced assemblies that are not loaded yet, which can
                 // raise AssemblyLoad on this thread while the lock is already held; the handler
                 // re-enters the lock and registers that assembly first.
-                AddAssemblyRecursive(Assembly.Load(name));
+                Assembly referenced;
+                try
+                {
+                    referenced = Assembly.Load(name);
+                }
+                catch (FileNotFoundException)
+                {
+                    continue;
+                }
+                catch (FileLoadException)
+                {
+                    continue;
+                }
+                AddAssemblyRecursive(referenced);
             }
         }
 
@@ -105,6 +125,7 @@ namespace FenraNo.Markup
         {
             // LoadComponent throws if the source cannot be resolved, and that exception reaches
             // the constructor or the AssemblyLoad handler.
+            if (source.IsAbsoluteUri) return new ResourceDictionary { Source = source };
             return Application.LoadComponent(source) as ResourceDictionary;
         }
 
@@ -117,6 +138,18 @@ namespace FenraNo.Markup
         /// </summary>
         void CurrentDomain_AssemblyLoad(object sender, AssemblyLoadEventArgs args)
         { 
+            if (!dispatcher.CheckAccess())
+            {
+                // Dictionaries are loaded and merged on the thread that created the manager.
+                dispatcher.BeginInvoke(new Action(() =>
+                {
+                    lock (handeldAssemblies)
+                    {
+                        if (dictionary != null) AddAssembly(args.LoadedAssembly);
+                    }
+                }));
+                return;
+            }
             lock (handeldAssemblies)
             {
                 AddAssembly(args.LoadedAssembly);
