@@ -72,6 +72,7 @@ public class LanreLixClearTextBoxCommandExtension : LanreLixAdapterExtension<Dep
             if (target != null) {
                target.TextChanged += target_TextChanged;
             }
+            HasText = !string.IsNullOrEmpty(target?.Text);
          }
       }
 
