@@ -36,9 +36,9 @@ namespace FenraNo.Markup
          var expr = CreateExpressionOverrideable(serviceProvider);
          if (bindingBase != null)
          {
-            // ProvideValue on a Binding with this provider yields the value for the expression's
-            // property.
-            expr.SetValue(LanreLixCollectionViewExpression.ItemsSourceProperty, bindingBase.ProvideValue(serviceProvider));
+            // The binding is attached directly to the expression's property so it tracks the
+            // source.
+            BindingOperations.SetBinding(expr, LanreLixCollectionViewExpression.ItemsSourceProperty, bindingBase);
          }
          else
          {
