@@ -88,7 +88,7 @@ namespace FenraNo.Markup
 			if (_delimiter == "/")
 				uriString = Path.GetDirectoryName(uriString) + "/{0}/" + Path.GetFileName(uriString);
 			else
-				uriString = Path.GetFileNameWithoutExtension(uriString) + delimiter + "{0}" + Path.GetExtension(uriString);
+				uriString = uriString.Substring(0, uriString.Length - Path.GetExtension(uriString).Length) + delimiter + "{0}" + Path.GetExtension(uriString);
 
 			CultureInfo culture = CultureInfo.CurrentUICulture;
 			UriKind uriKind = uri.IsAbsoluteUri ? UriKind.Absolute : UriKind.Relative;
