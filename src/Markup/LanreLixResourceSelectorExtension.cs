@@ -376,7 +376,7 @@ namespace FenraNo.Markup
 		private object FindResource(object key, Type targetType, object parameter)
     {
       if(key == null)
-        return DependencyProperty.UnsetValue;
+        return null;
       var skey = key as string;
       if(skey != null)
       {
