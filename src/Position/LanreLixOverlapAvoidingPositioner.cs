@@ -368,8 +368,37 @@ namespace FenraNo.Position
         {
             FrameworkElement element = sender as FrameworkElement;
             // Unloading drops the element from its current group, detaching its handlers and
-            // possibly the window-level handler.
+            // possibly the window-level handler. Its margin is put back to the one it joined with,
+            // so it rejoins its group from that margin when it is loaded again.
+            string groupID = element != null ? GetGroupID(element) : null;
+            if (!string.IsNullOrEmpty(groupID) && _avoidanceGroups.ContainsKey(groupID))
+            {
+                GroupMemberElementInfo elementInfo = _avoidanceGroups[groupID].GroupMembers.FirstOrDefault(info => info.TargetElement == element);
+                if (elementInfo != null && !element.Margin.Equals(elementInfo.DefaultMargin))
+                {
+                    element.Margin = elementInfo.DefaultMargin;
+                }
+            }
             RemoveTargetElement(element);
+            if (element != null)
+            {
+                element.Loaded -= TargetElementLoaded;
+                element.Loaded += TargetElementLoaded;
+            }
+        }
+
+        /// <summary>
+        /// Adds element back to its avoidance group
+        /// </summary>
+        private static void TargetElementLoaded(object sender, RoutedEventArgs e)
+        {
+            FrameworkElement element = sender as FrameworkElement;
+            if (element != null)
+            {
+                element.Loaded -= TargetElementLoaded;
+                AddTargetElement(element);
+                ScheduleUpdatePosition(element);
+            }
         }
 
         /// <summary>
