@@ -441,6 +441,7 @@ namespace FenraNo.Position
           fe.Loaded -= AssociatedElementLoaded;
           fe.Unloaded -= AssociatedElementLoaded;
           fe.IsVisibleChanged -= LanreLixPositionAnchor_IsVisibleChanged;
+          fe.SizeChanged -= LanreLixPositionAnchor_SizeChanged;
         }
 
         UpdateRegistration(associatedElement);
@@ -1040,7 +1041,7 @@ namespace FenraNo.Position
     {
       CheckItem(item);
 
-      if(FindAnchor(item.KeyPattern, true) != null)
+      if(item.KeyPattern != null && FindAnchor(item.KeyPattern, true) != null)
         throw new ArgumentException(string.Format("item '{0}' is always in LanreLixPositionAnchorCollection of '{1}'", item.KeyPattern, LanreLixWpfTools.GetName(associatedElement, true)));
 
       base.InsertItem(index, item);
