@@ -42,14 +42,14 @@ namespace FenraNo.Position
                     LanreLixPositionKey pk = anchor.KeyPattern as LanreLixPositionKey;
                     if (pk != null)
                     {
-                        // Nodes are keyed by their trimmed key text, so adding two anchors whose
-                        // keys trim to the same text throws on Dictionary.Add.
+                        // Nodes are keyed by their trimmed key text; a key text that is already
+                        // in use falls back to a generated key below.
                         key = Convert.ToString(pk.KeyObject).Trim();
                     }
                 }
                 // Anchors without a usable key get a generated unique key from a counter. For
                 // example, the first two become "_Key_0" and "_Key_1".
-                if (String.IsNullOrEmpty(key)) key = "_Key_" + _keyCount++;
+                if (String.IsNullOrEmpty(key) || Dictionary.ContainsKey(key)) key = "_Key_" + _keyCount++;
                 Dictionary.Add(key, item);
             }
 
