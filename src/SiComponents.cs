@@ -247,7 +247,7 @@ namespace FenraNo
     {
       // Precedence: the TargetType of ItemContainerStyle, then the TargetType of the style the
       // selector picks for the item (passed a null container), then ItemTemplate.DataType when it
-      // is a Type. Null means the base container is used.
+      // is a UIElement type. Null means the base container is used.
       Type type = null;
       Style s = ItemContainerStyle;
       if (s != null)
@@ -258,8 +258,8 @@ namespace FenraNo
         type = s.TargetType;
       if (type != null)
         return type;
-      else if (ItemTemplate != null)
-        return ItemTemplate.DataType as Type;
+      else if (ItemTemplate != null && ItemTemplate.DataType is Type && typeof(UIElement).IsAssignableFrom((Type)ItemTemplate.DataType))
+        return (Type)ItemTemplate.DataType;
       else
         return null;
     }
@@ -297,6 +297,9 @@ namespace FenraNo
     /// </summary>
     protected override void OnSelectionChanged(SelectionChangedEventArgs e)
     {
+      // A still running animation is finished first, so its deferred change is raised and its old
+      // container collapsed.
+      EndStoryboard(false);
       int old = -1, nnew = -1;
       UIElement oldContainer = null, newContainer = null;
       if (e.RemovedItems != null && e.RemovedItems.Count == 1)
