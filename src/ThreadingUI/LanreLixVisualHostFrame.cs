@@ -68,12 +68,14 @@ namespace FenraNo.ThreadingUI
             {
                 // The content visual belongs to the content thread, so its Visibility can only be
                 // set through that thread's dispatcher.
-                _threadedHelper.ContentDispatcher.BeginInvoke(new Action(() =>
+                var helper = _threadedHelper;
+                var visibility = Visibility;
+                helper.ContentDispatcher.BeginInvoke(new Action(() =>
                 {
-                    var element = _threadedHelper.ContentVisual as UIElement;
+                    var element = helper.ContentVisual as UIElement;
                     if (element != null)
                     {
-                        element.Visibility = Visibility;
+                        element.Visibility = visibility;
                     }
                 }), DispatcherPriority.ApplicationIdle); 
             }
@@ -209,7 +211,10 @@ namespace FenraNo.ThreadingUI
                 _threadedHelper = new ThreadedVisualHelper(
                     CreateContent, SafeInvalidateMeasure, _rootDispatcher, (string.IsNullOrEmpty(name) ? "BackgroundVisualHostThread" : name));
 
+                if (_hostVisual != null)
+                    RemoveVisualChild(_hostVisual);
                 _hostVisual = _threadedHelper.HostVisual;
+                AddVisualChild(_hostVisual);
             }
         }
 
@@ -488,11 +493,12 @@ namespace FenraNo.ThreadingUI
 
             private void DoArrange(System.Windows.Size finalSize)
             {
-                // The source is checked again because DestroyContent may have cleared it before
-                // this queued call runs.
-                if (_source == null)
+                // The source is read once and checked again, because DestroyContent may clear it
+                // before or while this queued call runs.
+                var source = _source;
+                if (source == null)
                     return;
-                var uiElement = _source.RootVisual as UIElement;
+                var uiElement = source.RootVisual as UIElement;
                 if (uiElement != null)
                     uiElement.Arrange(new Rect(finalSize));
             }
@@ -627,19 +633,20 @@ namespace FenraNo.ThreadingUI
         {
             if (_contentType == null)
                 return null;
-            // The type is checked to be a Visual, but this cast needs a FrameworkElement, so other
-            // Visual types fail here.
-            var contentControl = (FrameworkElement)Activator.CreateInstance(_contentType);
+            // The type is checked to be a Visual; the style only applies when it is a
+            // FrameworkElement.
+            var content = (Visual)Activator.CreateInstance(_contentType);
+            var contentControl = content as FrameworkElement;
             var style = _contentStyle;
-            if (style != null)
+            if (style != null && contentControl != null)
             {
                 contentControl.Style = style;
             }
             if (_setters != null)
             {
-                ProcessSetters(contentControl, _setters);
+                ProcessSetters(content, _setters);
             }
-            return contentControl;
+            return content;
         }
 
         private static void ProcessSetters(DependencyObject d, IEnumerable<SetterBase> setters)
