@@ -43,6 +43,22 @@ namespace FenraNo.Tests
             Assert.Throws<KeyNotFoundException>(() => data.Get<string>("Nope"));
         }
 
+        public class Outer
+        {
+            [System.ComponentModel.DefaultValue(typeof(System.Dynamic.ExpandoObject))]
+            public DataRec Inner;
+            public string m_sName;
+        }
+
+        [Fact]
+        public void UpdateWithANullNestedObjectStillUpdatesTheOtherFields()
+        {
+            var data = new LanreLixDynamicObject();
+            data.Initialize(typeof(Outer));
+            data.Update(new Outer { Inner = null, m_sName = "b" });
+            Assert.Equal("b", data.Get<string>("Name"));
+        }
+
         [Fact]
         public void EnumToFlagsGivesOneEntryPerMember()
         {
