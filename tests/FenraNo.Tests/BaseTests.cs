@@ -85,5 +85,16 @@ namespace FenraNo.Tests
             root.Items.Clear();
             Assert.Empty(root.SelectedItems);
         }
+
+        [Fact]
+        public void ReplacingASelectedChildDropsItFromSelectedItems()
+        {
+            Node root = new Node(), a = new Node(), b = new Node();
+            root.Items.Add(a);
+            a.IsSelected = true;
+
+            root.Items[0] = b;
+            Assert.Empty(root.SelectedItems);
+        }
     }
 }
