@@ -19,6 +19,17 @@ namespace FenraNo.Tests
             }
         }
 
+        private class SelectableItem : SiIMultiSelectableItem
+        {
+            public event EventHandler<LanreLixHandledEventArgs> SelectionRequested;
+            public bool IsHooked { get { return SelectionRequested != null; } }
+            public bool IsSelected { get; set; }
+            public void SetMultiSelected(bool isSelected) { IsSelected = isSelected; }
+            public IEnumerable GetSubItems() { return null; }
+            public void HandleMultiSelectionStarted() { }
+            public void HandleMultiSelectionFinished() { }
+        }
+
         [Fact]
         public void ObservableCollectionBatchesItsNotifications()
         {
@@ -99,6 +110,17 @@ namespace FenraNo.Tests
             helper.Dispose();
             Assert.Equal(new[] { "+1", "+2", "+3", "-1", "-2", "+9", "-9", "-3" }, log);
             Assert.Null(new List<int>().RegisterItemHelper(i => { }, i => { }));
+        }
+
+        [Fact]
+        public void CoordinatorReleasesItemsWhenTheCollectionIsCleared()
+        {
+            var item = new SelectableItem();
+            var items = new ObservableCollection<SelectableItem> { item };
+            new LanreLixMultiSelectionCoordinator(items);
+            Assert.True(item.IsHooked);
+            items.Clear();
+            Assert.False(item.IsHooked);
         }
 
         [Fact]
