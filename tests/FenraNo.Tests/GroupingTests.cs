@@ -36,6 +36,15 @@ namespace FenraNo.Tests
         }
 
         [Fact]
+        public void ReplacedItemIsRegrouped()
+        {
+            var source = new ObservableCollection<string> { "apple", "banana" };
+            var view = new LanreLixGroupingCollectionView<char, string, ObservableCollection<string>>(source, s => s[0]);
+            source[1] = "cherry";
+            Assert.Equal("a:apple c:cherry", Describe(view));
+        }
+
+        [Fact]
         public void ItemsPresentAtConstructionAreGrouped()
         {
             var source = new ObservableCollection<string> { "cherry", "apple", "cranberry" };
