@@ -71,6 +71,20 @@ namespace FenraNo.Tests
             Assert.True(data.Get<bool>("ReadWrite"));
         }
 
+        public class NamedPt
+        {
+            public string Name;
+            public NamedPt(string name) { Name = name; }
+        }
+
+        [Fact]
+        public void MemberDumpTakesAClassWithoutParameterlessConstructor()
+        {
+            string nl = Environment.NewLine;
+            Assert.Equal(nl + "Object NamedPt of Type NamedPt:" + nl + "\tName = \"q\"" + nl,
+                LanreLixMessageMemberFormat.MemberToString(new NamedPt("q")));
+        }
+
         [Fact]
         public void MemberDumpLeavesDefaultsOut()
         {
