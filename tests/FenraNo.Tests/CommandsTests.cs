@@ -129,5 +129,21 @@ namespace FenraNo.Tests
             System.Threading.Thread.Sleep(200);
             Assert.False(completed);
         }
+
+        [Fact]
+        public void AbortedWorkerCompletesItsNextRun()
+        {
+            var worker = new LanreLixAbortableWorker { WorkerSupportsCancellation = true };
+            int calls = 0;
+            var completed = new System.Threading.ManualResetEvent(false);
+            worker.DoWork += (s, e) => { if (++calls == 1) worker.Abort(); else e.Cancel = true; };
+            worker.RunWorkerCompleted += (s, e) => completed.Set();
+            worker.RunWorkerAsync();
+            Assert.True(worker.ResetEvent.WaitOne(5000));
+            System.Threading.Thread.Sleep(200);
+            worker.RunWorkerAsync();
+            Assert.True(completed.WaitOne(5000));
+            Assert.Equal(2, calls);
+        }
     }
 }
