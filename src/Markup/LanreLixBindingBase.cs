@@ -192,7 +192,7 @@ namespace FenraNo.Markup
       if (binding.RelativeSource == null && BindingParameters.RelativeSource != null) binding.RelativeSource = BindingParameters.RelativeSource;
       if (binding.Converter == null && Converter != null)
         binding.Converter = Converter;
-      if (binding.FallbackValue == null && FallbackValue != null) binding.FallbackValue = FallbackValue;
+      if (binding.FallbackValue == DependencyProperty.UnsetValue && FallbackValue != DependencyProperty.UnsetValue) binding.FallbackValue = FallbackValue;
       if (binding.Source == null && Source != null) binding.Source = Source;
       // always
       binding.Mode = Mode;
