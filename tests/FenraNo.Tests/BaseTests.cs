@@ -6,7 +6,7 @@ using Xunit;
 namespace FenraNo.Tests
 {
     /// <summary>
-    /// J05 item trees with change bubbling and J06 selection tracking.
+    /// Item trees with change bubbling and selection tracking.
     /// </summary>
     public class BaseTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace FenraNo.Tests
 {
     /// <summary>
-    /// J38 context anchors registered through the context manager into its groups.
+    /// Context anchors registered through the context manager into its groups.
     /// </summary>
     public class ContextTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace FenraNo.Tests
 {
     /// <summary>
-    /// The column comparer that the data grid installs as its view's CustomSort (J50, J51). The
+    /// The column comparer that the data grid installs as its view's CustomSort. The
     /// grid, its columns and ColumnInfo need PresentationFramework and do not load under Mono.
     /// </summary>
     public class DataGridTests

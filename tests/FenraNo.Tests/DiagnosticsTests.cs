@@ -30,7 +30,7 @@ namespace FenraNo.Tests
             return target;
         }
 
-        #region logger (J16)
+        #region logger
         [Fact]
         public void LoggerNamesTheLoggerAfterTheCallersFileAndKeepsTheCallSite()
         {
@@ -70,7 +70,7 @@ namespace FenraNo.Tests
         }
         #endregion
 
-        #region counters (J18)
+        #region counters
         [Fact]
         public void CounterGroupPublishesRatesAndTimesPerInterval()
         {

@@ -6,7 +6,7 @@ using Xunit;
 namespace FenraNo.Tests
 {
     /// <summary>
-    /// J12 the grouping view.
+    /// The grouping view.
     /// </summary>
     public class GroupingTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 namespace FenraNo.Tests
 {
     /// <summary>
-    /// The colour-scheme choice from the command line (J32). The markup extensions, selectors and bindings need
+    /// The colour-scheme choice from the command line. The markup extensions, selectors and bindings need
     /// PresentationCore/PresentationFramework and do not load under Mono; the render-target registry rests on a
     /// property-changed callback, which Mono's WindowsBase does not call.
     /// </summary>

@@ -6,7 +6,7 @@ using Xunit;
 namespace FenraNo.Tests
 {
     /// <summary>
-    /// J07 selection list models fed from data records.
+    /// Selection list models fed from data records.
     /// </summary>
     public class SelectionListTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 namespace FenraNo.Tests
 {
     /// <summary>
-    /// The text block's placeholder check (J44) and the tick bar's edge comparisons (J48).
+    /// The text block's placeholder check and the tick bar's edge comparisons.
     /// The controls themselves need PresentationFramework and do not load under Mono.
     /// </summary>
     public class TextTests
