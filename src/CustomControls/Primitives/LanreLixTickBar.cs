@@ -84,8 +84,8 @@ namespace FenraNo.CustomControls.Primitives
 
         /// <summary>
         /// Draws ticks along the bar and keeps ReservedSpace free, half of it at each end. A value
-        /// maps to a pixel position as (value - Minimum) * num3 + start point, where num3 is pixels
-        /// per unit along the axis.
+        /// maps to a pixel position as (value - Minimum) * pixelsPerUnit + start point, where
+        /// pixelsPerUnit is pixels per unit along the axis.
         /// </summary>
         protected override void OnRender(DrawingContext dc)
         {
@@ -94,14 +94,14 @@ namespace FenraNo.CustomControls.Primitives
             // scale depends on Maximum being above Minimum.
             double d = Maximum - Minimum;
             double x = 0;
-            double num2;
-            double num3 = 1;
-            double num4 = 1;
-            Point point = new Point(0, 0);
-            Point point2 = new Point(0, 0);
+            double tickLength;
+            double pixelsPerUnit = 1;
+            double markerDirection = 1;
+            Point startPoint = new Point(0, 0);
+            Point endPoint = new Point(0, 0);
             // Half the reserved space offsets each end. For example, ReservedSpace 10 puts the
             // first tick at 5 and the last at 5 plus the usable length.
-            double num8 = ReservedSpace * 0.5;
+            double halfReservedSpace = ReservedSpace * 0.5;
             switch (Placement)
             {
                 case TickBarPlacement.Top:
@@ -111,14 +111,14 @@ namespace FenraNo.CustomControls.Primitives
                         return;
                     }
                     // Ticks start at the bottom edge, and the negative x makes them point upward.
-                    // Example: width 110, ReservedSpace 10 and range 0..50 give num3 = 100 / 50 =
-                    // 2 pixels per unit.
+                    // Example: width 110, ReservedSpace 10 and range 0..50 give pixelsPerUnit =
+                    // 100 / 50 = 2 pixels per unit.
                     tickBarSize.Width -= ReservedSpace;
                     x = -tickBarSize.Height;
-                    point = new Point(num8, tickBarSize.Height);
-                    point2 = new Point(num8 + tickBarSize.Width, tickBarSize.Height);
-                    num3 = tickBarSize.Width / d;
-                    num4 = 1;
+                    startPoint = new Point(halfReservedSpace, tickBarSize.Height);
+                    endPoint = new Point(halfReservedSpace + tickBarSize.Width, tickBarSize.Height);
+                    pixelsPerUnit = tickBarSize.Width / d;
+                    markerDirection = 1;
                     break;
 
                 case TickBarPlacement.Bottom:
@@ -129,10 +129,10 @@ namespace FenraNo.CustomControls.Primitives
                     tickBarSize.Width -= ReservedSpace;
                     // Ticks start at the top edge and extend downward.
                     x = tickBarSize.Height;
-                    point = new Point(num8, 0);
-                    point2 = new Point(num8 + tickBarSize.Width, 0);
-                    num3 = tickBarSize.Width / d;
-                    num4 = 1;
+                    startPoint = new Point(halfReservedSpace, 0);
+                    endPoint = new Point(halfReservedSpace + tickBarSize.Width, 0);
+                    pixelsPerUnit = tickBarSize.Width / d;
+                    markerDirection = 1;
                     break;
 
                 case TickBarPlacement.Left:
@@ -140,14 +140,14 @@ namespace FenraNo.CustomControls.Primitives
                     {
                         return;
                     }
-                    // In vertical placement the start point sits at the bottom and num3 is
-                    // negative. Larger values therefore get smaller Y and are drawn higher up.
+                    // In vertical placement the start point sits at the bottom and pixelsPerUnit
+                    // is negative. Larger values therefore get smaller Y and are drawn higher up.
                     tickBarSize.Height -= ReservedSpace;
                     x = -tickBarSize.Width;
-                    point = new Point(tickBarSize.Width, tickBarSize.Height + num8);
-                    point2 = new Point(tickBarSize.Width, num8);
-                    num3 = (tickBarSize.Height / d) * -1.0;
-                    num4 = -1;
+                    startPoint = new Point(tickBarSize.Width, tickBarSize.Height + halfReservedSpace);
+                    endPoint = new Point(tickBarSize.Width, halfReservedSpace);
+                    pixelsPerUnit = (tickBarSize.Height / d) * -1.0;
+                    markerDirection = -1;
                     break;
 
                 case TickBarPlacement.Right:
@@ -159,32 +159,32 @@ namespace FenraNo.CustomControls.Primitives
                     // Ticks start at the left edge and point right. The axis runs bottom to top,
                     // as it does for Left.
                     x = tickBarSize.Width;
-                    point = new Point(0, tickBarSize.Height + num8);
-                    point2 = new Point(0, num8);
-                    num3 = (tickBarSize.Height / d) * -1.0;
-                    num4 = -1;
+                    startPoint = new Point(0, tickBarSize.Height + halfReservedSpace);
+                    endPoint = new Point(0, halfReservedSpace);
+                    pixelsPerUnit = (tickBarSize.Height / d) * -1.0;
+                    markerDirection = -1;
                     break;
             }
             // Ordinary ticks are three quarters of the bar thickness; only the start and end ticks
             // use the full length x. For example, height 8 gives ticks 6 long.
-            num2 = x * 0.75;
-            // Swapping the end points and flipping both signs maps Minimum to the far end. num4
-            // flips too, so the selection markers keep facing inward.
+            tickLength = x * 0.75;
+            // Swapping the end points and flipping both signs maps Minimum to the far end.
+            // markerDirection flips too, so the selection markers keep facing inward.
             if (IsDirectionReversed)
             {
-                num4 = -num4;
-                num3 *= -1;
-                Point point3 = point;
-                point = point2;
-                point2 = point3;
+                markerDirection = -markerDirection;
+                pixelsPerUnit *= -1;
+                Point oldStartPoint = startPoint;
+                startPoint = endPoint;
+                endPoint = oldStartPoint;
             }
             // Ticks and selection markers share a 1-pixel pen made from Fill.
             var pen = new Pen(Fill, 1);
             bool snapsToDevicePixels = SnapsToDevicePixels;
             // The guideline lists exist only when snapping is on, and every later Add is guarded
             // by the same flag.
-            DoubleCollection xcoords = (DoubleCollection)(snapsToDevicePixels ? new DoubleCollection() : null);
-            DoubleCollection ycoords = (DoubleCollection)(snapsToDevicePixels ? new DoubleCollection() : null);
+            DoubleCollection xcoords = snapsToDevicePixels ? new DoubleCollection() : null;
+            DoubleCollection ycoords = snapsToDevicePixels ? new DoubleCollection() : null;
             if (Placement == TickBarPlacement.Left || Placement == TickBarPlacement.Right)
             {
                 double tickFrequency = TickFrequency;
@@ -193,24 +193,24 @@ namespace FenraNo.CustomControls.Primitives
                 // frequency of 1 into 2.
                 if (tickFrequency > 0.0)
                 {
-                    double num14 = (Maximum - Minimum) / tickBarSize.Height;
-                    if (tickFrequency < num14)
+                    double valuePerPixel = (Maximum - Minimum) / tickBarSize.Height;
+                    if (tickFrequency < valuePerPixel)
                     {
-                        tickFrequency = num14;
+                        tickFrequency = valuePerPixel;
                     }
                 }
                 if (DrawStartEndTick)
                 {
-                    dc.DrawLine(pen, point, new Point(point.X + x, point.Y));
-                    dc.DrawLine(pen, new Point(point.X, point2.Y), new Point(point.X + x, point2.Y));
+                    dc.DrawLine(pen, startPoint, new Point(startPoint.X + x, startPoint.Y));
+                    dc.DrawLine(pen, new Point(startPoint.X, endPoint.Y), new Point(startPoint.X + x, endPoint.Y));
                 }
                 if (snapsToDevicePixels)
                 {
-                    xcoords.Add(point.X);
-                    ycoords.Add(point.Y - 0.5);
-                    xcoords.Add(point.X + x);
-                    ycoords.Add(point2.Y - 0.5);
-                    xcoords.Add(point.X + num2);
+                    xcoords.Add(startPoint.X);
+                    ycoords.Add(startPoint.Y - 0.5);
+                    xcoords.Add(startPoint.X + x);
+                    ycoords.Add(endPoint.Y - 0.5);
+                    xcoords.Add(startPoint.X + tickLength);
                 }
                 DoubleCollection ticks = null;
                 // Ticks is used only when it was set explicitly. Left at its default, it stays
@@ -241,8 +241,8 @@ namespace FenraNo.CustomControls.Primitives
                         }
 
                         var tickDistance = textticks[i] - Minimum;
-                        var tickDelta = (tickDistance * num3) + point.Y;
-                        dc.DrawLine(pen, new Point(point.X, tickDelta), new Point(point.X + num2, tickDelta));
+                        var tickDelta = (tickDistance * pixelsPerUnit) + startPoint.Y;
+                        dc.DrawLine(pen, new Point(startPoint.X, tickDelta), new Point(startPoint.X + tickLength, tickDelta));
                         if (snapsToDevicePixels)
                         {
                             ycoords.Add(tickDelta - 0.5);
@@ -260,8 +260,8 @@ namespace FenraNo.CustomControls.Primitives
                         }
 
                         var tickDistance = ticks[i] - Minimum;
-                        var tickDelta = (tickDistance * num3) + point.Y;
-                        dc.DrawLine(pen, new Point(point.X, tickDelta), new Point(point.X + num2, tickDelta));
+                        var tickDelta = (tickDistance * pixelsPerUnit) + startPoint.Y;
+                        dc.DrawLine(pen, new Point(startPoint.X, tickDelta), new Point(startPoint.X + tickLength, tickDelta));
                         if (snapsToDevicePixels)
                         {
                             ycoords.Add(tickDelta - 0.5);
@@ -275,69 +275,69 @@ namespace FenraNo.CustomControls.Primitives
                     // range 50 draws at 10, 20, 30 and 40.
                     for (double j = tickFrequency; j < d; j += tickFrequency)
                     {
-                        double num16 = (j * num3) + point.Y;
-                        dc.DrawLine(pen, new Point(point.X, num16), new Point(point.X + num2, num16));
+                        double tickPosition = (j * pixelsPerUnit) + startPoint.Y;
+                        dc.DrawLine(pen, new Point(startPoint.X, tickPosition), new Point(startPoint.X + tickLength, tickPosition));
                         if (snapsToDevicePixels)
                         {
-                            ycoords.Add(num16 - 0.5);
+                            ycoords.Add(tickPosition - 0.5);
                         }
                     }
                 }
-                // Each selection marker is a closed triangle with sides of |num2|. The start
-                // triangle extends in num4's direction and the end triangle the opposite way, so
+                // Each selection marker is a closed triangle with sides of |tickLength|. The start
+                // triangle extends in markerDirection and the end triangle the opposite way, so
                 // both lie inside the selected span.
                 if (IsSelectionRangeEnabled)
                 {
-                    double num17 = ((SelectionStart - Minimum) * num3) + point.Y;
-                    Point point4 = new Point(point.X, num17);
-                    Point point5 = new Point(point.X + num2, num17);
-                    Point point6 = new Point(point.X + num2, num17 + (Math.Abs(num2) * num4));
-                    PathSegment[] segmentArray = new PathSegment[] { new LineSegment(point6, true), new LineSegment(point4, true) };
-                    var geometry = new PathGeometry(new PathFigure[] { new PathFigure(point5, segmentArray, true) });
+                    double selectionPosition = ((SelectionStart - Minimum) * pixelsPerUnit) + startPoint.Y;
+                    Point axisCorner = new Point(startPoint.X, selectionPosition);
+                    Point outerCorner = new Point(startPoint.X + tickLength, selectionPosition);
+                    Point tipCorner = new Point(startPoint.X + tickLength, selectionPosition + (Math.Abs(tickLength) * markerDirection));
+                    PathSegment[] segmentArray = new PathSegment[] { new LineSegment(tipCorner, true), new LineSegment(axisCorner, true) };
+                    var geometry = new PathGeometry(new PathFigure[] { new PathFigure(outerCorner, segmentArray, true) });
                     dc.DrawGeometry(Fill, pen, geometry);
-                    num17 = ((SelectionEnd - Minimum) * num3) + point.Y;
-                    point4 = new Point(point.X, num17);
-                    point5 = new Point(point.X + num2, num17);
-                    point6 = new Point(point.X + num2, num17 - (Math.Abs(num2) * num4));
-                    segmentArray = new PathSegment[] { new LineSegment(point6, true), new LineSegment(point4, true) };
-                    geometry = new PathGeometry(new PathFigure[] { new PathFigure(point5, segmentArray, true) });
+                    selectionPosition = ((SelectionEnd - Minimum) * pixelsPerUnit) + startPoint.Y;
+                    axisCorner = new Point(startPoint.X, selectionPosition);
+                    outerCorner = new Point(startPoint.X + tickLength, selectionPosition);
+                    tipCorner = new Point(startPoint.X + tickLength, selectionPosition - (Math.Abs(tickLength) * markerDirection));
+                    segmentArray = new PathSegment[] { new LineSegment(tipCorner, true), new LineSegment(axisCorner, true) };
+                    geometry = new PathGeometry(new PathFigure[] { new PathFigure(outerCorner, segmentArray, true) });
                     dc.DrawGeometry(Fill, pen, geometry);
                 }
             }
             else
             {
                 // Same frequency limit as the vertical branch, measured against the usable width.
-                double num18 = TickFrequency;
-                if (num18 > 0.0)
+                double tickFrequency = TickFrequency;
+                if (tickFrequency > 0.0)
                 {
-                    double num20 = (Maximum - Minimum) / tickBarSize.Width;
-                    if (num18 < num20)
+                    double valuePerPixel = (Maximum - Minimum) / tickBarSize.Width;
+                    if (tickFrequency < valuePerPixel)
                     {
-                        num18 = num20;
+                        tickFrequency = valuePerPixel;
                     }
                 }
                 if (DrawStartEndTick)
                 {
-                    dc.DrawLine(pen, point, new Point(point.X, point.Y + x));
-                    dc.DrawLine(pen, new Point(point2.X, point.Y), new Point(point2.X, point.Y + x));
+                    dc.DrawLine(pen, startPoint, new Point(startPoint.X, startPoint.Y + x));
+                    dc.DrawLine(pen, new Point(endPoint.X, startPoint.Y), new Point(endPoint.X, startPoint.Y + x));
                 }
                 if (snapsToDevicePixels)
                 {
-                    xcoords.Add(point.X - 0.5);
-                    ycoords.Add(point.Y);
-                    xcoords.Add(point.X - 0.5);
-                    ycoords.Add(point2.Y + x);
-                    ycoords.Add(point2.Y + num2);
+                    xcoords.Add(startPoint.X - 0.5);
+                    ycoords.Add(startPoint.Y);
+                    xcoords.Add(startPoint.X - 0.5);
+                    ycoords.Add(endPoint.Y + x);
+                    ycoords.Add(endPoint.Y + tickLength);
                 }
-                DoubleCollection ticks2 = null;
+                DoubleCollection ticks = null;
                 if (DependencyPropertyHelper.GetValueSource(this, TickBar.TicksProperty).BaseValueSource != BaseValueSource.Default)
                 {
-                    ticks2 = Ticks;
+                    ticks = Ticks;
                 }
                 DoubleCollection textticks = null;
                 if (DependencyPropertyHelper.GetValueSource(this, TextTicksProperty).BaseValueSource != BaseValueSource.Default)
                 {
-                    textticks = TextTicks; ;
+                    textticks = TextTicks;
                 }
                 if (DrawOnlyTextTicks && textticks != null && textticks.Count > 0)
                 {
@@ -350,60 +350,60 @@ namespace FenraNo.CustomControls.Primitives
                         }
 
                         var tickDistance = textticks[i] - Minimum;
-                        var tickDelta = (tickDistance * num3) + point.X;
-                        dc.DrawLine(pen, new Point(tickDelta, point.Y), new Point(tickDelta, point.Y + num2));
+                        var tickDelta = (tickDistance * pixelsPerUnit) + startPoint.X;
+                        dc.DrawLine(pen, new Point(tickDelta, startPoint.Y), new Point(tickDelta, startPoint.Y + tickLength));
                         if (snapsToDevicePixels)
                         {
                             xcoords.Add(tickDelta - 0.5);
                         }
                     }
                 }
-                else if (ticks2 != null && ticks2.Count > 0)
+                else if (ticks != null && ticks.Count > 0)
                 {
-                    for (int i = 0; i < ticks2.Count; i++)
+                    for (int i = 0; i < ticks.Count; i++)
                     {
-                        if (ticks2[i].LessThanOrClose(Minimum) || ticks2[i].GreaterThanOrClose(Maximum))
+                        if (ticks[i].LessThanOrClose(Minimum) || ticks[i].GreaterThanOrClose(Maximum))
                         {
                             // Abbruch
                             continue;
                         }
 
-                        var tickDistance = ticks2[i] - Minimum;
-                        var tickDelta = (tickDistance * num3) + point.X;
-                        dc.DrawLine(pen, new Point(tickDelta, point.Y), new Point(tickDelta, point.Y + num2));
+                        var tickDistance = ticks[i] - Minimum;
+                        var tickDelta = (tickDistance * pixelsPerUnit) + startPoint.X;
+                        dc.DrawLine(pen, new Point(tickDelta, startPoint.Y), new Point(tickDelta, startPoint.Y + tickLength));
                         if (snapsToDevicePixels)
                         {
                             xcoords.Add(tickDelta - 0.5);
                         }
                     }
                 }
-                else if (num18 > 0.0)
+                else if (tickFrequency > 0.0)
                 {
-                    for (double k = num18; k < d; k += num18)
+                    for (double k = tickFrequency; k < d; k += tickFrequency)
                     {
-                        double num22 = (k * num3) + point.X;
-                        dc.DrawLine(pen, new Point(num22, point.Y), new Point(num22, point.Y + num2));
+                        double tickPosition = (k * pixelsPerUnit) + startPoint.X;
+                        dc.DrawLine(pen, new Point(tickPosition, startPoint.Y), new Point(tickPosition, startPoint.Y + tickLength));
                         if (snapsToDevicePixels)
                         {
-                            xcoords.Add(num22 - 0.5);
+                            xcoords.Add(tickPosition - 0.5);
                         }
                     }
                 }
                 if (IsSelectionRangeEnabled)
                 {
-                    double num23 = ((SelectionStart - Minimum) * num3) + point.X;
-                    var point7 = new Point(num23, point.Y);
-                    var point8 = new Point(num23, point.Y + num2);
-                    var point9 = new Point(num23 + (Math.Abs(num2) * num4), point.Y + num2);
-                    PathSegment[] segments = new PathSegment[] { new LineSegment(point9, true), new LineSegment(point7, true) };
-                    var geometry = new PathGeometry(new PathFigure[] { new PathFigure(point8, segments, true) });
+                    double selectionPosition = ((SelectionStart - Minimum) * pixelsPerUnit) + startPoint.X;
+                    var axisCorner = new Point(selectionPosition, startPoint.Y);
+                    var outerCorner = new Point(selectionPosition, startPoint.Y + tickLength);
+                    var tipCorner = new Point(selectionPosition + (Math.Abs(tickLength) * markerDirection), startPoint.Y + tickLength);
+                    PathSegment[] segments = new PathSegment[] { new LineSegment(tipCorner, true), new LineSegment(axisCorner, true) };
+                    var geometry = new PathGeometry(new PathFigure[] { new PathFigure(outerCorner, segments, true) });
                     dc.DrawGeometry(Fill, pen, geometry);
-                    num23 = ((SelectionEnd - Minimum) * num3) + point.X;
-                    point7 = new Point(num23, point.Y);
-                    point8 = new Point(num23, point.Y + num2);
-                    point9 = new Point(num23 - (Math.Abs(num2) * num4), point.Y + num2);
-                    segments = new PathSegment[] { new LineSegment(point9, true), new LineSegment(point7, true) };
-                    geometry = new PathGeometry(new PathFigure[] { new PathFigure(point8, segments, true) });
+                    selectionPosition = ((SelectionEnd - Minimum) * pixelsPerUnit) + startPoint.X;
+                    axisCorner = new Point(selectionPosition, startPoint.Y);
+                    outerCorner = new Point(selectionPosition, startPoint.Y + tickLength);
+                    tipCorner = new Point(selectionPosition - (Math.Abs(tickLength) * markerDirection), startPoint.Y + tickLength);
+                    segments = new PathSegment[] { new LineSegment(tipCorner, true), new LineSegment(axisCorner, true) };
+                    geometry = new PathGeometry(new PathFigure[] { new PathFigure(outerCorner, segments, true) });
                     dc.DrawGeometry(Fill, pen, geometry);
                 }
             }
