@@ -104,10 +104,10 @@ namespace FenraNo.CustomControls
             LanreLixDataGridHelper.ApplyBinding(actionControl, FrameworkElement.HeightProperty, heightBinding);
 
             // Left Separator
-            LanreLixHighPerformanceSeparator leftSeparator1 = new LanreLixHighPerformanceSeparator();
-            leftSeparator1.CurrentOrientation = Orientation.Vertical;
-            leftSeparator1.SetValue(DockPanel.DockProperty, Dock.Left);
-            actionControl.Children.Add(leftSeparator1);
+            LanreLixHighPerformanceSeparator leftSeparator = new LanreLixHighPerformanceSeparator();
+            leftSeparator.CurrentOrientation = Orientation.Vertical;
+            leftSeparator.SetValue(DockPanel.DockProperty, Dock.Left);
+            actionControl.Children.Add(leftSeparator);
 
             // Right Separator
             LanreLixHighPerformanceSeparator rightSeparator = new LanreLixHighPerformanceSeparator();
@@ -138,7 +138,7 @@ namespace FenraNo.CustomControls
 
             // Image
             LanreLixImage image = new LanreLixImage();
-            leftSeparator1.SetValue(DockPanel.DockProperty, Dock.Left);
+            leftSeparator.SetValue(DockPanel.DockProperty, Dock.Left);
             image.Stretch = Stretch.Uniform;           
             image.Name = "currentImage";
             image.SetValue(LanreLixFrameworkElementService.PreventVisualEnabledStackingProperty, true);
@@ -158,7 +158,7 @@ namespace FenraNo.CustomControls
 
             // Path
             Path path = new Path();
-            leftSeparator1.SetValue(DockPanel.DockProperty, Dock.Left);
+            leftSeparator.SetValue(DockPanel.DockProperty, Dock.Left);
             path.Stretch = Stretch.Uniform;
             path.Name = "currentPath";
             path.UseLayoutRounding = false;
@@ -175,12 +175,12 @@ namespace FenraNo.CustomControls
             }
 
             // Bind Foreground
-            Binding foo = new Binding(TextElement.ForegroundProperty.Name);
-            foo.Mode = BindingMode.OneWay;
+            Binding foregroundBinding = new Binding(TextElement.ForegroundProperty.Name);
+            foregroundBinding.Mode = BindingMode.OneWay;
             // The path's fill follows the cell foreground, so the icon picks up the cell's state
             // colours.
-            foo.RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(DataGridCell), 1);
-            LanreLixDataGridHelper.ApplyBinding(path, Shape.FillProperty, foo);
+            foregroundBinding.RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(DataGridCell), 1);
+            LanreLixDataGridHelper.ApplyBinding(path, Shape.FillProperty, foregroundBinding);
 
             actionControl.Children.Add(path);
 
@@ -193,11 +193,11 @@ namespace FenraNo.CustomControls
             lanrelixToolTip.Content = textBlock;
 
             // Bind Foreground
-            foo = new Binding(TextElement.ForegroundProperty.Name);
-            foo.Mode = BindingMode.OneWay;
+            foregroundBinding = new Binding(TextElement.ForegroundProperty.Name);
+            foregroundBinding.Mode = BindingMode.OneWay;
             // The tooltip text takes its foreground from the path's Foreground property.
-            foo.Source = path;
-            LanreLixDataGridHelper.ApplyBinding(textBlock, TextBlock.ForegroundProperty, foo);
+            foregroundBinding.Source = path;
+            LanreLixDataGridHelper.ApplyBinding(textBlock, TextBlock.ForegroundProperty, foregroundBinding);
 
             if (DescriptionBinding != null)
             {
