@@ -125,10 +125,10 @@ namespace FenraNo.CustomControls
 
             // This replaces the foreground synchronised from the column: the text follows the
             // cell's foreground instead, for example under selection.
-            Binding foo = new Binding(TextElement.ForegroundProperty.Name);
-            foo.Mode = BindingMode.OneWay;
-            foo.RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(DataGridCell), 1);
-            LanreLixDataGridHelper.ApplyBinding(textBlock, TextBlock.ForegroundProperty, foo);
+            Binding foregroundBinding = new Binding(TextElement.ForegroundProperty.Name);
+            foregroundBinding.Mode = BindingMode.OneWay;
+            foregroundBinding.RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(DataGridCell), 1);
+            LanreLixDataGridHelper.ApplyBinding(textBlock, TextBlock.ForegroundProperty, foregroundBinding);
 
             return textBlock;
         }
@@ -142,22 +142,22 @@ namespace FenraNo.CustomControls
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
         {
             // Erstelle TextBox
-            LanreLixTextBox column = new LanreLixTextBox();
-            column.SetValue(LanreLixFrameworkElementService.PreventVisualEnabledStackingProperty, true);
+            LanreLixTextBox textBox = new LanreLixTextBox();
+            textBox.SetValue(LanreLixFrameworkElementService.PreventVisualEnabledStackingProperty, true);
             // The editing box gets a fixed style pattern and a 5-pixel left and right margin
             // before the column styles are applied, so an EditingElementStyle can still override
             // them.
-            column.StylePattern = SiEStylePatternTextBox.BevelSmall;
-            column.Margin = new Thickness(5, 0, 5, 0);
-            SyncProperties(column);
+            textBox.StylePattern = SiEStylePatternTextBox.BevelSmall;
+            textBox.Margin = new Thickness(5, 0, 5, 0);
+            SyncProperties(textBox);
 
-            LanreLixDataGridHelper.ApplyStyle(true, false, column, this.EditingElementStyle, this.ElementStyle);
+            LanreLixDataGridHelper.ApplyStyle(true, false, textBox, this.EditingElementStyle, this.ElementStyle);
 
             // Binds TextBox.Text with the column's own binding, so its update behaviour depends on
             // that binding's settings.
-            LanreLixDataGridHelper.ApplyBinding(column, TextBox.TextProperty, this.Binding);
+            LanreLixDataGridHelper.ApplyBinding(textBox, TextBox.TextProperty, this.Binding);
             
-            return column;
+            return textBox;
         }
 
         #endregion
