@@ -153,19 +153,19 @@ namespace FenraNo.CustomControls
           
         private static void ColumnInfoChangedCallback(System.Windows.DependencyObject sender, System.Windows.DependencyPropertyChangedEventArgs args)
         {
-            var visitor = (LanreLixDataGrid)sender;
+            var grid = (LanreLixDataGrid)sender;
 
             // UpdateColumnInfo sets this flag while it writes ColumnInfo from the columns, so that
             // write does not reapply the layout back onto the same columns.
-            if (!visitor._updatingColumnInfo)
+            if (!grid._updatingColumnInfo)
             {
-                if (visitor.SaveGridColumnSettings)
+                if (grid.SaveGridColumnSettings)
                 {
-                    visitor.ColumnInfoChanged();
+                    grid.ColumnInfoChanged();
                 }
-                if (visitor.SaveGridSortSettings)
+                if (grid.SaveGridSortSettings)
                 {
-                    visitor.ColumnInfoSortChanged();
+                    grid.ColumnInfoSortChanged();
                 }
             }
         }
@@ -349,9 +349,8 @@ namespace FenraNo.CustomControls
             if (bActivate)
             {
                 Focus();
-                DataGridColumn temp = Columns.Where(x => x.Visibility == System.Windows.Visibility.Visible && !x.IsReadOnly).OrderBy(x => x.DisplayIndex).FirstOrDefault();                
-                DataGridCellInfo cell = new DataGridCellInfo(SelectedItem, temp);
-                CurrentCell = cell;
+                DataGridColumn firstEditableColumn = Columns.Where(x => x.Visibility == System.Windows.Visibility.Visible && !x.IsReadOnly).OrderBy(x => x.DisplayIndex).FirstOrDefault();                
+                CurrentCell = new DataGridCellInfo(SelectedItem, firstEditableColumn);
                 ScrollIntoView(SelectedItem);
                 BeginEdit();
             }
@@ -459,7 +458,6 @@ namespace FenraNo.CustomControls
                 if (column.SortDirection != null)
                 {
                     ListSortDirection direction = (ListSortDirection)column.SortDirection;
-                    var index = column.Index;
 
                     // Only the first entry with a sort direction is applied, because of the break
                     // below; a grid keeps a single sort column.
@@ -542,8 +540,8 @@ namespace FenraNo.CustomControls
             }
             else
             {
-                bool isIntegratedSortEnabled = (bool)GetValue(LanreLixDataGridCustomSorting.AllowCustomSortProperty);
-                if (isIntegratedSortEnabled) 
+                bool isCustomSortAllowed = (bool)GetValue(LanreLixDataGridCustomSorting.AllowCustomSortProperty);
+                if (isCustomSortAllowed) 
                 {
                     // With the custom-sort attached property set, the direction is flipped here
                     // because OnSorting and the sort path behind it flip it again, which ends on
@@ -671,8 +669,7 @@ namespace FenraNo.CustomControls
             }
 
             // presenter can still be null after scrolling; in that case this line throws.
-            DataGridCell cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
-            return cell;
+            return (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
         }
 
         /// <summary>
@@ -745,8 +742,7 @@ namespace FenraNo.CustomControls
                     if (!cell.IsEditing && !cell.IsReadOnly)
                     {
                         cell.Focus();
-                        DataGridCellInfo thisCell = new DataGridCellInfo(SelectedItem, cell.Column);
-                        CurrentCell = thisCell;
+                        CurrentCell = new DataGridCellInfo(SelectedItem, cell.Column);
                         ScrollIntoView(SelectedItem);
                         BeginEdit();
                     }
@@ -810,11 +806,11 @@ namespace FenraNo.CustomControls
             var column = eventArgs.Column;
             // The column service property is read before the null check, so a null Column would
             // throw here.
-            bool isCustomSortEnabled = (bool)column.GetValue(LanreLixDataGridColumnService.IsSortedByViewModelProperty);
+            bool isSortedByViewModel = (bool)column.GetValue(LanreLixDataGridColumnService.IsSortedByViewModelProperty);
             if (typedColumn != null &&
                 typedColumn.CurrentColumnComparer != null &&
                 column != null &&
-                !isCustomSortEnabled)
+                !isSortedByViewModel)
             {
                 bool bIsSortColumnHandled = SortColumn(column, typedColumn, true);
 
@@ -827,11 +823,11 @@ namespace FenraNo.CustomControls
                     base.OnSorting(eventArgs);
                 }
             }
-            else if (!isCustomSortEnabled)
+            else if (!isSortedByViewModel)
             {
                 base.OnSorting(eventArgs);
             }
-            else if (isCustomSortEnabled)
+            else if (isSortedByViewModel)
             {
                 var sortCommandParameter = eventArgs.Column as SiISortedCommandParameter;
                 var sortCommand = column.GetValue(LanreLixDataGridColumnService.SortCommandProperty) as System.Windows.Input.ICommand;
