@@ -320,14 +320,14 @@ namespace FenraNo.CustomControls
             }
 
             // data fetch
-            var comboString = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern.Split(CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            var patternParts = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern.Split(CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             var dayWatermark = LanreLixLanguageManager.TranslateString("IDS_Date_Day", "dd");
             var monthWatermark = LanreLixLanguageManager.TranslateString("IDS_Date_Month", "MM");
             var yearWatermark = LanreLixLanguageManager.TranslateString("IDS_Date_Year", "yyyy");
 
             // A part starting with any other letter leaves that box with no items and a length of
             // 0.
-            switch (comboString[0].ElementAt(0))
+            switch (patternParts[0].ElementAt(0))
             {
                 case 'y':
                     this.ComboBox1_Items = years;
@@ -347,7 +347,7 @@ namespace FenraNo.CustomControls
                 default:
                     break;
             }
-            switch (comboString[1].ElementAt(0))
+            switch (patternParts[1].ElementAt(0))
             {
                 case 'y':
                     this.ComboBox2_Items = years;
@@ -367,7 +367,7 @@ namespace FenraNo.CustomControls
                 default:
                     break;
             }
-            switch (comboString[2].ElementAt(0))
+            switch (patternParts[2].ElementAt(0))
             {
                 case 'y':
                     this.ComboBox3_Items = years;
@@ -434,23 +434,23 @@ namespace FenraNo.CustomControls
             if (IsValid)
             {
                 string[] values = new string[3];
-                var comboBoxTexts = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern.Split(CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                var patternParts = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern.Split(CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < 3; i++)
                 {
                     // A part that starts with none of d, M or y leaves its slot null.
-                    if (comboBoxTexts[i].StartsWith("d"))
+                    if (patternParts[i].StartsWith("d"))
                     {
                         values[i] = castedValue.Day.ToString();
                         if (castedValue.Day < 10)
                             values[i] = "0" + values[i];
                     }
-                    else if (comboBoxTexts[i].StartsWith("M"))
+                    else if (patternParts[i].StartsWith("M"))
                     {
                         values[i] = castedValue.Month.ToString();
                         if (castedValue.Month < 10)
                             values[i] = "0" + values[i];
                     }
-                    else if (comboBoxTexts[i].StartsWith("y"))
+                    else if (patternParts[i].StartsWith("y"))
                     {
                         values[i] = castedValue.Year.ToString();
                     }
@@ -483,31 +483,31 @@ namespace FenraNo.CustomControls
         /// </summary>
         private void ComboBoxes_AddPrecedingZero()
         {
-            int result1 = 0;
-            int result2 = 0;
-            int result3 = 0;
-            bool bool1 = false;
-            bool bool2 = false;
-            bool bool3 = false;
+            int box1Number = 0;
+            int box2Number = 0;
+            int box3Number = 0;
+            bool box1IsNumber = false;
+            bool box2IsNumber = false;
+            bool box3IsNumber = false;
 
             string Pattern = @"[^\d]";
 
             // Empty or all-non-digit text fails TryParse and is left as it is.
-            bool1 = int.TryParse(Regex.Replace(ComboBox1_Text, Pattern, ""), out result1);
-            bool2 = int.TryParse(Regex.Replace(ComboBox2_Text, Pattern, ""), out result2);
-            bool3 = int.TryParse(Regex.Replace(ComboBox3_Text, Pattern, ""), out result3);
+            box1IsNumber = int.TryParse(Regex.Replace(ComboBox1_Text, Pattern, ""), out box1Number);
+            box2IsNumber = int.TryParse(Regex.Replace(ComboBox2_Text, Pattern, ""), out box2Number);
+            box3IsNumber = int.TryParse(Regex.Replace(ComboBox3_Text, Pattern, ""), out box3Number);
 
-            if (bool1 && result1 >= 0 && result1 < 10)
+            if (box1IsNumber && box1Number >= 0 && box1Number < 10)
             {
-                this.SetValue(ComboBox1_TextProperty, "0" + result1);
+                this.SetValue(ComboBox1_TextProperty, "0" + box1Number);
             }
-            if (bool2 && result2 >= 0 && result2 < 10)
+            if (box2IsNumber && box2Number >= 0 && box2Number < 10)
             {
-                this.SetValue(ComboBox2_TextProperty, "0" + result2);
+                this.SetValue(ComboBox2_TextProperty, "0" + box2Number);
             }
-            if (bool3 && result3 >= 0 && result3 < 10)
+            if (box3IsNumber && box3Number >= 0 && box3Number < 10)
             {
-                this.SetValue(ComboBox3_TextProperty, "0" + result3);
+                this.SetValue(ComboBox3_TextProperty, "0" + box3Number);
             }
         }
 
@@ -595,8 +595,7 @@ namespace FenraNo.CustomControls
                     if (res.Length >= box.MaxLength)
                     {
                         Input.TraversalRequest tRequest = new Input.TraversalRequest(Input.FocusNavigationDirection.Next);
-                        IInputElement keyboardFocus = Input.Keyboard.FocusedElement;
-                        FrameworkElement el = keyboardFocus as FrameworkElement;
+                        FrameworkElement el = Input.Keyboard.FocusedElement as FrameworkElement;
                         if (el != null)
                         {
                             el.MoveFocus(tRequest);
@@ -633,8 +632,7 @@ namespace FenraNo.CustomControls
             {
                 e.Handled = true;
                 Input.TraversalRequest tRequest = new Input.TraversalRequest(Input.FocusNavigationDirection.Next);
-                IInputElement keyboardFocus = Input.Keyboard.FocusedElement;
-                FrameworkElement el = keyboardFocus as FrameworkElement;
+                FrameworkElement el = Input.Keyboard.FocusedElement as FrameworkElement;
                 if (el != null)
                 {
                     el.MoveFocus(tRequest);
@@ -644,8 +642,7 @@ namespace FenraNo.CustomControls
             {
                 e.Handled = true;
                 Input.TraversalRequest tRequest = new Input.TraversalRequest(Input.FocusNavigationDirection.Previous);
-                IInputElement keyboardFocus = Input.Keyboard.FocusedElement;
-                FrameworkElement el = keyboardFocus as FrameworkElement;
+                FrameworkElement el = Input.Keyboard.FocusedElement as FrameworkElement;
                 if (el != null)
                 {
                     el.MoveFocus(tRequest);
@@ -670,7 +667,7 @@ namespace FenraNo.CustomControls
                 }
                 string checkText = _text.Insert(box.SelectionStart, e.Text);
 
-                bool shouldHandle = false;
+                bool matchesItem = false;
                 // Assumes every item is a LanreLixComboBoxItem with non-null Content. The cast throws
                 // for any other item type.
                 foreach (LanreLixComboBoxItem item in box.Items)
@@ -678,10 +675,10 @@ namespace FenraNo.CustomControls
                     if (item.Content.ToString().StartsWith(checkText) ||
                        item.Content.ToString().EndsWith(checkText))
                     {
-                        shouldHandle = true;
+                        matchesItem = true;
                     }
                 }
-                if (!shouldHandle)
+                if (!matchesItem)
                 {
                     e.Handled = true;
                 }
