@@ -293,7 +293,7 @@ namespace FenraNo.CustomControls
                     IEnumerable<SiIDockable> dockablesWithoutUserDefNotAllowed = Enumerable.Empty<SiIDockable>();
 
                     double totalHeightPreferred = dockablesWithUserDef.Sum(dockable => Math.Round(dockable.UserDefinedSize.Value.Height, 0));
-                    double sizeFormulaWidth = 1d;
+                    double userSizeFactor = 1d;
                     double reservedHeightNotAllowed = 0d;
                     double reservedHeightFull = 0d;
                     double totalHeightRequired;
@@ -343,7 +343,7 @@ namespace FenraNo.CustomControls
 
                         // When even the equal share drops below MinReservedArea, free-sized panels
                         // are held at that minimum and user-sized panels are scaled by
-                        // sizeFormulaWidth, a factor clamped to the range 0.1 to 1, so they give
+                        // userSizeFactor, a factor clamped to the range 0.1 to 1, so they give
                         // up the missing height.
                         if (allowedSize.Height < MinReservedArea)
                         {
@@ -351,7 +351,7 @@ namespace FenraNo.CustomControls
                             // settled, user-sized panels totalling 400 gives (300 - 10 - 0) / 400
                             // = 0.725. Division by totalHeightPreferred; with no user-sized panels
                             // this is a division by zero, which the Min and Max clamps absorb.
-                            sizeFormulaWidth = Math.Min(1d, Math.Max(0.1, (ActualHeight - (dockablesWithoutUserDef.Count() * MinReservedArea) - reservedHeightNotAllowed) / totalHeightPreferred));
+                            userSizeFactor = Math.Min(1d, Math.Max(0.1, (ActualHeight - (dockablesWithoutUserDef.Count() * MinReservedArea) - reservedHeightNotAllowed) / totalHeightPreferred));
                             allowedSize.Height = MinReservedArea;
                         }
                     }
@@ -371,7 +371,7 @@ namespace FenraNo.CustomControls
                         
                         if (dockable.UserDefinedSize != null)
                         {
-                            dockableBounds.Size = new Size(allowedSize.Width, dockable.UserDefinedSize.Value.Height * sizeFormulaWidth);
+                            dockableBounds.Size = new Size(allowedSize.Width, dockable.UserDefinedSize.Value.Height * userSizeFactor);
                         }
                         else
                         {
@@ -439,14 +439,14 @@ namespace FenraNo.CustomControls
                             boundsChanged = false;
 
                             double freeSpaceAbove = 0d;
-                            double reservedHeight = 0d;
                             double freeSpaceBelow = 0d;
+                            double visitedPanelsHeight = 0d;
 
                             foreach (SiIDockable dockable in _dockedDockables)
                             {
                                 Rect currentDockableBounds = dockedDockableBounds[dockable];
-                                double occupiedSpaceAbove = 0d;
-                                double occupiedSpaceBelow = 0d;
+                                double gapAbove = 0d;
+                                double gapBelow = 0d;
 
                                 #region Abstände nach oben und unten ermitteln bzw. die Dockables verschieben, bei Bedarf
 
@@ -474,10 +474,10 @@ namespace FenraNo.CustomControls
 
                                     // Abstand nach oben ermitteln
                                     // (Abstand zum vorherigen Element bzw. zum oberen Bildschirmrand)
-                                    occupiedSpaceAbove = Math.Round(currentDockableBounds.Top - lastDockableBounds.Bottom, 0);
+                                    gapAbove = Math.Round(currentDockableBounds.Top - lastDockableBounds.Bottom, 0);
                                     if (Rect.Empty == lastDockableBounds) // letztes Dockable überspannt DockArea --> kein Abstand im DockArea vorhanden
                                     {
-                                        occupiedSpaceAbove = Math.Round(currentDockableBounds.Top - dockAreaScreenBounds.Top, 0);
+                                        gapAbove = Math.Round(currentDockableBounds.Top - dockAreaScreenBounds.Top, 0);
                                     }
                                 }
 
@@ -486,38 +486,38 @@ namespace FenraNo.CustomControls
                                 // Abstand nach unten ermitteln...
                                 if (dockedEnumerator.MoveNext() && dockedEnumerator.Current != null) // ...zum nächsten Dockable...
                                 {
-                                    occupiedSpaceBelow = Math.Round(dockedDockableBounds[dockedEnumerator.Current].Top - currentDockableBounds.Bottom, 0);
+                                    gapBelow = Math.Round(dockedDockableBounds[dockedEnumerator.Current].Top - currentDockableBounds.Bottom, 0);
 
                                     // Height still free below this panel: from its bottom down to
                                     // the area's bottom, minus the heights of all following
                                     // panels, never below zero. Example: area bottom 900, this
                                     // bottom 500, following panels 150 and 200 give 900 - 500 -
                                     // 350 = 50.
-                                    reservedHeight = Math.Max(0, Math.Round(dockAreaScreenBounds.Bottom, 0)
+                                    freeSpaceBelow = Math.Max(0, Math.Round(dockAreaScreenBounds.Bottom, 0)
                                         - Math.Round(currentDockableBounds.Bottom, 0)
                                         - _dockedDockables.SkipWhile(dockedDockable => !dockedDockable.Equals(dockedEnumerator.Current))
                                             .Sum(dockedDockable => Math.Round(dockedDockableBounds[dockedDockable].Height, 0)));
                                 }
                                 else // ...zum unteren Bildschirmrand
                                 {
-                                    occupiedSpaceBelow = Math.Round(dockAreaScreenBounds.Bottom - currentDockableBounds.Bottom, 0);
+                                    gapBelow = Math.Round(dockAreaScreenBounds.Bottom - currentDockableBounds.Bottom, 0);
 
-                                    reservedHeight = Math.Max(occupiedSpaceBelow, 0d);
+                                    freeSpaceBelow = Math.Max(gapBelow, 0d);
                                 }
 
-                                // freeSpaceBelow accumulates the heights of the panels already
+                                // visitedPanelsHeight accumulates the heights of the panels already
                                 // visited, so this is the gap above the panel not taken by earlier
                                 // panels. Example: top 350 in an area at Y 100 after panels
                                 // totalling 200 gives 50.
-                                freeSpaceAbove = Math.Max(Math.Round(currentDockableBounds.Top - dockAreaScreenBounds.Y - freeSpaceBelow, 0), 0d);
+                                freeSpaceAbove = Math.Max(Math.Round(currentDockableBounds.Top - dockAreaScreenBounds.Y - visitedPanelsHeight, 0), 0d);
 
                                 if (!currentDockableBounds.IsEmpty)
                                 {
                                     // Moves only on a negative gap, that is when a panel overlaps
                                     // its neighbour above or below.
-                                    if (occupiedSpaceBelow < 0 || occupiedSpaceAbove < 0)
+                                    if (gapBelow < 0 || gapAbove < 0)
                                     {
-                                        currentDockableBounds.Offset(CalculateOffset(freeSpaceAbove, reservedHeight, occupiedSpaceAbove, occupiedSpaceBelow));
+                                        currentDockableBounds.Offset(CalculateOffset(freeSpaceAbove, freeSpaceBelow, gapAbove, gapBelow));
                                     }
 
                                     if (!dockedDockableBounds[dockable].Equals(currentDockableBounds))
@@ -538,7 +538,7 @@ namespace FenraNo.CustomControls
                                     throw new InvalidOperationException("Could not arrange the SidePanels.");
                                 }
 
-                                freeSpaceBelow = freeSpaceBelow + currentDockableBounds.Height;
+                                visitedPanelsHeight = visitedPanelsHeight + currentDockableBounds.Height;
                             }
                         } while (boundsChanged);
 
@@ -764,17 +764,17 @@ namespace FenraNo.CustomControls
                 // außerhalb des unteren Bildschirmrands?
                 if (previewBounds.Bottom > maxBottom)
                 {
-                    double refreshedAllowedHeight = previewBounds.Bottom - maxBottom;
+                    double overflow = previewBounds.Bottom - maxBottom;
                     // If moving up by the overflow would run into the panel above, the preview
                     // instead fills the whole gap, possibly down to zero height.
-                    if (previewBounds.Y - refreshedAllowedHeight < maxTop)
+                    if (previewBounds.Y - overflow < maxTop)
                     {
                         previewBounds.Y = maxTop;
                         previewBounds.Height = Math.Max(Math.Floor(maxBottom - maxTop), 0);
                     }
                     else
                     {
-                        previewBounds.Y -= refreshedAllowedHeight;
+                        previewBounds.Y -= overflow;
                     }
                 }
 
