@@ -72,33 +72,33 @@ namespace FenraNo.CustomControls
 
                 for (int i = 0; i < this.Items.Count; i++)
                 {
-                    LanreLixDataGridColumnHeader test = this.Items[i] as LanreLixDataGridColumnHeader;
+                    LanreLixDataGridColumnHeader header = this.Items[i] as LanreLixDataGridColumnHeader;
 
                     // Items may be columns rather than headers, so the generated container is used
                     // instead; containers not yet generated are skipped and keep their old flags.
-                    if (test == null)
-                        test = this.ItemContainerGenerator.ContainerFromItem(this.Items[i]) as LanreLixDataGridColumnHeader;
+                    if (header == null)
+                        header = this.ItemContainerGenerator.ContainerFromItem(this.Items[i]) as LanreLixDataGridColumnHeader;
 
-                    if (test != null)
+                    if (header != null)
                     {
                         // Both flags are reset on every header so that a header that is no longer
                         // first or last, or has been hidden, loses its mark.
-                        test.IsFirstItem = false;
-                        test.IsLastItem = false;
+                        header.IsFirstItem = false;
+                        header.IsLastItem = false;
                         
-                        if (test.Visibility == System.Windows.Visibility.Visible)
+                        if (header.Visibility == System.Windows.Visibility.Visible)
                         {
                             // The highest DisplayIndex among visible headers becomes the last
                             // item. For example, visible indexes 0, 2 and 5 make the header at 5
                             // last and the one at 0 first.
-                            if (lastItem == null || (lastItem != null && lastItem.Column.DisplayIndex < test.Column.DisplayIndex))
+                            if (lastItem == null || (lastItem != null && lastItem.Column.DisplayIndex < header.Column.DisplayIndex))
                             {
-                                lastItem = test;
+                                lastItem = header;
                             }
 
-                            if (firstItem == null || (firstItem != null && firstItem.Column.DisplayIndex > test.Column.DisplayIndex))
+                            if (firstItem == null || (firstItem != null && firstItem.Column.DisplayIndex > header.Column.DisplayIndex))
                             {
-                                firstItem = test;
+                                firstItem = header;
                             }
 
                             LanreLixDataGridColumnHeader previousCol = null;
@@ -113,20 +113,20 @@ namespace FenraNo.CustomControls
 
                                 if (other != null)
                                 {
-                                    if (other != test && other.Visibility == System.Windows.Visibility.Visible)
+                                    if (other != header && other.Visibility == System.Windows.Visibility.Visible)
                                     {
                                         // Previous is the visible neighbour with the largest
                                         // DisplayIndex below this header's index, and next is the
                                         // one with the smallest DisplayIndex above it. For indexes
                                         // 0, 2 and 5, the header at 2 gets 0 as previous and 5 as
                                         // next.
-                                        if ((previousCol == null && other.DisplayIndex < test.DisplayIndex) || (previousCol != null && other.DisplayIndex < test.DisplayIndex && other.DisplayIndex > previousCol.DisplayIndex))
+                                        if ((previousCol == null && other.DisplayIndex < header.DisplayIndex) || (previousCol != null && other.DisplayIndex < header.DisplayIndex && other.DisplayIndex > previousCol.DisplayIndex))
                                         {
                                             if (other.Column != null)
                                                 previousCol = other;
                                         }
 
-                                        if ((nextCol == null && other.DisplayIndex > test.DisplayIndex) || (nextCol != null && other.DisplayIndex > test.DisplayIndex && other.DisplayIndex < nextCol.DisplayIndex && nextCol.Column != null))
+                                        if ((nextCol == null && other.DisplayIndex > header.DisplayIndex) || (nextCol != null && other.DisplayIndex > header.DisplayIndex && other.DisplayIndex < nextCol.DisplayIndex && nextCol.Column != null))
                                         {
                                             if (other.Column != null)
                                                 nextCol = other;
@@ -138,10 +138,10 @@ namespace FenraNo.CustomControls
                             // Previous and next are only assigned when a neighbour is found, so an
                             // edge header keeps whatever neighbour it was given before.
                             if (previousCol != null)
-                                test.PreviousColumn = previousCol.Column as SiIDataGridColumn;
+                                header.PreviousColumn = previousCol.Column as SiIDataGridColumn;
 
                             if (nextCol != null)
-                                test.NextColumn = nextCol.Column as SiIDataGridColumn;
+                                header.NextColumn = nextCol.Column as SiIDataGridColumn;
                         }
                     }
                 }
