@@ -52,38 +52,38 @@ namespace FenraNo.CustomControls
         /// </summary>
         private LanreLixCheckBox GenerateCheckBox(bool isEditing, DataGridCell cell)
         {
-            LanreLixCheckBox newCheckBox;
+            LanreLixCheckBox checkBox;
 
             if (cell != null && cell.Content is LanreLixCheckBox)
             {
-                newCheckBox = (LanreLixCheckBox)cell.Content;
+                checkBox = (LanreLixCheckBox)cell.Content;
             }
             else
             {
-                newCheckBox = new LanreLixCheckBox();
+                checkBox = new LanreLixCheckBox();
             }
 
             // Settings are applied again on every call, because a reused checkbox may have been
             // set up for the other mode.
-            newCheckBox.IsThreeState = IsThreeState;
-            newCheckBox.IsContentQuadratic = true;
-            newCheckBox.StylePattern = SiEStylePatternCheckBox.BevelSmall;
-            newCheckBox.SetValue(LanreLixFrameworkElementService.PreventVisualEnabledStackingProperty, true);
+            checkBox.IsThreeState = IsThreeState;
+            checkBox.IsContentQuadratic = true;
+            checkBox.StylePattern = SiEStylePatternCheckBox.BevelSmall;
+            checkBox.SetValue(LanreLixFrameworkElementService.PreventVisualEnabledStackingProperty, true);
 
             #region StyleApplay
 
             // Chooses EditingElementStyle or ElementStyle according to isEditing.
-            LanreLixDataGridHelper.ApplyStyle(isEditing, true, newCheckBox, EditingElementStyle, ElementStyle);
+            LanreLixDataGridHelper.ApplyStyle(isEditing, true, checkBox, EditingElementStyle, ElementStyle);
 
             #endregion
 
             #region Bindings
             // The column's Binding is applied to IsChecked on both the display and editing
             // checkbox.
-            LanreLixDataGridHelper.ApplyBinding(newCheckBox, CheckBox.IsCheckedProperty, Binding);
+            LanreLixDataGridHelper.ApplyBinding(checkBox, CheckBox.IsCheckedProperty, Binding);
             #endregion
 
-            return newCheckBox;
+            return checkBox;
         }
 
         protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
