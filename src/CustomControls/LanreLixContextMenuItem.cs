@@ -154,8 +154,7 @@ namespace FenraNo.CustomControls
         {
             if (HasItems)
             {
-                IEnumerable collection = Items;
-                foreach (Object o in collection)
+                foreach (Object o in Items)
                 {
                     if (o != null)
                     {

@@ -349,12 +349,10 @@ namespace FenraNo.CustomControls.Shapes {
                         figureStartPoint = new Point(0, 0);
                     }
 
-                    var shrink = this.Shrink;
-
                     double maxX = this.ArrowWidth;
                     // Horizontal compensation mirrors the Margin coercion: a start arrow alone
                     // adds the tip offset, an end arrow alone removes the offset plus 2.
-                    if (shrink) {
+                    if (this.Shrink) {
                         // for an better optical rendering result, the optical effect has to be compensated gui
                         if (this.HasStartArrow && !this.HasEndArrow) {
                             // in this case, the start arrow makes us shrink wider, so grow up as well
