@@ -1683,7 +1683,7 @@ namespace FenraNo.CustomControls
             GetResizeThumbAndRegisterEvents("PART_BottomResizeThumb", ref _bottomResizeThumb);
             GetResizeThumbAndRegisterEvents("PART_BottomRightResizeThumb", ref _bottomRightResizeThumb);
 
-            _headerElement = this.GetTemplateChild("PART_Header") as FrameworkElement;
+            _headerElement = this.GetTemplateChild(PART_Header) as FrameworkElement;
             if (_headerElement != null)
             {
                 RegisterForHeaderEvents();
