@@ -178,13 +178,13 @@ namespace FenraNo.CustomControls
                 fadeStoryBoard.FillBehavior = FillBehavior.Stop;
                 // The completed handler collapses the rectangle, so it is only shown during a
                 // fade.
-                fadeStoryBoard.Completed += FadeInAnimationStoryboard_Completed;
+                fadeStoryBoard.Completed += FadeOutAnimationStoryboard_Completed;
                 // Starting from the current Opacity means that if the template gives it 0, the
                 // animation has nothing to fade.
-                var fadeInAnimation = new DoubleAnimation(_fadingRectangle.Opacity, 0, new Duration(TimeSpan.FromMilliseconds(FadingAnimationDuration)));
-                Storyboard.SetTarget(fadeInAnimation, _fadingRectangle);
-                Storyboard.SetTargetProperty(fadeInAnimation, new PropertyPath(OpacityProperty));
-                fadeStoryBoard.Children.Add(fadeInAnimation);
+                var fadeOutAnimation = new DoubleAnimation(_fadingRectangle.Opacity, 0, new Duration(TimeSpan.FromMilliseconds(FadingAnimationDuration)));
+                Storyboard.SetTarget(fadeOutAnimation, _fadingRectangle);
+                Storyboard.SetTargetProperty(fadeOutAnimation, new PropertyPath(OpacityProperty));
+                fadeStoryBoard.Children.Add(fadeOutAnimation);
                 fadeStoryBoard.Begin();
             }
         }
@@ -232,7 +232,7 @@ namespace FenraNo.CustomControls
         /// Collapses the rectangle after the fade and unhooks itself from the storyboard, because
         /// every fade builds a new one.
         /// </summary>
-        private void FadeInAnimationStoryboard_Completed(object sender, EventArgs e)
+        private void FadeOutAnimationStoryboard_Completed(object sender, EventArgs e)
         {
             if (_fadingRectangle != null)
             {
@@ -241,7 +241,7 @@ namespace FenraNo.CustomControls
             var s = sender as Storyboard;
             if (s != null)
             {
-                s.Completed -= FadeInAnimationStoryboard_Completed;
+                s.Completed -= FadeOutAnimationStoryboard_Completed;
             }
         }
 
