@@ -532,12 +532,12 @@ namespace FenraNo.CustomControls
     {
       // Range width used to turn a value into a fraction of the canvas; if Minimum equals Maximum
       // it is 0 and the division further down yields infinity or NaN.
-      var minimum = Math.Abs(Minimum - Maximum);
+      var range = Math.Abs(Minimum - Maximum);
       if (Minimum < 0 && Maximum > 0)
       {
         // For a range that spans zero the width is the sum of both magnitudes, e.g. -10..10 gives
         // 20.
-        minimum = Math.Abs(Minimum) + Math.Abs(Maximum);
+        range = Math.Abs(Minimum) + Math.Abs(Maximum);
       }
 
       // Default label is the raw value plus the unit; a non-blank TickTextFormat replaces it, and
@@ -558,36 +558,36 @@ namespace FenraNo.CustomControls
 
       // Fraction of the range from the left edge, 0 at one end and 1 at the other; with Minimum
       // -10 and Maximum 10 the range is 20 and the value 5 gives (5 + 10) / 20 = 0.75.
-      var temp = (value - Minimum) / minimum;
+      var fraction = (value - Minimum) / range;
       // Range lies wholly above zero, so the fraction is measured from Minimum, e.g. 10..30 with
       // value 20 gives 10 / 20 = 0.5.
       if (Minimum > 0 && Maximum > 0)
       {
-        temp = Math.Abs(value - Minimum) / minimum;
+        fraction = Math.Abs(value - Minimum) / range;
       }
       else if (Minimum < 0 && Maximum < 0)
       {
         // Range lies wholly below zero; the value is offset by Minimum.
-        temp = Math.Abs(value - Minimum) / minimum;
+        fraction = Math.Abs(value - Minimum) / range;
       }
       else if (Minimum < 0 && Maximum > 0)
       {
         if (value >= 0)
         {
-          temp = (value + Math.Abs(Minimum)) / minimum;
+          fraction = (value + Math.Abs(Minimum)) / range;
         }
         else
         {
-          temp = Math.Abs(value - Minimum) / minimum;
+          fraction = Math.Abs(value - Minimum) / range;
         }
       }
 
-      var offset = temp * parent.ActualWidth;
+      var offset = fraction * parent.ActualWidth;
       var textBlock = new LanreLixTextBlock();
       textBlock.Text = textToAdd;
       // The fraction is kept in Tag so later layout passes can rescale the position to the canvas
       // width without recomputing it from the value.
-      textBlock.Tag = temp;
+      textBlock.Tag = fraction;
       textBlock.SetValue(Canvas.LeftProperty, offset);
       // The centred position needs the text block's measured width, which exists only after
       // layout, so the first size change triggers repositioning.
