@@ -703,39 +703,39 @@ namespace FenraNo.CustomControls
         // Both rectangles are taken in this control's coordinates so their gap can be compared
         // directly.
         var thumbTransform = _sliderTrack.Thumb.TransformToVisual(this);
-        var thumbOffset = thumbTransform.TransformBounds(new Rect(0, 0, _sliderTrack.Thumb.ActualWidth, _sliderTrack.Thumb.ActualHeight));
+        var thumbBounds = thumbTransform.TransformBounds(new Rect(0, 0, _sliderTrack.Thumb.ActualWidth, _sliderTrack.Thumb.ActualHeight));
 
         if (element != null)
         {
           var elementTransform = element.TransformToVisual(this);
-          var elementOffset = elementTransform.TransformBounds(new Rect(0, 0, element.ActualWidth, element.ActualHeight));
+          var elementBounds = elementTransform.TransformBounds(new Rect(0, 0, element.ActualWidth, element.ActualHeight));
 
-          var intersectBounds = Rect.Intersect(thumbOffset, elementOffset);
+          var intersectBounds = Rect.Intersect(thumbBounds, elementBounds);
           if (intersectBounds.IsEmpty)
           {
             double distance = 0.0;
             if (Orientation == Orientation.Horizontal)
             {
-              if (elementOffset.X < thumbOffset.X)
+              if (elementBounds.X < thumbBounds.X)
               {
                 // Element lies before the thumb, so the gap is from the element's far edge to the
                 // thumb's near edge.
-                distance = Math.Abs(elementOffset.TopRight.X - thumbOffset.TopLeft.X);
+                distance = Math.Abs(elementBounds.TopRight.X - thumbBounds.TopLeft.X);
               }
               else
               {
-                distance = Math.Abs(elementOffset.TopLeft.X - thumbOffset.TopRight.X);
+                distance = Math.Abs(elementBounds.TopLeft.X - thumbBounds.TopRight.X);
               }
             }
             else
             {
-              if (elementOffset.Y < thumbOffset.Y)
+              if (elementBounds.Y < thumbBounds.Y)
               {
-                distance = Math.Abs(elementOffset.BottomLeft.Y - thumbOffset.TopLeft.Y);
+                distance = Math.Abs(elementBounds.BottomLeft.Y - thumbBounds.TopLeft.Y);
               }
               else
               {
-                distance = Math.Abs(elementOffset.TopLeft.Y - thumbOffset.BottomLeft.Y);
+                distance = Math.Abs(elementBounds.TopLeft.Y - thumbBounds.BottomLeft.Y);
               }
             }
 
