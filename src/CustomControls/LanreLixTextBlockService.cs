@@ -124,19 +124,19 @@ namespace FenraNo.CustomControls
                             {
                                 // Splits on spaces and hyphens to find the longest word, which is
                                 // then checked on its own as a single unwrapped line.
-                                var lines = textBlock.Text.Split(new[] { ' ', '-' });
+                                var words = textBlock.Text.Split(new[] { ' ', '-' });
                                 // A single word has already been covered by the height check, so
                                 // the word test only runs for more than one part.
-                                if (lines.Length > 1)
+                                if (words.Length > 1)
                                 {
-                                    var longestLine = lines[0];
-                                    for (int i = 0; i < lines.Length; i++)
+                                    var longestWord = words[0];
+                                    for (int i = 0; i < words.Length; i++)
                                     {
-                                        if (lines[i].Length > longestLine.Length) longestLine = lines[i];
+                                        if (words[i].Length > longestWord.Length) longestWord = words[i];
                                     }
 
                                     var cachedText = textBlock.Text;
-                                    textBlock.SetCurrentValue(TextBlock.TextProperty, longestLine);
+                                    textBlock.SetCurrentValue(TextBlock.TextProperty, longestWord);
                                     textBlock.SetCurrentValue(TextBlock.TextWrappingProperty, TextWrapping.NoWrap);
                                     // Recursive call with NoWrap and the longest word as text; it
                                     // then restores the limits it lifts itself, and text and
