@@ -54,22 +54,22 @@ namespace FenraNo.CustomControls
           UIElement parentElement = VisualTreeHelper.GetParent(element) as UIElement;
 
           bool preventVisualEnabledStacking = (bool)element.GetValue(LanreLixFrameworkElementService.PreventVisualEnabledStackingProperty);
-          bool isDisabled = false;
+          bool appliesDisabledOpacity = false;
           // Dims if the visual parent is enabled, or if stacking prevention is off. A disabled
           // parent with prevention on leaves the opacity alone, so parent and child dimming do not
           // multiply.
           if ((parentElement != null && parentElement.IsEnabled) || !preventVisualEnabledStacking)
           {
-            isDisabled = true;
+            appliesDisabledOpacity = true;
           }
           // A ContentPresenter parent with prevention on always suppresses dimming, even when that
           // presenter is enabled.
           if (parentElement != null && parentElement is ContentPresenter && (bool)parentElement.GetValue(LanreLixFrameworkElementService.PreventVisualEnabledStackingProperty))
           {
-            isDisabled = false;
+            appliesDisabledOpacity = false;
           }
 
-          if (isDisabled)
+          if (appliesDisabledOpacity)
           {
             element._oldOpacity = value;
             value = element.DisabledOpacity;
@@ -81,7 +81,7 @@ namespace FenraNo.CustomControls
           // unchanged.
           if (element._oldOpacity != null)
           {
-            value = (double)element._oldOpacity.Value;
+            value = element._oldOpacity.Value;
             element._oldOpacity = null;
           }
         }
