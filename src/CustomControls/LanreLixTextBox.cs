@@ -400,19 +400,19 @@ namespace FenraNo.CustomControls
     protected override void OnPreviewKeyUp(KeyEventArgs e)
     {
       base.OnPreviewKeyUp(e);
-      bool doOnTextContained = false;
+      bool raisesCommand = false;
 
       if (!this.AcceptsReturn)
       {
-        doOnTextContained = (e.Key == Key.Return || e.Key == Key.Return);
+        raisesCommand = (e.Key == Key.Return || e.Key == Key.Return);
       }
       else
       {
-        doOnTextContained = ((e.Key == Key.Return || e.Key == Key.Return)
+        raisesCommand = ((e.Key == Key.Return || e.Key == Key.Return)
           && Keyboard.Modifiers.HasFlag(ModifierKeys.Control));
       }
 
-      if (doOnTextContained)
+      if (raisesCommand)
       {
         RaiseCommand();
       }
