@@ -429,7 +429,7 @@ namespace FenraNo.CustomControls
     {
       IsDockedProperty = DependencyProperty.Register("IsDocked", typeof(bool), typeof(LanreLixSidePanelWindow), new FrameworkPropertyMetadata(false, IsDockedPropertyChanged));
 
-      CanDockProperty = DependencyProperty.Register("CanDock", typeof(bool), typeof(LanreLixSidePanelWindow), new FrameworkPropertyMetadata((bool)true));
+      CanDockProperty = DependencyProperty.Register("CanDock", typeof(bool), typeof(LanreLixSidePanelWindow), new FrameworkPropertyMetadata(true));
 
       FloatingLocationProperty = DependencyProperty.Register("FloatingLocation", typeof(Point?), typeof(LanreLixSidePanelWindow), new FrameworkPropertyMetadata(null, FloatingLocationPropertyChanged));
 
@@ -787,10 +787,10 @@ namespace FenraNo.CustomControls
       // and both highlight flags are then cleared.
       if (Mouse.LeftButton == MouseButtonState.Released)
       {
-        var matchingDropElementsUnderThis = GetDropElementsUnderThisWindow();
-        if (matchingDropElementsUnderThis != null)
+        var dropElementsUnderThis = GetDropElementsUnderThisWindow();
+        if (dropElementsUnderThis != null)
         {
-          foreach (var element in matchingDropElementsUnderThis)
+          foreach (var element in dropElementsUnderThis)
           {
             if (IsMatchingDropElement(element))
             {
@@ -851,7 +851,7 @@ namespace FenraNo.CustomControls
       {
         // Background priority lets layout and input finish before the resize. The flag keeps to
         // one pending update at a time.
-        this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() => UpdateSize(true)));
+        this.Dispatcher.BeginInvoke(_updateSizePriority, (Action)(() => UpdateSize(true)));
         _isUpdateSizeQueued = true;
       }
     }
