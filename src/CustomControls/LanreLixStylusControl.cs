@@ -117,23 +117,23 @@ namespace FenraNo.CustomControls {
             // implementation.
             if (e.Property == TargetElementProperty) {
                 // removal of handlers from previous targetElement
-                FrameworkElement oldME = e.OldValue as FrameworkElement;
+                FrameworkElement oldTargetElement = e.OldValue as FrameworkElement;
 
                 // Handlers are detached from the old element first so that, after a switch, a
                 // former target no longer raises events on this control and its events are not
                 // forwarded twice.
-                if (oldME != null) {
-                    oldME.StylusMove -= TargetElement_StylusMove;
-                    oldME.StylusInAirMove -= TargetElement_StylusInAirMove;
-                    oldME.StylusButtonDown -= TargetElement_StylusButtonDown;
-                    oldME.StylusButtonUp -= TargetElement_StylusButtonUp;
-                    oldME.StylusDown -= TargetElement_StylusDown;
-                    oldME.StylusUp -= TargetElement_StylusUp;
-                    oldME.StylusSystemGesture -= TargetElement_SylusSystemGesture;
-                    oldME.StylusOutOfRange -= TargetElement_StylusOutOfRange;
-                    oldME.StylusInRange -= TargetElement_StylusInRange;
-                    oldME.StylusEnter -= TargetElement_StylusEnter;
-                    oldME.StylusLeave -= TargetElement_StylusLeave;
+                if (oldTargetElement != null) {
+                    oldTargetElement.StylusMove -= TargetElement_StylusMove;
+                    oldTargetElement.StylusInAirMove -= TargetElement_StylusInAirMove;
+                    oldTargetElement.StylusButtonDown -= TargetElement_StylusButtonDown;
+                    oldTargetElement.StylusButtonUp -= TargetElement_StylusButtonUp;
+                    oldTargetElement.StylusDown -= TargetElement_StylusDown;
+                    oldTargetElement.StylusUp -= TargetElement_StylusUp;
+                    oldTargetElement.StylusSystemGesture -= TargetElement_SylusSystemGesture;
+                    oldTargetElement.StylusOutOfRange -= TargetElement_StylusOutOfRange;
+                    oldTargetElement.StylusInRange -= TargetElement_StylusInRange;
+                    oldTargetElement.StylusEnter -= TargetElement_StylusEnter;
+                    oldTargetElement.StylusLeave -= TargetElement_StylusLeave;
                 }
 
                 // registration of handlers for new targetElement
@@ -158,10 +158,8 @@ namespace FenraNo.CustomControls {
         /// <summary>Inhalt als Bezeichner ausgeben</summary>
         /// <returns>Informationen zur Instanz</returns>
         public override string ToString() {
-            string result;
             // A null TargetElement concatenates as an empty string, giving "LanreLixStylusControl @ ".
-            result = "LanreLixStylusControl @ " + TargetElement;
-            return result;
+            return "LanreLixStylusControl @ " + TargetElement;
         }
         #endregion
 
