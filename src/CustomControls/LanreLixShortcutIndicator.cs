@@ -110,8 +110,7 @@ namespace FenraNo.CustomControls
                 if (modifier == ModifierKeys.None) continue;
                 if (modifiers.HasFlag(modifier))
                 {
-                    var modifierText = GetModifierText(modifier);
-                    texts.Add(modifierText);
+                    texts.Add(GetModifierText(modifier));
                 }
             }
             return texts;
@@ -123,8 +122,7 @@ namespace FenraNo.CustomControls
             string resolvingString = "IDS_" + typeof(ModifierKeys).Name + "_" + modifier.ToString();
             // The untranslated enum name is passed as the fallback text, e.g. "Alt" for the
             // resource key "IDS_ModifierKeys_Alt".
-            string translation = LanreLixLanguageManager.TranslateString(resolvingString, modifier.ToString());
-            return translation;
+            return LanreLixLanguageManager.TranslateString(resolvingString, modifier.ToString());
         }
 
         private string GetKeyText(Key key)
