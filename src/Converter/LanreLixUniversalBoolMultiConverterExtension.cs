@@ -61,7 +61,7 @@ namespace FenraNo.Converter
     /// </summary>
     private bool GetBool(object[] values, Func<bool, bool, bool> comparator, bool invertResult)
     {
-      bool returnType = false;
+      bool result = false;
       if (values != null && comparator != null)
       {
         bool tempValue = false;
@@ -88,9 +88,9 @@ namespace FenraNo.Converter
           tempValue = !tempValue;
         }
 
-        returnType = tempValue;
+        result = tempValue;
       }
-      return returnType;
+      return result;
     }
 
     #endregion Methods
@@ -112,38 +112,38 @@ namespace FenraNo.Converter
     /// </summary>
     public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
     {
-      object returnType = DependencyProperty.UnsetValue;
+      object result = DependencyProperty.UnsetValue;
       if (values != null)
       {
         switch (CurrentBoolMultiConverterMode)
         {
           case BoolMultiConverterMode.OR:
-            returnType = GetBool(values, ORComparator, false);
+            result = GetBool(values, ORComparator, false);
             break;
 
           case BoolMultiConverterMode.NOR:
-            returnType = GetBool(values, ORComparator, true);
+            result = GetBool(values, ORComparator, true);
             break;
 
           case BoolMultiConverterMode.AND:
-            returnType = GetBool(values, ANDComparator, false);
+            result = GetBool(values, ANDComparator, false);
             break;
 
           case BoolMultiConverterMode.NAND:
-            returnType = GetBool(values, ANDComparator, true);
+            result = GetBool(values, ANDComparator, true);
             break;
 
           case BoolMultiConverterMode.XOR:
-            returnType = GetBool(values, XORComparator, false);
+            result = GetBool(values, XORComparator, false);
             break;
 
           case BoolMultiConverterMode.XNOR:
-            returnType = GetBool(values, XORComparator, true);
+            result = GetBool(values, XORComparator, true);
             break;
         }
       }
 
-      return returnType;
+      return result;
     }
 
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

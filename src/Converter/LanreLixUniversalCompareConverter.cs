@@ -50,7 +50,7 @@ namespace FenraNo.Converter
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
       // Returns false when either side is missing or NaN, or when the mode has no case.
-      object returnType = false;
+      object result = false;
       double leftValue = double.NaN;
       double rightValue = double.NaN;
       if (value != null)
@@ -70,24 +70,24 @@ namespace FenraNo.Converter
         switch(CurrentCompareMode)
         {
           case CompareMode.LesserThan:
-            returnType = leftValue < rightValue;
+            result = leftValue < rightValue;
             break;
           
           case CompareMode.GreaterThan:
-            returnType = leftValue > rightValue;
+            result = leftValue > rightValue;
             break;
           
           case CompareMode.LesserThanEqual:
-            returnType = leftValue <= rightValue;
+            result = leftValue <= rightValue;
             break;
           
           case CompareMode.GreaterThanEqual:
-            returnType = leftValue >= rightValue;
+            result = leftValue >= rightValue;
             break;
         }
       }
 
-      return returnType;
+      return result;
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -39,25 +39,25 @@ namespace FenraNo.Converter
     /// </summary>
     private bool IsNumber(object value)
     {
-      bool returnType = false;
+      bool isNumber = false;
       if(value!=null)
       {
         // Float, Decimal, Byte and SByte are not listed here. They only pass through the TryParse
         // branch, and Sum and the other helpers then return UnsetValue for them.
         if (value is Int16 || value is Int32 || value is Int64 || value is Double || value is UInt16 || value is UInt32 || value is UInt64)
         {
-          returnType = true;
+          isNumber = true;
         }
         else
         {
           double tempValue;
           if (double.TryParse(value.ToString(), out tempValue))
           {
-            returnType = true;
+            isNumber = true;
           }
         }
       }
-      return returnType;
+      return isNumber;
     }
 
     /// <summary>
@@ -66,37 +66,37 @@ namespace FenraNo.Converter
     /// </summary>
     private object Sum(object leftOperand, double rightOperand)
     {
-      object returnType = DependencyProperty.UnsetValue;
+      object result = DependencyProperty.UnsetValue;
       if (leftOperand is Int16)
       {
-        returnType = (Int16)leftOperand + rightOperand;
+        result = (Int16)leftOperand + rightOperand;
       }
       else if (leftOperand is Int32)
       {
-        returnType = (Int32)leftOperand + rightOperand;
+        result = (Int32)leftOperand + rightOperand;
       }
       else if (leftOperand is Int64)
       {
-        returnType = (Int64)leftOperand + rightOperand;
+        result = (Int64)leftOperand + rightOperand;
       }
       else if (leftOperand is UInt16)
       {
-        returnType = (UInt16)leftOperand + rightOperand;
+        result = (UInt16)leftOperand + rightOperand;
       }
       else if (leftOperand is UInt32)
       {
-        returnType = (UInt32)leftOperand + rightOperand;
+        result = (UInt32)leftOperand + rightOperand;
       }
       else if (leftOperand is UInt64)
       {
-        returnType = (UInt64)leftOperand + rightOperand;
+        result = (UInt64)leftOperand + rightOperand;
       }
       else if (leftOperand is Double)
       {
-        returnType = (Double)leftOperand + rightOperand;
+        result = (Double)leftOperand + rightOperand;
       }
 
-      return returnType;
+      return result;
     }
 
     /// <summary>
@@ -104,37 +104,37 @@ namespace FenraNo.Converter
     /// </summary>
     private object Subtract(object leftOperand, double rightOperand)
     {
-      object returnType = DependencyProperty.UnsetValue;
+      object result = DependencyProperty.UnsetValue;
       if (leftOperand is Int16)
       {
-        returnType = (Int16)leftOperand - rightOperand;
+        result = (Int16)leftOperand - rightOperand;
       }
       else if (leftOperand is Int32)
       {
-        returnType = (Int32)leftOperand - rightOperand;
+        result = (Int32)leftOperand - rightOperand;
       }
       else if (leftOperand is Int64)
       {
-        returnType = (Int64)leftOperand - rightOperand;
+        result = (Int64)leftOperand - rightOperand;
       }
       else if (leftOperand is UInt16)
       {
-        returnType = (UInt16)leftOperand - rightOperand;
+        result = (UInt16)leftOperand - rightOperand;
       }
       else if (leftOperand is UInt32)
       {
-        returnType = (UInt32)leftOperand - rightOperand;
+        result = (UInt32)leftOperand - rightOperand;
       }
       else if (leftOperand is UInt64)
       {
-        returnType = (UInt64)leftOperand - rightOperand;
+        result = (UInt64)leftOperand - rightOperand;
       }
       else if (leftOperand is Double)
       {
-        returnType = (Double)leftOperand - rightOperand;
+        result = (Double)leftOperand - rightOperand;
       }
 
-      return returnType;
+      return result;
     }
 
     /// <summary>
@@ -142,37 +142,37 @@ namespace FenraNo.Converter
     /// </summary>
     private object Multiply(object leftOperand, double rightOperand)
     {
-      object returnType = DependencyProperty.UnsetValue;
+      object result = DependencyProperty.UnsetValue;
       if (leftOperand is Int16)
       {
-        returnType = (Int16)leftOperand * rightOperand;
+        result = (Int16)leftOperand * rightOperand;
       }
       else if (leftOperand is Int32)
       {
-        returnType = (Int32)leftOperand * rightOperand;
+        result = (Int32)leftOperand * rightOperand;
       }
       else if (leftOperand is Int64)
       {
-        returnType = (Int64)leftOperand * rightOperand;
+        result = (Int64)leftOperand * rightOperand;
       }
       else if (leftOperand is UInt16)
       {
-        returnType = (UInt16)leftOperand * rightOperand;
+        result = (UInt16)leftOperand * rightOperand;
       }
       else if (leftOperand is UInt32)
       {
-        returnType = (UInt32)leftOperand * rightOperand;
+        result = (UInt32)leftOperand * rightOperand;
       }
       else if (leftOperand is UInt64)
       {
-        returnType = (UInt64)leftOperand * rightOperand;
+        result = (UInt64)leftOperand * rightOperand;
       }
       else if (leftOperand is Double)
       {
-        returnType = (Double)leftOperand * rightOperand;
+        result = (Double)leftOperand * rightOperand;
       }
 
-      return returnType;
+      return result;
     }
 
     /// <summary>
@@ -181,37 +181,37 @@ namespace FenraNo.Converter
     /// </summary>
     private object Divide(object leftOperand, double rightOperand)
     {
-      object returnType = DependencyProperty.UnsetValue;
+      object result = DependencyProperty.UnsetValue;
       if (leftOperand is Int16)
       {
-        returnType = (Int16)leftOperand / rightOperand;
+        result = (Int16)leftOperand / rightOperand;
       }
       else if (leftOperand is Int32)
       {
-        returnType = (Int32)leftOperand / rightOperand;
+        result = (Int32)leftOperand / rightOperand;
       }
       else if (leftOperand is Int64)
       {
-        returnType = (Int64)leftOperand / rightOperand;
+        result = (Int64)leftOperand / rightOperand;
       }
       else if (leftOperand is UInt16)
       {
-        returnType = (UInt16)leftOperand / rightOperand;
+        result = (UInt16)leftOperand / rightOperand;
       }
       else if (leftOperand is UInt32)
       {
-        returnType = (UInt32)leftOperand / rightOperand;
+        result = (UInt32)leftOperand / rightOperand;
       }
       else if (leftOperand is UInt64)
       {
-        returnType = (UInt64)leftOperand / rightOperand;
+        result = (UInt64)leftOperand / rightOperand;
       }
       else if (leftOperand is Double)
       {
-        returnType = (Double)leftOperand / rightOperand;
+        result = (Double)leftOperand / rightOperand;
       }
 
-      return returnType;
+      return result;
     }
 
     #endregion Methods
@@ -233,7 +233,7 @@ namespace FenraNo.Converter
     /// </summary>
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-      object returnType = DependencyProperty.UnsetValue;
+      object result = DependencyProperty.UnsetValue;
       //replace . with the current decimal separator for optimal converting of numbers
       if (parameter != null && !(value is Thickness))
       {
@@ -281,7 +281,7 @@ namespace FenraNo.Converter
             break;
         }
 
-        returnType = leftOperand;
+        result = leftOperand;
       }
       else if (IsNumber(value) && IsNumber(parameter))
       {
@@ -291,24 +291,24 @@ namespace FenraNo.Converter
         switch (CurrentMathOperator)
         {
           case SiEMathOperator.Addition:
-            returnType = Sum(value, rightOperand);
+            result = Sum(value, rightOperand);
             break;
 
           case SiEMathOperator.Subtraction:
-            returnType = Subtract(value, rightOperand);
+            result = Subtract(value, rightOperand);
             break;
 
           case SiEMathOperator.Division:
-            returnType = Divide(value, rightOperand);
+            result = Divide(value, rightOperand);
             break;
 
           case SiEMathOperator.Multiplication:
-            returnType = Multiply(value, rightOperand);
+            result = Multiply(value, rightOperand);
             break;
         }
       }
 
-      return returnType;
+      return result;
     }
 
     /// <summary>
@@ -317,7 +317,7 @@ namespace FenraNo.Converter
     /// </summary>
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
-      object returnType = DependencyProperty.UnsetValue;
+      object result = DependencyProperty.UnsetValue;
       if (value is Thickness)
       {
         ThicknessConverter thicknessConverter = new ThicknessConverter();
@@ -354,7 +354,7 @@ namespace FenraNo.Converter
             break;
         }
 
-        returnType = leftOperand;
+        result = leftOperand;
       }
       else if (IsNumber(value) && IsNumber(parameter))
       {
@@ -364,23 +364,23 @@ namespace FenraNo.Converter
         switch (CurrentMathOperator)
         {
           case SiEMathOperator.Addition:
-            returnType = Subtract(value, rightOperand);
+            result = Subtract(value, rightOperand);
             break;
 
           case SiEMathOperator.Subtraction:
-            returnType = Sum(value, rightOperand);
+            result = Sum(value, rightOperand);
             break;
 
           case SiEMathOperator.Division:
-            returnType = Multiply(value, rightOperand);
+            result = Multiply(value, rightOperand);
             break;
 
           case SiEMathOperator.Multiplication:
-            returnType = Divide(value, rightOperand);
+            result = Divide(value, rightOperand);
             break;
         }
       }
-      return returnType;
+      return result;
     }
 
     #endregion IValueConverter

@@ -237,67 +237,67 @@ namespace FenraNo.Converter
     /// </summary>
     public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
     {
-      object returnType = DependencyProperty.UnsetValue;
+      object result = DependencyProperty.UnsetValue;
       if (values != null)
       {
         switch (CurrentVisibilityMultiConverterMode)
         {
           case VisibilityMultiConverterMode.BoolToVisibilityANDOR:
-            returnType = GetBoolToVisibility(values, ANDORComparator, parameter, false);
+            result = GetBoolToVisibility(values, ANDORComparator, parameter, false);
             break;
 
           case VisibilityMultiConverterMode.BoolToVisibilityOR:
-            returnType = GetBoolToVisibility(values, ORComparator, parameter, false);
+            result = GetBoolToVisibility(values, ORComparator, parameter, false);
             break;
 
           case VisibilityMultiConverterMode.BoolToVisibilityNOR:
-            returnType = GetBoolToVisibility(values, ORComparator, parameter, true);
+            result = GetBoolToVisibility(values, ORComparator, parameter, true);
             break;
 
           case VisibilityMultiConverterMode.BoolToVisibilityXOR:
-            returnType = GetBoolToVisibility(values, XORComparator, parameter, false);
+            result = GetBoolToVisibility(values, XORComparator, parameter, false);
             break;
 
           case VisibilityMultiConverterMode.BoolToVisibilityXNOR:
-            returnType = GetBoolToVisibility(values, XORComparator, parameter, true);
+            result = GetBoolToVisibility(values, XORComparator, parameter, true);
             break;
 
           case VisibilityMultiConverterMode.BoolToVisibilityAND:
-            returnType = GetBoolToVisibility(values, ANDComparator, parameter, false);
+            result = GetBoolToVisibility(values, ANDComparator, parameter, false);
             break;
 
           case VisibilityMultiConverterMode.BoolToVisibilityNAND:
-            returnType = GetBoolToVisibility(values, ANDComparator, parameter, true);
+            result = GetBoolToVisibility(values, ANDComparator, parameter, true);
             break;
 
           case VisibilityMultiConverterMode.VisibilityToBoolOR:
-            returnType = GetVisibilityToBool(values, ORComparator, parameter, false);
+            result = GetVisibilityToBool(values, ORComparator, parameter, false);
             break;
 
           case VisibilityMultiConverterMode.VisibilityToBoolNOR:
-            returnType = GetVisibilityToBool(values, ORComparator, parameter, true);
+            result = GetVisibilityToBool(values, ORComparator, parameter, true);
             break;
 
           case VisibilityMultiConverterMode.VisibilityToBoolXOR:
-            returnType = GetVisibilityToBool(values, XORComparator, parameter, false);
+            result = GetVisibilityToBool(values, XORComparator, parameter, false);
             break;
 
           case VisibilityMultiConverterMode.VisibilityToBoolXNOR:
-            returnType = GetVisibilityToBool(values, XORComparator, parameter, true);
+            result = GetVisibilityToBool(values, XORComparator, parameter, true);
             break;
 
           case VisibilityMultiConverterMode.VisibilityToBoolAND:
-            returnType = GetVisibilityToBool(values, ANDComparator, parameter, false);
+            result = GetVisibilityToBool(values, ANDComparator, parameter, false);
             break;
 
           case VisibilityMultiConverterMode.VisibilityToBoolNAND:
-            returnType = GetVisibilityToBool(values, ANDComparator, parameter, true);
+            result = GetVisibilityToBool(values, ANDComparator, parameter, true);
             break;
         }
 
       }
 
-      return returnType;
+      return result;
 
     }
 
