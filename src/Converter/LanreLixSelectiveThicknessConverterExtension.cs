@@ -91,12 +91,12 @@ namespace FenraNo.Converter
         /// </summary>
         private double GetThicknessValue(IEnumerable<Thickness> inputThicknesses, SiEThicknessValue thicknessValue, SiEMathOperator mathOperator)
         {
-            bool initialValueFetched = true;
+            bool isFirst = true;
             double result = 0;
 
             foreach (var inputThickness in inputThicknesses)
             {
-                if (initialValueFetched)
+                if (isFirst)
                 {
                     result = GetThicknessValue(inputThickness, thicknessValue);
                 }
@@ -122,7 +122,7 @@ namespace FenraNo.Converter
                             break;
                     }
                 }
-                initialValueFetched = false;
+                isFirst = false;
             }
             return result;
         }
