@@ -37,7 +37,7 @@ namespace FenraNo.Converter
                 // are incomplete.
                 if(values[0] != null && values[0] != DependencyProperty.UnsetValue && values[1] != null && values[1] != DependencyProperty.UnsetValue && values[2] != null && values[2] != DependencyProperty.UnsetValue)
                 {
-                    bool visibility = (bool)values[0];
+                    bool showTitle = (bool)values[0];
                     string title = values[1] as string;
                     string automationId = values[2].ToString();
 
@@ -46,10 +46,10 @@ namespace FenraNo.Converter
                     string helpString = LanreLixLanguageManager.TranslateString(string.Format("IDS_{0}_HelpToolTip",automationId), null);
 
                     // With no help text and the title hidden, no tooltip value is produced.
-                    if(!helpString.IsNullOrEmpty() || visibility)
+                    if(!helpString.IsNullOrEmpty() || showTitle)
                     {
                         StringBuilder sb = new StringBuilder();
-                        if(visibility)
+                        if(showTitle)
                         {
                             sb.Append(title);
                         }
@@ -57,7 +57,7 @@ namespace FenraNo.Converter
                         {
                             // When both are present the text is the title, a colon, a line break,
                             // then the help text.
-                            if(visibility)
+                            if(showTitle)
                             {
                                 sb.Append(":");
                                 sb.AppendLine("");
