@@ -34,20 +34,20 @@ namespace FenraNo.Converter
         {
             object convertedValue = DependencyProperty.UnsetValue;
 
-            var iaidProv = value as SiIAutomationIdProvider;
+            var provider = value as SiIAutomationIdProvider;
 
-            if (iaidProv == null)
+            if (provider == null)
             {
                 var fe = value as FrameworkElement;
                 if (fe != null)
                 {
-                    iaidProv = fe.DataContext as SiIAutomationIdProvider;
+                    provider = fe.DataContext as SiIAutomationIdProvider;
                 }
             }
 
-            if (iaidProv != null)
+            if (provider != null)
             {
-                convertedValue = iaidProv.AutomationId;
+                convertedValue = provider.AutomationId;
             }
 
             return convertedValue;
