@@ -24,10 +24,10 @@ namespace FenraNo.Markup
 
     public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
-      var khString = value as string;
+      var text = value as string;
       // Collapsed, not Hidden, so empty text takes no layout space. Non-string values also
       // collapse, while whitespace stays visible.
-      return string.IsNullOrEmpty(khString) ? Visibility.Collapsed : Visibility.Visible;
+      return string.IsNullOrEmpty(text) ? Visibility.Collapsed : Visibility.Visible;
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
