@@ -21,8 +21,8 @@ namespace FenraNo.Markup
         /// Filled by the Pattern setter and copied per conversion. They are not cleared when
         /// Pattern is set again.
         /// </summary>
-        private double[] _numArray = new double[4];
-        private string[] _stringArray = new string[4];
+        private double[] _lengths = new double[4];
+        private string[] _names = new string[4];
 
         public LanreLixToThicknessConverter()
         {}
@@ -45,28 +45,28 @@ namespace FenraNo.Markup
                 {
                     value = "0";
                 }
-                string[] strArray = value.Split(new char[] { ',' });
+                string[] entries = value.Split(new char[] { ',' });
                 int index = 0;
                 while (true)
                 {
-                    if (index >= strArray.Length)
+                    if (index >= entries.Length)
                         break;
                     if (index < 4)
                     {
-                        string str = strArray[index];
+                        string entry = entries[index];
 
                         // An empty entry, as in "1,,3,4", leaves that slot as it already was.
-                        if (str.Length != 0)
+                        if (entry.Length != 0)
                         {
-                            char ch = str[0];
-                            if ((ch == '.' || char.IsDigit(ch)) || str.ToLowerInvariant() == "auto")
+                            char ch = entry[0];
+                            if ((ch == '.' || char.IsDigit(ch)) || entry.ToLowerInvariant() == "auto")
                             {
-                                _numArray[index] = (double)_lengthConverter.ConvertFrom(null, CultureInfo.InvariantCulture, str);
+                                _lengths[index] = (double)_lengthConverter.ConvertFrom(null, CultureInfo.InvariantCulture, entry);
                             }
                             else
                             {
-                                _stringArray[index] = str;
-                                _numArray[index] = double.NaN;
+                                _names[index] = entry;
+                                _lengths[index] = double.NaN;
                             }
                         }
                     }
@@ -85,14 +85,14 @@ namespace FenraNo.Markup
                 switch (index)
                 {
                     case 1:
-                        _numArray[3] = _numArray[2] = _numArray[1] = _numArray[0];
-                        _stringArray[3] = _stringArray[2] = _stringArray[1] = _stringArray[0];
+                        _lengths[3] = _lengths[2] = _lengths[1] = _lengths[0];
+                        _names[3] = _names[2] = _names[1] = _names[0];
                         break;
                     case 2:
-                        _numArray[2] = _numArray[0];
-                        _numArray[3] = _numArray[1];
-                        _stringArray[2] = _stringArray[0];
-                        _stringArray[3] = _stringArray[1];
+                        _lengths[2] = _lengths[0];
+                        _lengths[3] = _lengths[1];
+                        _names[2] = _names[0];
+                        _names[3] = _names[1];
                         break;
                     case 4:
                         break;
@@ -125,13 +125,13 @@ namespace FenraNo.Markup
         private object CreateThickness(string[] names, double[] values)
         {
             // Works on a copy so the substituted values never overwrite the parsed pattern.
-            var d = (double[])_numArray.Clone();
+            var d = (double[])_lengths.Clone();
 
             for(int x = 0; x < names.Length; x++) {
                 string name = names[x];
                 for(int y = 0; y < 4; y++) {
                     // A name may fill several sides. A name the source does not supply stays NaN.
-                    if (name == _stringArray[y]) d[y] = values[x];
+                    if (name == _names[y]) d[y] = values[x];
 
                 }
             }
