@@ -552,16 +552,16 @@ public class LanreLixPointTransformBinding : LanreLixBindingBaseOld {
                var target = _targetObject.GetVisualOf() as Visual;
                // ReSharper disable once InvertIf
                if (target != null) {
-                     object adornedElement = SourceElement;
-                     if (adornedElement != null) {
+                     object sourceObject = SourceElement;
+                     if (sourceObject != null) {
                            // The attribute lookup is cached per source type and only redone when
                            // the source object changes.
-                           if (adornedElement != _lastSourceObject) {
+                           if (sourceObject != _lastSourceObject) {
                                  _sourceAttribute = SiETranformBindingSourceVisual.Default;
-                                 var att = (LanreLixTranformBindingSourceVisualAttribute)Attribute.GetCustomAttribute(adornedElement.GetType(), typeof(LanreLixTranformBindingSourceVisualAttribute));
+                                 var att = (LanreLixTranformBindingSourceVisualAttribute)Attribute.GetCustomAttribute(sourceObject.GetType(), typeof(LanreLixTranformBindingSourceVisualAttribute));
                                  if (att != null) _sourceAttribute = att.TranformBindingSourceVisual;
 
-                                 _lastSourceObject = adornedElement;
+                                 _lastSourceObject = sourceObject;
                            }
                            switch (_sourceAttribute) {
                                  case SiETranformBindingSourceVisual.RootVisual: {
@@ -576,7 +576,7 @@ public class LanreLixPointTransformBinding : LanreLixBindingBaseOld {
                                        break;
                                  }
                                  default: {
-                                       var source = adornedElement.GetVisualOf() as Visual;
+                                       var source = sourceObject.GetVisualOf() as Visual;
                                        // ReSharper disable once UseNullPropagation
                                        if (source != null && source.FindCommonVisualAncestor(target) != null) {
                                              transform = source.TransformToVisual(target);
