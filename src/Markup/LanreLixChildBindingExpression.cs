@@ -86,8 +86,8 @@ namespace FenraNo.Markup
 
       protected override BindingBase CreateBinding(object targetObject, object targetProperty, IServiceProvider serviceProvider)
       {
-         var ctrl1 = Source as FrameworkElement;
-         if (Source != null && ctrl1 == null)
+         var sourceElement = Source as FrameworkElement;
+         if (Source != null && sourceElement == null)
             throw new InvalidOperationException(string.Format("Source '{0}' is not a FrameworkElement", Source));
 
          // A null target passes this check but then reaches the expression as a null control.
