@@ -26,9 +26,9 @@ namespace FenraNo.Markup
          var bindingBase = items as BindingBase;
          if (bindingBase == null)
          {
-            var x = items as MarkupExtension;
-            if (x != null)
-               items = x.ProvideValue(serviceProvider);
+            var extension = items as MarkupExtension;
+            if (extension != null)
+               items = extension.ProvideValue(serviceProvider);
             if (items == null)
                throw new NullReferenceException(string.Format("{0}: Items is Null", GetType().FullName));
          }
