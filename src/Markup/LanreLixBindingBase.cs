@@ -230,10 +230,9 @@ namespace FenraNo.Markup
       // extension object itself.
       if (targetProperty is DependencyProperty && targetObject is DependencyObject)
       {
-        var reourceBinding = CreateBinding(targetObject, targetProperty, serviceProvider);
         // ProvideValue on the binding attaches it and yields the expression for the target
         // property.
-        return reourceBinding.ProvideValue(serviceProvider);
+        return CreateBinding(targetObject, targetProperty, serviceProvider).ProvideValue(serviceProvider);
       }
       return this;
     }

@@ -133,8 +133,7 @@ namespace FenraNo.Markup
 
             // An array CompareValue means "true if the value equals any element"; for example
             // CompareValue {1,2} with value 2 gives TrueValue.
-            bool targetIsArray = (cmpV is Array);
-            if (targetIsArray)
+            if (cmpV is Array)
             {
                 foreach (object o in ((Array)cmpV))
                 {

@@ -384,17 +384,14 @@ namespace FenraNo.Markup
         // TypeInTargetAssembly never gets translated.
         if(skey.StartsWith("IDS", StringComparison.OrdinalIgnoreCase))
         {
-          string tkey = LanreLixLanguageManager.TranslateString(skey, null);
-          return tkey;
+          return LanreLixLanguageManager.TranslateString(skey, null);
         }
       }
       // With a context, the lookup follows the sources captured at parse time. Without one, only
       // application-level resources are searched.
-      object result = _resourceContext != null
+      return _resourceContext != null
         ? _resourceContext.TryFindResource(key)
         : Application.Current.TryFindResource(key);
-
-      return result;
     }
 
     /// <summary>

@@ -39,9 +39,7 @@ namespace FenraNo.Markup
             /// </summary>
             void elementBinding_ElementChanged(object sender, LanreLixObjectChangedEventArgs<DependencyObject> args)
             {
-                var element = args.NewElement as IInputElement;
-
-                Target = element;
+                Target = args.NewElement as IInputElement;
             }
 
             /// <summary>

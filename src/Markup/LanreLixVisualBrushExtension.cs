@@ -119,14 +119,12 @@ namespace FenraNo.Markup
       {
         // The rectangle always starts at 0,0. For example, a RenderSize of 120 x 40 gives Viewbox
         // (0, 0, 120, 40).
-        var rect = new Rect(_targetUie.RenderSize);
-        _brush.Viewbox = rect;
+        _brush.Viewbox = new Rect(_targetUie.RenderSize);
       }
 
       void OnSourceLayoutUpdated(object sender, EventArgs e)
       {
-        var rect = new Rect(_sourceUie.RenderSize);
-        _brush.Viewport = rect;
+        _brush.Viewport = new Rect(_sourceUie.RenderSize);
       }
 
     }
