@@ -80,8 +80,7 @@ namespace FenraNo.Converter
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Returning UnsetValue means nothing is written back to the source.
-            object convertBackValue = DependencyProperty.UnsetValue;
-            return convertBackValue;
+            return DependencyProperty.UnsetValue;
         }
 
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)

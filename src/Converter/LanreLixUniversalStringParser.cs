@@ -49,8 +49,7 @@ namespace FenraNo.Converter
 
             if (targetType == typeof (Color))
             {
-                var color = (Color)ColorConverter.ConvertFromString(val);
-                return color;
+                return (Color)ColorConverter.ConvertFromString(val);
             }
 
             // Only an exact Brush target matches; a SolidColorBrush target falls through to the
