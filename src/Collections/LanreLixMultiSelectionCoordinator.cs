@@ -324,10 +324,10 @@ namespace FenraNo.Collections
         {
             // The keyboard is polled at the time of the request, because the event data carries no
             // modifier state.
-            bool isCtrlKetDown = IsControlKeyDown();
+            bool isCtrlKeyDown = IsControlKeyDown();
             bool isShiftKeyDown = IsShiftKeyDown();
 
-            if (isCtrlKetDown || isShiftKeyDown)
+            if (isCtrlKeyDown || isShiftKeyDown)
             {
                 // Every item is told before the first selection change and again after the last
                 // one, so the items can treat the whole batch as one operation.
@@ -342,7 +342,7 @@ namespace FenraNo.Collections
                     var itemsInSelectionRegion = this.GetItemsBetween(previousActiveItem, newActiveItem);
 
                     //If ctrl is not pressed, mark all item that were selected before as unselected
-                    if (!isCtrlKetDown)
+                    if (!isCtrlKeyDown)
                     {
                         var flatItems = this.GetFlatItems();
                         var selectedItems = flatItems.Where(item => item.IsSelected);
@@ -367,7 +367,7 @@ namespace FenraNo.Collections
                         }
                     }
                 }
-                else if (isCtrlKetDown)
+                else if (isCtrlKeyDown)
                 {
                     //Swich the selection of the newly selected item
                     if (newActiveItem != null)
@@ -382,8 +382,7 @@ namespace FenraNo.Collections
             }
 
             // Reports true for any Ctrl or Shift press, even when no selection changed.
-            bool handled = isCtrlKetDown || isShiftKeyDown;
-            return handled;
+            return isCtrlKeyDown || isShiftKeyDown;
         }
 
 
