@@ -256,7 +256,7 @@ namespace FenraNo.Position
     public static readonly DependencyProperty ReadonlyProperty
         = DependencyProperty.Register(
     "Readonly", typeof(bool), typeof(LanreLixPositionAnchor),
-    new FrameworkPropertyMetadata((bool)false));
+    new FrameworkPropertyMetadata(false));
 
     /// <summary>
     /// If true, the key pattern and the position settings can not be changed.
@@ -287,7 +287,7 @@ namespace FenraNo.Position
     public static readonly DependencyProperty FixedProperty
         = DependencyProperty.Register(
     "Fixed", typeof(bool), typeof(LanreLixPositionAnchor),
-    new FrameworkPropertyMetadata((bool)false));
+    new FrameworkPropertyMetadata(false));
 
     /// <summary>
     /// If true, the anchor can not be removed or replaced in its collection. 
@@ -400,7 +400,7 @@ namespace FenraNo.Position
     /// </summary>
     private void FindDependencyPropertyDescriptors(IEnumerable<DependencyObject> parents)
     {
-      var depositObject = new List<DependencyObject>();
+      var nextParents = new List<DependencyObject>();
       foreach (var child in LanreLixVisualTreeTools.GetChildren(parents))
       {
         if (child != null)
@@ -413,16 +413,16 @@ namespace FenraNo.Position
           }
           else
           {
-            depositObject.Add(child);
+            nextParents.Add(child);
           }
         }
         else
-            depositObject.Add(child);
+            nextParents.Add(child);
       }
 
-      if (depositObject.Count > 0)
+      if (nextParents.Count > 0)
       {
-        FindDependencyPropertyDescriptors(depositObject);
+        FindDependencyPropertyDescriptors(nextParents);
       }
     }
 
@@ -483,22 +483,22 @@ namespace FenraNo.Position
         var newSelectionState = false;
         foreach (var pair in _selectedDescriptorList)
         {
-          bool equalSelected = false;
+          bool elementSelected = false;
           var value = pair.Value.GetValue(pair.Key);
           if (value != null)
           {
             if (value is bool)
             {
                 newSelectionState |= (bool)value;
-                equalSelected |= (bool) value;
+                elementSelected |= (bool) value;
             }
             else if (value is Nullable<bool> && ((Nullable<bool>)value).HasValue)
             {
                 newSelectionState |= ((Nullable<bool>)value).Value;
-                equalSelected |= ((Nullable<bool>)value).Value;
+                elementSelected |= ((Nullable<bool>)value).Value;
             }
 
-            if (equalSelected)
+            if (elementSelected)
             {
                 // Set Selection Position
                 var offset = Application.Current.MainWindow.PointToScreen(new Point(0.0, 0.0));
