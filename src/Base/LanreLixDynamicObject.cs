@@ -288,14 +288,14 @@ namespace FenraNo.Base
 			// the update; otherwise the dictionary is updated directly from the fields of value.
 			if (dic.TryGetValue(key, out orgValue))
 			{
-				IDictionary<string, object> dic2 = orgValue as IDictionary<string, object>;
-				if (dic2 != null)
+				IDictionary<string, object> nestedDic = orgValue as IDictionary<string, object>;
+				if (nestedDic != null)
 				{
 					object merger;
-					if (value != null && dic2.TryGetValue(DataMergerKey, out merger))
+					if (value != null && nestedDic.TryGetValue(DataMergerKey, out merger))
 						((SiIDataMerger)merger).Update(value);
 					else if (value != null)
-						Update(value, dic2);
+						Update(value, nestedDic);
 				}
 				else if (orgValue is SiIDataMerger)
 				{
@@ -492,7 +492,7 @@ namespace FenraNo.Base
             {
                 object obj;
 				if (((IDictionary<string, object>)_expandoObject).TryGetValue(SourceDataKey, out obj))
-                    return obj as object;
+                    return obj;
                 return null;
             }
         }
@@ -546,8 +546,7 @@ namespace FenraNo.Base
                 // Example: with flags Read|Write = 3, Read (1) and Write (2) are true, Exec (4) is
                 // false, and a composite ReadWrite (3) is true only when both bits are set. A zero
                 // member such as None is true only when flags is 0.
-                bool test = value == 0 ? flags == 0 : (flags & value) == value;
-                dic[entry] = test;
+                dic[entry] = value == 0 ? flags == 0 : (flags & value) == value;
 			}
 		}
 
