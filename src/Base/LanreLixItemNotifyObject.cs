@@ -96,9 +96,9 @@ namespace FenraNo.Base
 				// "Parent" notification bubbles to the new parent, not the old one.
 				if (_parent != value)
 				{
-					SiIItemsObject o = _parent;
+					SiIItemsObject oldParent = _parent;
 					_parent = value;
-					OnParentChanged(o, value);
+					OnParentChanged(oldParent, value);
 				}
 			}
 		}
