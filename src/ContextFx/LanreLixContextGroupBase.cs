@@ -237,8 +237,7 @@ public abstract class LanreLixContextGroupBase : INotifyPropertyChanged
 
     public void UpdateContextPositions ()
         {
-        ICollection<LanreLixContextNode> list = NodeList;
-	    foreach (var node in list)
+	    foreach (var node in NodeList)
            {
 		   node.UpdateContextPosition();
 	       }
