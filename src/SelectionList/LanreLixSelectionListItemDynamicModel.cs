@@ -113,8 +113,7 @@ namespace FenraNo.SelectionList
         /// </summary>
         public TProperty GetProperty<TProperty>(string propertyName)
         {
-            var p = GetProperty(propertyName);
-            return (TProperty)p;
+            return (TProperty)GetProperty(propertyName);
         }
 
         /// <summary>
@@ -123,8 +122,7 @@ namespace FenraNo.SelectionList
         /// </summary>
         public void SetProperty<TProperty>(string propertyName, TProperty newValue)
         {
-            var d = GetDataAsDictionary();
-            d[propertyName] = newValue;
+            GetDataAsDictionary()[propertyName] = newValue;
         }
 
         public object Data
