@@ -191,12 +191,12 @@ namespace FenraNo.Manager
             // from it.
             get
             {
-                ObservableCollection<CultureInfo> al = WPFLocalizEngine.LocalizeDictionary.Instance.MergedAvailableCultures ?? new ObservableCollection<CultureInfo>();
+                ObservableCollection<CultureInfo> cultures = WPFLocalizEngine.LocalizeDictionary.Instance.MergedAvailableCultures ?? new ObservableCollection<CultureInfo>();
                 if (!WPFLocalizEngine.LocalizeDictionary.Instance.IncludeInvariantCulture)
                 {
-                    if (al.Contains(CultureInfo.InvariantCulture)) al.Remove(CultureInfo.InvariantCulture);
+                    if (cultures.Contains(CultureInfo.InvariantCulture)) cultures.Remove(CultureInfo.InvariantCulture);
                 }
-                return al;
+                return cultures;
             }
         }
 
