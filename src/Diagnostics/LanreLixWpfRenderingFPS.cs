@@ -28,11 +28,11 @@ namespace FenraNo.Diagnostics
 
         private LanreLixWpfRenderingFPS(string name)
         {
-            Thread csT = Thread.CurrentThread;
+            Thread currentThread = Thread.CurrentThread;
             // Without a name the counter is keyed by thread name and id, e.g. "T7" for an unnamed
             // thread with id 7.
             if (string.IsNullOrEmpty(name))
-                name = (csT.Name ?? "T") + csT.ManagedThreadId;
+                name = (currentThread.Name ?? "T") + currentThread.ManagedThreadId;
 
              _onRenderingFpsCounter =
                  LanreLixEventCounterGroup.GetCounter<LanreLixEventCounter>("WPF", name + ".Render", true);
