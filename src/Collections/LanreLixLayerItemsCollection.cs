@@ -143,10 +143,10 @@ namespace FenraNo.Collections
                 int insertIndex = -1;
                 for (int li = Count - 1; li >= 0; li--) // iterate over all items
                 {
-                    int ii = layer.IndexOf(this[li]);
-                    if (ii < 0) continue; // item is not in layer - next item
+                    int layerIndex = layer.IndexOf(this[li]);
+                    if (layerIndex < 0) continue; // item is not in layer - next item
 
-                    insertIndex = ii; // remember found position
+                    insertIndex = layerIndex; // remember found position
                     if (li < itemIndex) // item before our new item
                     {
                         insertIndex++;  // insert after the item in layer
@@ -170,9 +170,9 @@ namespace FenraNo.Collections
                 object item = items[i - startIndex];
                 foreach (var layer in layerSource.Layers)
                 {
-                    int ii = layer.IndexOf(item);
-                    if (ii < 0) continue;;
-                    layer.RemoveAt(ii);
+                    int layerIndex = layer.IndexOf(item);
+                    if (layerIndex < 0) continue;;
+                    layer.RemoveAt(layerIndex);
                     break;
                 }
             }
