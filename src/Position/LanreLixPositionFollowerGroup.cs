@@ -190,10 +190,10 @@ namespace FenraNo.Position
         {
             if (wantedNode != null)
             {
-                LanreLixPositionAnchor pos = wantedNode.Anchor as LanreLixPositionAnchor;
-                if (pos != null)
+                LanreLixPositionAnchor anchor = wantedNode.Anchor as LanreLixPositionAnchor;
+                if (anchor != null)
                 {
-                    return pos.SelectionPosition;
+                    return anchor.SelectionPosition;
                 }
             }
             // Non-position anchors yield the origin (0,0).
