@@ -425,8 +425,7 @@ namespace FenraNo.Position
         /// </summary>
         private static void TargetElementSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            FrameworkElement element = sender as FrameworkElement;
-            ScheduleUpdatePosition(element);
+            ScheduleUpdatePosition(sender as FrameworkElement);
         }
 
         /// <summary>
