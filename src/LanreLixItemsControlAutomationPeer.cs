@@ -23,13 +23,13 @@ namespace FenraNo
 
 		protected override List<AutomationPeer> GetChildrenCore()
 		{
-			var list1 = base.GetChildrenCore();
+			var baseChildren = base.GetChildrenCore();
 			// A null from the base means there are no children, which is passed through.
-			if (list1 == null)
+			if (baseChildren == null)
 				return null;
-			var list2 = new List<AutomationPeer>();
+			var children = new List<AutomationPeer>();
 
-			foreach (var item in list1) {
+			foreach (var item in baseChildren) {
 				var group = item as GroupItemAutomationPeer;
 				if (group != null) {
 					// The first ItemsPresenter or items-host panel in pre-order under each group
@@ -37,22 +37,22 @@ namespace FenraNo
 					foreach (var v in LanreLixVisualTreeTools.GetChildrenRecursive(group.Owner)) {
 						var itemsPresenter = v as ItemsPresenter;
 						if (itemsPresenter != null) {
-							AddChild(list2, itemsPresenter);
+							AddChild(children, itemsPresenter);
 							break;
 						}
 						// A group without an ItemsPresenter still contributes its items through
 						// its items host panel.
 						if (v is Panel && ((Panel)v).IsItemsHost) {
-							AddChild(list2, (Panel)v);
+							AddChild(children, (Panel)v);
 							break;
 						}
 					}
 				}
 				else {
-					list2.Add(item);
+					children.Add(item);
 				}
 			}
-			return list2;
+			return children;
 		}
 
 		private static void AddChild(List<AutomationPeer> list, UIElement uie)
