@@ -53,31 +53,31 @@ namespace FenraNo
 
                 // Items that are not DependencyObjects cannot store a name and get no group
                 // (null).
-                DependencyObject item1 = item as DependencyObject;
-                if (item1 != null)
+                DependencyObject dependencyItem = item as DependencyObject;
+                if (dependencyItem != null)
                 {
                     // vorhandener gruppename
-                    var name1 = LanreLixItemsSourceHelper.GetGroupName(item1, level);
-                    if (name1 == null && groupComparer != null)
+                    var groupName = LanreLixItemsSourceHelper.GetGroupName(dependencyItem, level);
+                    if (groupName == null && groupComparer != null)
                     {
                         // This scan goes linearly through the source. It reuses the name of the
                         // first other item for which the comparer returns a non-null result and
                         // which already has a name at this level.
                         for (int index = 0; index < source.Count; index++)
                         {
-                            DependencyObject item2 = source[index] as DependencyObject;
-                            if (item2 != null && item1 != item2)
+                            DependencyObject otherItem = source[index] as DependencyObject;
+                            if (otherItem != null && dependencyItem != otherItem)
                             {
-                                if (groupComparer.CompareGroupItems(item1, item2, level) != null)
+                                if (groupComparer.CompareGroupItems(dependencyItem, otherItem, level) != null)
                                 {
                                     // vorhandener gruppename
-                                    name1 = LanreLixItemsSourceHelper.GetGroupName(item2, level);
-                                    if (name1 != null)
+                                    groupName = LanreLixItemsSourceHelper.GetGroupName(otherItem, level);
+                                    if (groupName != null)
                                     {
                                         // The name is stored on the item, so later calls return it
                                         // directly without scanning.
-                                        LanreLixItemsSourceHelper.SetGroupName(item1, level, name1);
-                                        return name1;
+                                        LanreLixItemsSourceHelper.SetGroupName(dependencyItem, level, groupName);
+                                        return groupName;
                                     }
                                 }
                             }
@@ -86,9 +86,9 @@ namespace FenraNo
 
                     // No matching named item exists, so a new group starts. Names are numbered per
                     // description instance: "AutoGroup0", "AutoGroup1", and so on.
-                    name1 = CreateGroupName();
-                    LanreLixItemsSourceHelper.SetGroupName(item1, level, name1);
-                    return name1;
+                    groupName = CreateGroupName();
+                    LanreLixItemsSourceHelper.SetGroupName(dependencyItem, level, groupName);
+                    return groupName;
                 }
 
                 return null;
