@@ -235,13 +235,13 @@ namespace FenraNo.Decorators
         }
 
         /// <summary>
-        /// Each group resolves its state and calls GoToState. child and flag are shared across
-        /// groups, so the source element is looked up at most once per update.
+        /// Each group resolves its state and calls GoToState. child and lookupState are shared
+        /// across groups, so the source element is looked up at most once per update.
         /// </summary>
         protected virtual void UpdateVisualStates(bool useTransactions)
         {
             UIElement child = null;
-            int flag = 0;
+            int lookupState = 0;
 
             EVisualCommonStates commonState = CommonState;
             if (commonState == EVisualCommonStates.Automatic)
@@ -250,7 +250,7 @@ namespace FenraNo.Decorators
                 // only), then MouseOver, then Normal.
                 commonState = EVisualCommonStates.Normal;
 
-                if (GetStateSourceElement(ref child, ref flag))
+                if (GetStateSourceElement(ref child, ref lookupState))
                 {
                     if (!child.IsEnabled) commonState = EVisualCommonStates.Disabled;
                     else if (child is ButtonBase && ((ButtonBase)child).IsPressed) commonState = EVisualCommonStates.Pressed;
@@ -264,7 +264,7 @@ namespace FenraNo.Decorators
             if (focusState == EVisualFocusStates.Automatic)
             {
                 focusState = EVisualFocusStates.Unfocused;
-                if (GetStateSourceElement(ref child, ref flag))
+                if (GetStateSourceElement(ref child, ref lookupState))
                 {
                     if (child.IsFocused) focusState = EVisualFocusStates.Focused;
                 }
@@ -275,7 +275,7 @@ namespace FenraNo.Decorators
             if (checkState == EVisualCheckStates.Automatic)
             {
                 checkState = EVisualCheckStates.Unchecked;
-                if (GetStateSourceElement(ref child, ref flag))
+                if (GetStateSourceElement(ref child, ref lookupState))
                 {
                     ToggleButton toggleButton = child as ToggleButton;
                     if (toggleButton != null)
@@ -293,7 +293,7 @@ namespace FenraNo.Decorators
             if (selectionState == EVisualSelectionStates.Automatic)
             {
                 selectionState = EVisualSelectionStates.Unselected;
-                if (GetStateSourceElement(ref child, ref flag))
+                if (GetStateSourceElement(ref child, ref lookupState))
                 {
                     if (Selector.GetIsSelected(child)) selectionState = EVisualSelectionStates.Selected;
                 }
@@ -302,17 +302,18 @@ namespace FenraNo.Decorators
         }
 
         /// <summary>
-        /// flag is 0 when not yet looked up, 1 when a child was found, and 2 when none was found.
+        /// lookupState is 0 when not yet looked up, 1 when a child was found, and 2 when none was
+        /// found.
         /// </summary>
-        private bool GetStateSourceElement(ref UIElement child, ref int flag)
+        private bool GetStateSourceElement(ref UIElement child, ref int lookupState)
         {
-            if (flag == 0)
+            if (lookupState == 0)
             {
                 child = GetStateSourceElement();
-                flag = child != null ? 1 : 2;
+                lookupState = child != null ? 1 : 2;
             }
 
-            return flag == 1;
+            return lookupState == 1;
         }
 
         /// <summary>
