@@ -239,21 +239,21 @@ public class LanreLixBackgroundEffectClipHelper
                 UpdateClipSource (LanreLixBackgroundEffect.GetClipGeometry (attachedVisual));
                 break;
             case SiEClipSource.ClipProperty:
-                var uie2 = attachedVisual as UIElement;
-                UpdateClipSource (uie2 != null ? uie2.Clip : null);
+                var clipElement = attachedVisual as UIElement;
+                UpdateClipSource (clipElement != null ? clipElement.Clip : null);
                 break;
             case SiEClipSource.RenderSize:
-                var uie3 = attachedVisual as UIElement;
-                if (uie3 == null)
+                var sizeElement = attachedVisual as UIElement;
+                if (sizeElement == null)
                     {
                     UpdateClipSource (null);
                     break;
                     }
                 // Returns instead of breaking, so an unchanged size also skips
                 // UpdateTransformPath.
-                if (lastClipSource is Size && lastClipSource.Equals(uie3.RenderSize))
+                if (lastClipSource is Size && lastClipSource.Equals(sizeElement.RenderSize))
                     return;
-                UpdateClipSource (uie3.RenderSize);
+                UpdateClipSource (sizeElement.RenderSize);
                 break;
             case SiEClipSource.VisualClip:
                 UpdateClipSource (VisualTreeHelper.GetClip (attachedVisual));
