@@ -81,14 +81,14 @@ namespace FenraNo.Arc
         {
             if (obj is SiSArcSegment)
             {
-                SiSArcSegment segment2 = (SiSArcSegment)obj;
+                SiSArcSegment other = (SiSArcSegment)obj;
 
                 // Uses exact floating-point comparison; NaN angles never compare equal, so two
                 // Empty values are not Equal.
-                if (this._startAngle != segment2._startAngle) return false;
-                else if (this._sweepAngle != segment2._sweepAngle) return false;
-                else if (this._inlineSize != segment2._inlineSize) return false;
-                else if (this._outlineSize != segment2._outlineSize) return false;
+                if (this._startAngle != other._startAngle) return false;
+                else if (this._sweepAngle != other._sweepAngle) return false;
+                else if (this._inlineSize != other._inlineSize) return false;
+                else if (this._outlineSize != other._outlineSize) return false;
                 return true;
             }
             return false;
