@@ -108,8 +108,8 @@ namespace FenraNo
 
     private static void ContentVisiblePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
     {
-      var sfs = sender as LanreLixContentControl;
-      if (sfs != null)
+      var control = sender as LanreLixContentControl;
+      if (control != null)
       {
         var value = (bool)args.NewValue;
       }
@@ -448,23 +448,23 @@ namespace FenraNo
     }
     private static void StoryboardPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
     {
-      var sfs = sender as LanreLixItemSelector;
+      var selector = sender as LanreLixItemSelector;
       // If one storyboard is set as both ForwardStoryboard and BackwardStoryboard, the handler is
       // attached twice. The second EndStoryboard call finds currentStoryboard null and does
       // nothing.
-      if (sfs != null && args.OldValue != args.NewValue)
+      if (selector != null && args.OldValue != args.NewValue)
       {
         object old = args.OldValue;
         if (old is Storyboard)
         {
           var sb = (Storyboard)old;
-          sb.Completed -= sfs.Storyboard_Completed;
+          sb.Completed -= selector.Storyboard_Completed;
         }
         old = args.NewValue;
         if (old is Storyboard)
         {
           var sb = (Storyboard)old;
-          sb.Completed += sfs.Storyboard_Completed;
+          sb.Completed += selector.Storyboard_Completed;
         }
       }
     }
@@ -525,13 +525,13 @@ namespace FenraNo
     {
       var uie = sender as UIElement;
 
-      var oldva = args.OldValue as LanreLixHitTestBehavior;
-      if (oldva != null && oldva.uiElement == uie)
-        oldva.OnUIElementChanged(null);
+      var oldBehavior = args.OldValue as LanreLixHitTestBehavior;
+      if (oldBehavior != null && oldBehavior.uiElement == uie)
+        oldBehavior.OnUIElementChanged(null);
 
-      var newva = args.NewValue as LanreLixHitTestBehavior;
-      if (newva != null)
-        newva.OnUIElementChanged(uie);
+      var newBehavior = args.NewValue as LanreLixHitTestBehavior;
+      if (newBehavior != null)
+        newBehavior.OnUIElementChanged(uie);
     }
 
     /// <summary>
