@@ -35,15 +35,15 @@ namespace FenraNo
         private static void TranslateBehaviorPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
             UIElement target = sender as UIElement;
-            var oldMb = args.OldValue as LanreLixTranslateBehavior;
+            var oldBehavior = args.OldValue as LanreLixTranslateBehavior;
             // Only unlink when the old behaviour still points at this element, so an instance
             // already moved to another element keeps that link.
-            if (oldMb != null && oldMb.uiElement == target)
-                oldMb.uiElement = null;
+            if (oldBehavior != null && oldBehavior.uiElement == target)
+                oldBehavior.uiElement = null;
 
-            var newMb = args.NewValue as LanreLixTranslateBehavior;
-            if (newMb != null)
-                newMb.uiElement = target;
+            var newBehavior = args.NewValue as LanreLixTranslateBehavior;
+            if (newBehavior != null)
+                newBehavior.uiElement = target;
         }
         #endregion
 
