@@ -25,11 +25,11 @@ namespace FenraNo.InputControls
         /// </summary>
         public static readonly DependencyProperty PointBoxWidthProperty =
             DependencyProperty.Register("PointBoxWidth", typeof(double), typeof(SiCIPAddressTextBox),
-            new FrameworkPropertyMetadata((double)10.0));
+            new FrameworkPropertyMetadata(10.0));
 
         public static readonly DependencyProperty BorderBoxWidthProperty =
             DependencyProperty.Register("BorderBoxWidth", typeof(double), typeof(SiCIPAddressTextBox),
-            new FrameworkPropertyMetadata((double)5.0));
+            new FrameworkPropertyMetadata(5.0));
 
         /// <summary>
         /// Width of each block box. With the defaults, one block-plus-dot interval in getSector is
@@ -37,7 +37,7 @@ namespace FenraNo.InputControls
         /// </summary>
         public static readonly DependencyProperty TextBoxWidthProperty =
             DependencyProperty.Register("TextBoxWidth", typeof(double), typeof(SiCIPAddressTextBox),
-            new FrameworkPropertyMetadata((double)35.0));
+            new FrameworkPropertyMetadata(35.0));
 
 
         /// <summary>
@@ -46,25 +46,25 @@ namespace FenraNo.InputControls
         /// </summary>
         private static readonly DependencyPropertyKey IsIPBlock1ValidPropertyKey =
            DependencyProperty.RegisterReadOnly("IsIPBlock1Valid", typeof(bool), typeof(SiCIPAddressTextBox),
-           new FrameworkPropertyMetadata((bool)false, new PropertyChangedCallback(IsIPBlockValidChanged)));
+           new FrameworkPropertyMetadata(false, new PropertyChangedCallback(IsIPBlockValidChanged)));
 
         public static readonly DependencyProperty IsIPBlock1ValidProperty = IsIPBlock1ValidPropertyKey.DependencyProperty;
 
         private static readonly DependencyPropertyKey IsIPBlock2ValidPropertyKey =
            DependencyProperty.RegisterReadOnly("IsIPBlock2Valid", typeof(bool), typeof(SiCIPAddressTextBox),
-           new FrameworkPropertyMetadata((bool)false, new PropertyChangedCallback(IsIPBlockValidChanged)));
+           new FrameworkPropertyMetadata(false, new PropertyChangedCallback(IsIPBlockValidChanged)));
 
         public static readonly DependencyProperty IsIPBlock2ValidProperty = IsIPBlock2ValidPropertyKey.DependencyProperty;
 
         private static readonly DependencyPropertyKey IsIPBlock3ValidPropertyKey =
            DependencyProperty.RegisterReadOnly("IsIPBlock3Valid", typeof(bool), typeof(SiCIPAddressTextBox),
-           new FrameworkPropertyMetadata((bool)false, new PropertyChangedCallback(IsIPBlockValidChanged)));
+           new FrameworkPropertyMetadata(false, new PropertyChangedCallback(IsIPBlockValidChanged)));
 
         public static readonly DependencyProperty IsIPBlock3ValidProperty = IsIPBlock3ValidPropertyKey.DependencyProperty;
 
         private static readonly DependencyPropertyKey IsIPBlock4ValidPropertyKey =
            DependencyProperty.RegisterReadOnly("IsIPBlock4Valid", typeof(bool), typeof(SiCIPAddressTextBox),
-           new FrameworkPropertyMetadata((bool)false, new PropertyChangedCallback(IsIPBlockValidChanged)));
+           new FrameworkPropertyMetadata(false, new PropertyChangedCallback(IsIPBlockValidChanged)));
 
         public static readonly DependencyProperty IsIPBlock4ValidProperty = IsIPBlock4ValidPropertyKey.DependencyProperty;
 
@@ -74,14 +74,14 @@ namespace FenraNo.InputControls
         /// </summary>
         private static readonly DependencyPropertyKey IsIPAddressValidPropertyKey =
            DependencyProperty.RegisterReadOnly("IsIPAddressValid", typeof(bool), typeof(SiCIPAddressTextBox),
-           new FrameworkPropertyMetadata((bool)false));
+           new FrameworkPropertyMetadata(false));
 
         public static readonly DependencyProperty IsIPAddressValidProperty = IsIPAddressValidPropertyKey.DependencyProperty;
 
 
         private static readonly DependencyPropertyKey IsIPBlockFocusedPropertyKey =
            DependencyProperty.RegisterReadOnly("IsIPBlockFocused", typeof(bool), typeof(SiCIPAddressTextBox),
-           new FrameworkPropertyMetadata((bool)false));
+           new FrameworkPropertyMetadata(false));
 
         public static readonly DependencyProperty IsIPBlockFocusedProperty = IsIPBlockFocusedPropertyKey.DependencyProperty;
 
@@ -93,7 +93,7 @@ namespace FenraNo.InputControls
         /// </summary>
         private static DependencyPropertyKey IsIPBlockFocusRequestedPropertyKey =
            DependencyProperty.RegisterReadOnly("IsIPBlockFocusRequested", typeof(bool), typeof(SiCIPAddressTextBox),
-           new FrameworkPropertyMetadata((bool)false));
+           new FrameworkPropertyMetadata(false));
 
 
         public static DependencyProperty IsIPBlockFocusRequestedProperty = IsIPBlockFocusRequestedPropertyKey.DependencyProperty;
