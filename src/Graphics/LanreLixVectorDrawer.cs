@@ -50,12 +50,12 @@ namespace FenraNo.Graphics
             double horzOffset = rc.Width / maxValues;
 
             double horz = rc.X;
-            Point p1 = new Point(horz, rc.Y + ((double)values[0] - minValue) * vert);
+            Point p1 = new Point(horz, rc.Y + (values[0] - minValue) * vert);
 
             for (int i = 1; i < itemCount; i++)
             {
                 horz += horzOffset;
-                Point p2 = new Point(horz, rc.Y + ((double)values[i] - minValue) * vert);
+                Point p2 = new Point(horz, rc.Y + (values[i] - minValue) * vert);
                 dc.DrawLine(pen, p1, p2);
                 p1 = p2;
             }
@@ -70,7 +70,7 @@ namespace FenraNo.Graphics
             max = min;
             for (int i = 1, ic = values.Count; i < ic; i++)
             {
-                double value = (double)values[i];
+                double value = values[i];
                 if (value < min) min = value;
                 if (value > max) max = value;
             }
