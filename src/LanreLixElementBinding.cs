@@ -198,8 +198,7 @@ namespace FenraNo {
             if (obj == null) return null;
 
             // An element of another type yields null, which is treated as not bound yet.
-            TElement context = obj as TElement;
-            return context;
+            return obj as TElement;
         }
 
         #endregion

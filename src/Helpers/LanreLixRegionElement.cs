@@ -35,8 +35,7 @@ namespace FenraNo.Helpers
             {
                 // Leading zeros parse away, so "036" gives 36. Null, non-numeric or out-of-range
                 // text throws and is caught below, giving -1.
-                var result = Int32.Parse(NumericCode);
-                return result;
+                return Int32.Parse(NumericCode);
             }
             catch (Exception)
             {
