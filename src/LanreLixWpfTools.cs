@@ -155,11 +155,11 @@ namespace FenraNo
 				}
 			}
 			else if (source is ControlTemplate) {
-				var temp = (ControlTemplate)source;
-				var type = temp.TargetType;
+				var template = (ControlTemplate)source;
+				var type = template.TargetType;
 				if (type != null) {
 					var control = (Control)Activator.CreateInstance(type);
-					control.Template = temp;
+					control.Template = template;
 					return control;
 				}
 			}
