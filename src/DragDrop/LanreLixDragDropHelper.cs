@@ -445,12 +445,12 @@ namespace FenraNo.DragDrop
             if (_adorner == null) return;
 
             // position of the mouse in the window
-            Point p1 = e.GetPosition(topWindow);
+            Point mousePosition = e.GetPosition(topWindow);
 
             // make some adjustments so that
             // positioning and dragging of adorner is smooth
             // hence the movement does not jump
-            Vector adjustedPosition = Point.Subtract(p1, _initialMousePositionRelativeToSender);
+            Vector adjustedPosition = Point.Subtract(mousePosition, _initialMousePositionRelativeToSender);
             Canvas.SetLeft(_adorner, adjustedPosition.X);
             Canvas.SetTop(_adorner, adjustedPosition.Y);
 
