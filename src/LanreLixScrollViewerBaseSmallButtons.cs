@@ -61,8 +61,8 @@ namespace FenraNo
             {
                 // The point is translated in two steps, through this viewer, into the presenter's
                 // space, so the scroll offset applied inside the presenter is taken into account.
-                var p1 = sourceElement.TranslatePoint(point, this);
-                result = this.TranslatePoint(p1, _currentScrollContentPresenter);
+                var pointInViewer = sourceElement.TranslatePoint(point, this);
+                result = this.TranslatePoint(pointInViewer, _currentScrollContentPresenter);
             }
             return result;
         }
