@@ -108,8 +108,8 @@ namespace FenraNo
 
     private static void ContentVisiblePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
     {
-      var sfs = sender as LanreLixContentControl;
-      if (sfs != null)
+      var control = sender as LanreLixContentControl;
+      if (control != null)
       {
         var value = (bool)args.NewValue;
       }
@@ -247,7 +247,7 @@ namespace FenraNo
     {
       // Precedence: the TargetType of ItemContainerStyle, then the TargetType of the style the
       // selector picks for the item (passed a null container), then ItemTemplate.DataType when it
-      // is a Type. Null means the base container is used.
+      // is a UIElement type. Null means the base container is used.
       Type type = null;
       Style s = ItemContainerStyle;
       if (s != null)
@@ -258,8 +258,8 @@ namespace FenraNo
         type = s.TargetType;
       if (type != null)
         return type;
-      else if (ItemTemplate != null)
-        return ItemTemplate.DataType as Type;
+      else if (ItemTemplate != null && ItemTemplate.DataType is Type && typeof(UIElement).IsAssignableFrom((Type)ItemTemplate.DataType))
+        return (Type)ItemTemplate.DataType;
       else
         return null;
     }
@@ -297,6 +297,9 @@ namespace FenraNo
     /// </summary>
     protected override void OnSelectionChanged(SelectionChangedEventArgs e)
     {
+      // A still running animation is finished first, so its deferred change is raised and its old
+      // container collapsed.
+      EndStoryboard(false);
       int old = -1, nnew = -1;
       UIElement oldContainer = null, newContainer = null;
       if (e.RemovedItems != null && e.RemovedItems.Count == 1)
@@ -445,23 +448,23 @@ namespace FenraNo
     }
     private static void StoryboardPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
     {
-      var sfs = sender as LanreLixItemSelector;
+      var selector = sender as LanreLixItemSelector;
       // If one storyboard is set as both ForwardStoryboard and BackwardStoryboard, the handler is
       // attached twice. The second EndStoryboard call finds currentStoryboard null and does
       // nothing.
-      if (sfs != null && args.OldValue != args.NewValue)
+      if (selector != null && args.OldValue != args.NewValue)
       {
         object old = args.OldValue;
         if (old is Storyboard)
         {
           var sb = (Storyboard)old;
-          sb.Completed -= sfs.Storyboard_Completed;
+          sb.Completed -= selector.Storyboard_Completed;
         }
         old = args.NewValue;
         if (old is Storyboard)
         {
           var sb = (Storyboard)old;
-          sb.Completed += sfs.Storyboard_Completed;
+          sb.Completed += selector.Storyboard_Completed;
         }
       }
     }
@@ -522,13 +525,13 @@ namespace FenraNo
     {
       var uie = sender as UIElement;
 
-      var oldva = args.OldValue as LanreLixHitTestBehavior;
-      if (oldva != null && oldva.uiElement == uie)
-        oldva.OnUIElementChanged(null);
+      var oldBehavior = args.OldValue as LanreLixHitTestBehavior;
+      if (oldBehavior != null && oldBehavior.uiElement == uie)
+        oldBehavior.OnUIElementChanged(null);
 
-      var newva = args.NewValue as LanreLixHitTestBehavior;
-      if (newva != null)
-        newva.OnUIElementChanged(uie);
+      var newBehavior = args.NewValue as LanreLixHitTestBehavior;
+      if (newBehavior != null)
+        newBehavior.OnUIElementChanged(uie);
     }
 
     /// <summary>

@@ -58,8 +58,8 @@ namespace FenraNo.Collections
                     break;
 
                 case NotifyCollectionChangedAction.Reset:
-                    // The Reset raised by Clear supplies no OldItems, so logical children are
-                    // removed only when the event lists them. The layers are always emptied.
+                    // The Reset raised by Clear supplies no OldItems; ClearItems removes those
+                    // logical children beforehand. The layers are always emptied.
                     if (e.OldItems != null)
                     {
                         foreach (var item in e.OldItems)
@@ -70,6 +70,14 @@ namespace FenraNo.Collections
                     break;
             }
             base.OnCollectionChanged(e);
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (var item in this)
+                layerSource.RemoveLogicalChild(item);
+
+            base.ClearItems();
         }
 
         private void ClearLayers()
@@ -135,10 +143,10 @@ namespace FenraNo.Collections
                 int insertIndex = -1;
                 for (int li = Count - 1; li >= 0; li--) // iterate over all items
                 {
-                    int ii = layer.IndexOf(this[li]);
-                    if (ii < 0) continue; // item is not in layer - next item
+                    int layerIndex = layer.IndexOf(this[li]);
+                    if (layerIndex < 0) continue; // item is not in layer - next item
 
-                    insertIndex = ii; // remember found position
+                    insertIndex = layerIndex; // remember found position
                     if (li < itemIndex) // item before our new item
                     {
                         insertIndex++;  // insert after the item in layer
@@ -162,9 +170,9 @@ namespace FenraNo.Collections
                 object item = items[i - startIndex];
                 foreach (var layer in layerSource.Layers)
                 {
-                    int ii = layer.IndexOf(item);
-                    if (ii < 0) continue;;
-                    layer.RemoveAt(ii);
+                    int layerIndex = layer.IndexOf(item);
+                    if (layerIndex < 0) continue;;
+                    layer.RemoveAt(layerIndex);
                     break;
                 }
             }

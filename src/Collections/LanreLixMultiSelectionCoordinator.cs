@@ -41,6 +41,12 @@ namespace FenraNo.Collections
         private IEnumerable<SiIMultiSelectableItem> _cachedFlatItems;
 
 
+        /// <summary>
+        ///     All items whose <see cref="SiIMultiSelectableItem.SelectionRequested"/> event is currently hooked.
+        /// </summary>
+        private readonly HashSet<SiIMultiSelectableItem> _hookedItems = new HashSet<SiIMultiSelectableItem>();
+
+
         #region Constructors
 
 
@@ -138,6 +144,23 @@ namespace FenraNo.Collections
         /// </param>
         private void items_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                // A reset carries no item lists, so every hooked item is released and the current
+                // items are hooked again.
+                var activeItem = this._activeItem;
+                foreach (var item in this._hookedItems.ToList())
+                {
+                    this.HandleItemRemoved(item);
+                }
+                this.HandleItemsChanged(_originalItems, _originalItems);
+                if (activeItem != null && this.GetFlatItems().Contains(activeItem))
+                {
+                    this._activeItem = activeItem;
+                }
+                return;
+            }
+
             this.HandleItemsAdded(e.NewItems);
             this.HandleItemsRemoved(e.OldItems);
         }
@@ -210,6 +233,7 @@ namespace FenraNo.Collections
             if (addedItem != null)
             {
                 addedItem.SelectionRequested += this.item_SelectionRequested;
+                this._hookedItems.Add(addedItem);
 
                 var subItems = addedItem.GetSubItems();
                 // GetSubItems may return null, and HandleItemsAdded ignores a null collection.
@@ -232,6 +256,7 @@ namespace FenraNo.Collections
             if (removedItem != null)
             {
                 removedItem.SelectionRequested -= this.item_SelectionRequested;
+                this._hookedItems.Remove(removedItem);
 
                 var subItems = removedItem.GetSubItems();
                 this.HandleItemsRemoved(subItems);
@@ -299,10 +324,10 @@ namespace FenraNo.Collections
         {
             // The keyboard is polled at the time of the request, because the event data carries no
             // modifier state.
-            bool isCtrlKetDown = IsControlKeyDown();
+            bool isCtrlKeyDown = IsControlKeyDown();
             bool isShiftKeyDown = IsShiftKeyDown();
 
-            if (isCtrlKetDown || isShiftKeyDown)
+            if (isCtrlKeyDown || isShiftKeyDown)
             {
                 // Every item is told before the first selection change and again after the last
                 // one, so the items can treat the whole batch as one operation.
@@ -317,7 +342,7 @@ namespace FenraNo.Collections
                     var itemsInSelectionRegion = this.GetItemsBetween(previousActiveItem, newActiveItem);
 
                     //If ctrl is not pressed, mark all item that were selected before as unselected
-                    if (!isCtrlKetDown)
+                    if (!isCtrlKeyDown)
                     {
                         var flatItems = this.GetFlatItems();
                         var selectedItems = flatItems.Where(item => item.IsSelected);
@@ -342,7 +367,7 @@ namespace FenraNo.Collections
                         }
                     }
                 }
-                else if (isCtrlKetDown)
+                else if (isCtrlKeyDown)
                 {
                     //Swich the selection of the newly selected item
                     if (newActiveItem != null)
@@ -357,8 +382,7 @@ namespace FenraNo.Collections
             }
 
             // Reports true for any Ctrl or Shift press, even when no selection changed.
-            bool handled = isCtrlKetDown || isShiftKeyDown;
-            return handled;
+            return isCtrlKeyDown || isShiftKeyDown;
         }
 
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Globalization;
+using System.Windows;
 
 namespace FenraNo.Converter
 {
@@ -26,7 +27,9 @@ namespace FenraNo.Converter
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Every branch parses this text, so a null value fails here before any conversion.
+            // Every branch parses this text, so a null value yields the binding's fallback instead.
+            if (value == null)
+                return DependencyProperty.UnsetValue;
             var val = value.ToString();
             if (targetType == typeof (string))
                 return val;
@@ -46,8 +49,7 @@ namespace FenraNo.Converter
 
             if (targetType == typeof (Color))
             {
-                var color = (Color)ColorConverter.ConvertFromString(val);
-                return color;
+                return (Color)ColorConverter.ConvertFromString(val);
             }
 
             // Only an exact Brush target matches; a SolidColorBrush target falls through to the

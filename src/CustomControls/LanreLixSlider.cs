@@ -532,12 +532,12 @@ namespace FenraNo.CustomControls
     {
       // Range width used to turn a value into a fraction of the canvas; if Minimum equals Maximum
       // it is 0 and the division further down yields infinity or NaN.
-      var minimum = Math.Abs(Minimum - Maximum);
+      var range = Math.Abs(Minimum - Maximum);
       if (Minimum < 0 && Maximum > 0)
       {
         // For a range that spans zero the width is the sum of both magnitudes, e.g. -10..10 gives
         // 20.
-        minimum = Math.Abs(Minimum) + Math.Abs(Maximum);
+        range = Math.Abs(Minimum) + Math.Abs(Maximum);
       }
 
       // Default label is the raw value plus the unit; a non-blank TickTextFormat replaces it, and
@@ -558,36 +558,36 @@ namespace FenraNo.CustomControls
 
       // Fraction of the range from the left edge, 0 at one end and 1 at the other; with Minimum
       // -10 and Maximum 10 the range is 20 and the value 5 gives (5 + 10) / 20 = 0.75.
-      var temp = value / minimum;
+      var fraction = (value - Minimum) / range;
       // Range lies wholly above zero, so the fraction is measured from Minimum, e.g. 10..30 with
       // value 20 gives 10 / 20 = 0.5.
       if (Minimum > 0 && Maximum > 0)
       {
-        temp = Math.Abs(value - Minimum) / minimum;
+        fraction = Math.Abs(value - Minimum) / range;
       }
       else if (Minimum < 0 && Maximum < 0)
       {
-        // Range lies wholly below zero; the value is offset by Maximum here, not Minimum.
-        temp = Math.Abs(value + Maximum) / minimum;
+        // Range lies wholly below zero; the value is offset by Minimum.
+        fraction = Math.Abs(value - Minimum) / range;
       }
       else if (Minimum < 0 && Maximum > 0)
       {
         if (value >= 0)
         {
-          temp = (value + Math.Abs(Minimum)) / minimum;
+          fraction = (value + Math.Abs(Minimum)) / range;
         }
         else
         {
-          temp = Math.Abs(value - Minimum) / minimum;
+          fraction = Math.Abs(value - Minimum) / range;
         }
       }
 
-      var offset = temp * parent.ActualWidth;
+      var offset = fraction * parent.ActualWidth;
       var textBlock = new LanreLixTextBlock();
       textBlock.Text = textToAdd;
       // The fraction is kept in Tag so later layout passes can rescale the position to the canvas
       // width without recomputing it from the value.
-      textBlock.Tag = temp;
+      textBlock.Tag = fraction;
       textBlock.SetValue(Canvas.LeftProperty, offset);
       // The centred position needs the text block's measured width, which exists only after
       // layout, so the first size change triggers repositioning.
@@ -703,39 +703,39 @@ namespace FenraNo.CustomControls
         // Both rectangles are taken in this control's coordinates so their gap can be compared
         // directly.
         var thumbTransform = _sliderTrack.Thumb.TransformToVisual(this);
-        var thumbOffset = thumbTransform.TransformBounds(new Rect(0, 0, _sliderTrack.Thumb.ActualWidth, _sliderTrack.Thumb.ActualHeight));
+        var thumbBounds = thumbTransform.TransformBounds(new Rect(0, 0, _sliderTrack.Thumb.ActualWidth, _sliderTrack.Thumb.ActualHeight));
 
         if (element != null)
         {
           var elementTransform = element.TransformToVisual(this);
-          var elementOffset = elementTransform.TransformBounds(new Rect(0, 0, element.ActualWidth, element.ActualHeight));
+          var elementBounds = elementTransform.TransformBounds(new Rect(0, 0, element.ActualWidth, element.ActualHeight));
 
-          var intersectBounds = Rect.Intersect(thumbOffset, elementOffset);
+          var intersectBounds = Rect.Intersect(thumbBounds, elementBounds);
           if (intersectBounds.IsEmpty)
           {
             double distance = 0.0;
             if (Orientation == Orientation.Horizontal)
             {
-              if (elementOffset.X < thumbOffset.X)
+              if (elementBounds.X < thumbBounds.X)
               {
                 // Element lies before the thumb, so the gap is from the element's far edge to the
                 // thumb's near edge.
-                distance = Math.Abs(elementOffset.TopRight.X - thumbOffset.TopLeft.X);
+                distance = Math.Abs(elementBounds.TopRight.X - thumbBounds.TopLeft.X);
               }
               else
               {
-                distance = Math.Abs(elementOffset.TopLeft.X - thumbOffset.TopRight.X);
+                distance = Math.Abs(elementBounds.TopLeft.X - thumbBounds.TopRight.X);
               }
             }
             else
             {
-              if (elementOffset.Y < thumbOffset.Y)
+              if (elementBounds.Y < thumbBounds.Y)
               {
-                distance = Math.Abs(elementOffset.BottomLeft.Y - thumbOffset.TopLeft.Y);
+                distance = Math.Abs(elementBounds.BottomLeft.Y - thumbBounds.TopLeft.Y);
               }
               else
               {
-                distance = Math.Abs(elementOffset.TopLeft.Y - thumbOffset.BottomLeft.Y);
+                distance = Math.Abs(elementBounds.TopLeft.Y - thumbBounds.BottomLeft.Y);
               }
             }
 
@@ -759,7 +759,7 @@ namespace FenraNo.CustomControls
 
     /// <summary>
     /// Scales DefaultValue to pixels over the whole control width; a zero range gives 0. The value
-    /// is not shifted by Minimum, e.g. width 200, range 0..10, default 5 gives 100.
+    /// is shifted by Minimum, e.g. width 200, range 0..10, default 5 gives 100.
     /// </summary>
     private double GetDefaultOffset()
     {
@@ -770,7 +770,7 @@ namespace FenraNo.CustomControls
         if (currentRange != 0.0)
         {
           var widthScale = this.ActualWidth / currentRange;
-          defaultOffset = widthScale * DefaultValue;
+          defaultOffset = widthScale * (DefaultValue - this.Minimum);
         }
       }
 

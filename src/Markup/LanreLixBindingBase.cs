@@ -192,7 +192,7 @@ namespace FenraNo.Markup
       if (binding.RelativeSource == null && BindingParameters.RelativeSource != null) binding.RelativeSource = BindingParameters.RelativeSource;
       if (binding.Converter == null && Converter != null)
         binding.Converter = Converter;
-      if (binding.FallbackValue == null && FallbackValue != null) binding.FallbackValue = FallbackValue;
+      if (binding.FallbackValue == DependencyProperty.UnsetValue && FallbackValue != DependencyProperty.UnsetValue) binding.FallbackValue = FallbackValue;
       if (binding.Source == null && Source != null) binding.Source = Source;
       // always
       binding.Mode = Mode;
@@ -230,10 +230,9 @@ namespace FenraNo.Markup
       // extension object itself.
       if (targetProperty is DependencyProperty && targetObject is DependencyObject)
       {
-        var reourceBinding = CreateBinding(targetObject, targetProperty, serviceProvider);
         // ProvideValue on the binding attaches it and yields the expression for the target
         // property.
-        return reourceBinding.ProvideValue(serviceProvider);
+        return CreateBinding(targetObject, targetProperty, serviceProvider).ProvideValue(serviceProvider);
       }
       return this;
     }

@@ -26,9 +26,9 @@ namespace FenraNo.Markup
          var bindingBase = items as BindingBase;
          if (bindingBase == null)
          {
-            var x = items as MarkupExtension;
-            if (x != null)
-               items = x.ProvideValue(serviceProvider);
+            var extension = items as MarkupExtension;
+            if (extension != null)
+               items = extension.ProvideValue(serviceProvider);
             if (items == null)
                throw new NullReferenceException(string.Format("{0}: Items is Null", GetType().FullName));
          }
@@ -36,9 +36,9 @@ namespace FenraNo.Markup
          var expr = CreateExpressionOverrideable(serviceProvider);
          if (bindingBase != null)
          {
-            // ProvideValue on a Binding with this provider yields the value for the expression's
-            // property.
-            expr.SetValue(LanreLixCollectionViewExpression.ItemsSourceProperty, bindingBase.ProvideValue(serviceProvider));
+            // The binding is attached directly to the expression's property so it tracks the
+            // source.
+            BindingOperations.SetBinding(expr, LanreLixCollectionViewExpression.ItemsSourceProperty, bindingBase);
          }
          else
          {

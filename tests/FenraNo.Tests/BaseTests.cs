@@ -6,7 +6,7 @@ using Xunit;
 namespace FenraNo.Tests
 {
     /// <summary>
-    /// J05 item trees with change bubbling and J06 selection tracking.
+    /// Item trees with change bubbling and selection tracking.
     /// </summary>
     public class BaseTests
     {
@@ -83,6 +83,17 @@ namespace FenraNo.Tests
             Assert.Null(a.Parent);
 
             root.Items.Clear();
+            Assert.Empty(root.SelectedItems);
+        }
+
+        [Fact]
+        public void ReplacingASelectedChildDropsItFromSelectedItems()
+        {
+            Node root = new Node(), a = new Node(), b = new Node();
+            root.Items.Add(a);
+            a.IsSelected = true;
+
+            root.Items[0] = b;
             Assert.Empty(root.SelectedItems);
         }
     }

@@ -43,6 +43,22 @@ namespace FenraNo.Tests
             Assert.Throws<KeyNotFoundException>(() => data.Get<string>("Nope"));
         }
 
+        public class Outer
+        {
+            [System.ComponentModel.DefaultValue(typeof(System.Dynamic.ExpandoObject))]
+            public DataRec Inner;
+            public string m_sName;
+        }
+
+        [Fact]
+        public void UpdateWithANullNestedObjectStillUpdatesTheOtherFields()
+        {
+            var data = new LanreLixDynamicObject();
+            data.Initialize(typeof(Outer));
+            data.Update(new Outer { Inner = null, m_sName = "b" });
+            Assert.Equal("b", data.Get<string>("Name"));
+        }
+
         [Fact]
         public void EnumToFlagsGivesOneEntryPerMember()
         {
@@ -53,6 +69,20 @@ namespace FenraNo.Tests
             Assert.True(data.Get<bool>("Write"));
             Assert.False(data.Get<bool>("Exec"));
             Assert.True(data.Get<bool>("ReadWrite"));
+        }
+
+        public class NamedPt
+        {
+            public string Name;
+            public NamedPt(string name) { Name = name; }
+        }
+
+        [Fact]
+        public void MemberDumpTakesAClassWithoutParameterlessConstructor()
+        {
+            string nl = Environment.NewLine;
+            Assert.Equal(nl + "Object NamedPt of Type NamedPt:" + nl + "\tName = \"q\"" + nl,
+                LanreLixMessageMemberFormat.MemberToString(new NamedPt("q")));
         }
 
         [Fact]

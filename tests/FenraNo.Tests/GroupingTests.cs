@@ -6,7 +6,7 @@ using Xunit;
 namespace FenraNo.Tests
 {
     /// <summary>
-    /// J12 the grouping view.
+    /// The grouping view.
     /// </summary>
     public class GroupingTests
     {
@@ -33,6 +33,15 @@ namespace FenraNo.Tests
             Assert.Equal("a:avocado", Describe(view));
             source.Add("apple");
             Assert.Equal("a:avocado", Describe(view));
+        }
+
+        [Fact]
+        public void ReplacedItemIsRegrouped()
+        {
+            var source = new ObservableCollection<string> { "apple", "banana" };
+            var view = new LanreLixGroupingCollectionView<char, string, ObservableCollection<string>>(source, s => s[0]);
+            source[1] = "cherry";
+            Assert.Equal("a:apple c:cherry", Describe(view));
         }
 
         [Fact]

@@ -207,8 +207,9 @@ namespace FenraNo.CustomControls.Shapes {
         private static void ShrinkChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             LanreLixArrowButtonShape ctrl = d as LanreLixArrowButtonShape;
             if (ctrl != null) {
-                // Shrink does not clear ShapeGeometry here; the cached path is rebuilt only when
-                // another shape property changes, although CreateGeometry reads Shrink.
+                // CreateGeometry reads Shrink, so the cached path is cleared and rebuilt.
+                ctrl.ShapeGeometry = null;
+                ctrl.InvalidateMeasure();
                 ctrl.CoerceValue(FrameworkElement.MarginProperty);
             }
         }
@@ -348,12 +349,10 @@ namespace FenraNo.CustomControls.Shapes {
                         figureStartPoint = new Point(0, 0);
                     }
 
-                    var shrink = this.Shrink;
-
                     double maxX = this.ArrowWidth;
                     // Horizontal compensation mirrors the Margin coercion: a start arrow alone
                     // adds the tip offset, an end arrow alone removes the offset plus 2.
-                    if (shrink) {
+                    if (this.Shrink) {
                         // for an better optical rendering result, the optical effect has to be compensated gui
                         if (this.HasStartArrow && !this.HasEndArrow) {
                             // in this case, the start arrow makes us shrink wider, so grow up as well
