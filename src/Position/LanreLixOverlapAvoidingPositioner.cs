@@ -310,6 +310,12 @@ namespace FenraNo.Position
                     GroupMemberElementInfo elementInfo = _avoidanceGroups[groupID].GroupMembers.FirstOrDefault(info => info.TargetElement == element);
                     if(elementInfo != null)
                     {
+                        // The element leaves with the margin it joined with, so a group it joins
+                        // later does not take the shifted margin as its default.
+                        if (!element.Margin.Equals(elementInfo.DefaultMargin))
+                        {
+                            element.Margin = elementInfo.DefaultMargin;
+                        }
                         UnregisterEvents(elementInfo);
                         _avoidanceGroups[groupID].GroupMembers.Remove(elementInfo);
                         // An emptied group is dropped, so later lookups by its ID fail the
@@ -368,17 +374,7 @@ namespace FenraNo.Position
         {
             FrameworkElement element = sender as FrameworkElement;
             // Unloading drops the element from its current group, detaching its handlers and
-            // possibly the window-level handler. Its margin is put back to the one it joined with,
-            // so it rejoins its group from that margin when it is loaded again.
-            string groupID = element != null ? GetGroupID(element) : null;
-            if (!string.IsNullOrEmpty(groupID) && _avoidanceGroups.ContainsKey(groupID))
-            {
-                GroupMemberElementInfo elementInfo = _avoidanceGroups[groupID].GroupMembers.FirstOrDefault(info => info.TargetElement == element);
-                if (elementInfo != null && !element.Margin.Equals(elementInfo.DefaultMargin))
-                {
-                    element.Margin = elementInfo.DefaultMargin;
-                }
-            }
+            // possibly the window-level handler. It rejoins its group when it is loaded again.
             RemoveTargetElement(element);
             if (element != null)
             {
