@@ -270,7 +270,7 @@ public class LanreLixBackgroundEffectClipHelper
             return;
 
         var changable = lastClipSource as Freezable;
-        if (changable != null)
+        if (changable != null && !changable.IsFrozen)
             changable.Changed -= ClipSource_Changed;
 
         lastClipSource = clipSource;
@@ -298,9 +298,11 @@ public class LanreLixBackgroundEffectClipHelper
             if (clipSource is Media.Geometry)
                 {
                 var geometry = (Media.Geometry)clipSource;
-                // Edits to the source geometry are followed through its Changed event. The handler
-                // is removed again when the source is replaced.
-                geometry.Changed += ClipSource_Changed;
+                // Edits to the source geometry are followed through its Changed event; a frozen
+                // geometry never changes and has none. The handler is removed again when the
+                // source is replaced.
+                if (!geometry.IsFrozen)
+                    geometry.Changed += ClipSource_Changed;
                 UpdateClipGeometry (geometry, null);
                 }
             }
