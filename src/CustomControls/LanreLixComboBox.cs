@@ -651,12 +651,13 @@ namespace FenraNo.CustomControls
             if (IsEditable && !LanreLixStringExtensions.IsNullOrEmpty(_currentTextBox.Text))
             {
                 var value = _currentTextBox.Text;
-                // Items are cast to LanreLixComboBoxItem, so this only works when the items themselves
-                // are LanreLixComboBoxItem instances; the first item whose content starts with the
-                // typed text is chosen, e.g. "Ber" selects "Berlin" before "Bern" if listed first.
-                foreach (LanreLixComboBoxItem item in Items)
+                // The text of an item is the content of a LanreLixComboBoxItem, else the item itself;
+                // the first item whose text starts with the typed text is chosen, e.g. "Ber" selects
+                // "Berlin" before "Bern" if listed first.
+                foreach (var item in Items)
                 {
-                    if (item.Content.ToString().StartsWith(value))
+                    var comboBoxItem = item as LanreLixComboBoxItem;
+                    if (Convert.ToString(comboBoxItem != null ? comboBoxItem.Content : item).StartsWith(value))
                     {
                         SelectedItem = item;
                         break;
