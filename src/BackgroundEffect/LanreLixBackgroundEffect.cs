@@ -54,7 +54,7 @@ public class LanreLixBackgroundEffect
         {
         // Only a change of Target re-registers the transform path. Changes to the clip source keep
         // the existing registration.
-        LanreLixBackgroundEffectClipHelper.GetClipHelperEnsure ((Media.Visual)sender).UpdateClipSource (true);
+        LanreLixBackgroundEffectClipHelper.GetClipHelperEnsure ((Media.Visual)sender).TargetChanged (args.OldValue as UIElement);
         }
 
     public static readonly DependencyProperty ClipSourceProperty =
@@ -249,10 +249,8 @@ public class LanreLixBackgroundEffectClipHelper
                     UpdateClipSource (null);
                     break;
                     }
-                // Returns instead of breaking, so an unchanged size also skips
-                // UpdateTransformPath.
                 if (lastClipSource is Size && lastClipSource.Equals(sizeElement.RenderSize))
-                    return;
+                    break;
                 UpdateClipSource (sizeElement.RenderSize);
                 break;
             case SiEClipSource.VisualClip:
@@ -261,6 +259,20 @@ public class LanreLixBackgroundEffectClipHelper
             }
         if (updateTransformPath)
             UpdateTransformPath();
+        }
+    /// <summary>
+    /// Moves the source's shape out of the old target's clip into the new target's, also when the
+    /// clip source itself is unchanged.
+    /// </summary>
+    internal void TargetChanged (UIElement oldTarget)
+        {
+        var oldClipHelper = oldTarget != null ? LanreLixBackgroundEffect.GetClipHelper (oldTarget) : null;
+        if (oldClipHelper != null && transformedClipGeometry != null)
+            oldClipHelper.Children.Remove (transformedClipGeometry);
+        transformedClipGeometry = null;
+        if (sourceClipGeometry != null)
+            UpdateClipGeometry (sourceClipGeometry, null);
+        UpdateClipSource (true);
         }
     private void UpdateClipSource (object clipSource)
         {
