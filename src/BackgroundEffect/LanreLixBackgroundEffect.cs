@@ -139,7 +139,8 @@ public class LanreLixBackgroundEffectClipHelper
     private LanreLixTransformChangedPath transformPath;
     private enum EFlags
         {
-        SizeChanged = 0x1
+        SizeChanged = 0x1,
+        Hooked = 0x2
         }
 
 
@@ -149,9 +150,48 @@ public class LanreLixBackgroundEffectClipHelper
         var uie = attachedObj as UIElement;
         if (uie != null)
             {
+            HookElement (uie, true);
+            var fe = uie as FrameworkElement;
+            if (fe != null)
+                {
+                fe.Loaded += attachedVisual_Loaded;
+                fe.Unloaded += attachedVisual_Unloaded;
+                }
+            }
+        }
+
+    /// <summary>
+    /// WPF holds the element's LayoutUpdated and Clip handlers, and the transform path, for as long
+    /// as they are attached. They are attached while the element is loaded and detached when it
+    /// leaves the tree, so the element and this helper can be collected.
+    /// </summary>
+    private void HookElement (UIElement uie, bool hook)
+        {
+        if (GetFlag (EFlags.Hooked) == hook)
+            return;
+        SetFlag (EFlags.Hooked, hook);
+        if (hook)
+            {
             uie.LayoutUpdated += attachedVisual_LayoutUpdated;
             ClipDescriptor.AddValueChanged(uie, ClipPropertyChanged);
             }
+        else
+            {
+            uie.LayoutUpdated -= attachedVisual_LayoutUpdated;
+            ClipDescriptor.RemoveValueChanged(uie, ClipPropertyChanged);
+            }
+        }
+    private void attachedVisual_Loaded(object sender, RoutedEventArgs e)
+        {
+        HookElement ((UIElement)sender, true);
+        // Catches up with a clip change missed while unloaded and registers the path again.
+        UpdateClipSource (true);
+        }
+    private void attachedVisual_Unloaded(object sender, RoutedEventArgs e)
+        {
+        HookElement ((UIElement)sender, false);
+        if (transformPath != null)
+            transformPath.UnregisterAll();
         }
 
     private void ClipPropertyChanged(object sender, EventArgs args)
