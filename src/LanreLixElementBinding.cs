@@ -70,7 +70,20 @@ namespace FenraNo {
                 if (bindingSource == value) return;
 
                 //Auf Render-Target Änderungen reagieren
-                if (value == EElementBindingSource.RenderTarget) LanreLixRenderTarget.RenderTargetsChanged += LanreLixRenderTarget_RenderTargetsChanged;
+                if (value == EElementBindingSource.RenderTarget) {
+                    LanreLixRenderTarget.RenderTargetsChanged += LanreLixRenderTarget_RenderTargetsChanged;
+                    // The static event would keep the binding alive for good, so it is left while
+                    // BaseElement is unloaded and joined again, with a new lookup, when it is loaded.
+                    FrameworkElement fe = this.BaseElement as FrameworkElement;
+                    if (fe != null) {
+                        fe.Unloaded += (sender, e) => LanreLixRenderTarget.RenderTargetsChanged -= LanreLixRenderTarget_RenderTargetsChanged;
+                        fe.Loaded += (sender, e) => {
+                            LanreLixRenderTarget.RenderTargetsChanged -= LanreLixRenderTarget_RenderTargetsChanged;
+                            LanreLixRenderTarget.RenderTargetsChanged += LanreLixRenderTarget_RenderTargetsChanged;
+                            UpdateVisualBinding();
+                        };
+                    }
+                }
                 else if (bindingSource == EElementBindingSource.RenderTarget) LanreLixRenderTarget.RenderTargetsChanged -= LanreLixRenderTarget_RenderTargetsChanged;
                 
                 bindingSource = value;
