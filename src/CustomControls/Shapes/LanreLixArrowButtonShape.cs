@@ -166,8 +166,7 @@ namespace FenraNo.CustomControls.Shapes {
         private static object MarginCoerceValue(DependencyObject d, object baseValue) {
             LanreLixArrowButtonShape ctrl = d as LanreLixArrowButtonShape;
 
-            // Without Shrink the coerced margin is always zero, whatever margin was set, because
-            // baseValue is never returned.
+            // Without Shrink, or without an arrow to compensate, the margin that was set is kept.
             if (ctrl != null && ctrl.Shrink) {
                 if (ctrl.HasStartArrow) {
                     if (ctrl.IsArrowThicknessIndicator) {
@@ -186,7 +185,7 @@ namespace FenraNo.CustomControls.Shapes {
                 }
             }
 
-            return new Thickness(0);
+            return baseValue;
         }
 
         /// <summary>
