@@ -451,7 +451,8 @@ namespace FenraNo
 
                         // Example: desired size 500 x 400, ActualHeight 400, footer grows by 40.
                         // That gives neuesZu 360, zf 0.9 and MaxWidth 450. If neuesZu is not
-                        // positive or the width is under MinBubbleWidth, MaxWidth becomes 0.
+                        // positive or the width is under MinBubbleWidth, zf stays zero and, as in
+                        // InvalidateMaxWidth, the old MaxWidth is kept.
                         if (neuesZu > 0.0 && mySize.Width >= MinBubbleWidth)
                         {
                             zf = (neuesZu) / ActualHeight;
@@ -460,7 +461,7 @@ namespace FenraNo
                         var breiteS = mySize.Width * zf;
                         var breite = Math.Floor(breiteS);
 
-                        if (breite != _splitterColumn.MaxWidth)
+                        if (breite != _splitterColumn.MaxWidth && breite > 0)
                         {
                             _splitterColumn.MaxWidth = breite;
                         }
