@@ -230,9 +230,10 @@ namespace FenraNo
 
 		/// <summary>
 		/// This places the children in [start, end) on one line at offset v, each with thickness
-		/// lineV. u advances by the slot size.
+		/// lineV. u advances by the slot size. The offsets count from the corner that WrapDirection
+		/// names, e.g. with BottomRight the first child sits in the bottom right corner of finalSize.
 		/// </summary>
-		private void ArrangeLine(double v, double lineV, int start, int end, bool useItemU, double itemU)
+		private void ArrangeLine(Size finalSize, double v, double lineV, int start, int end, bool useItemU, double itemU)
 		{
 			double u = 0;
 			bool isHorizontal = (this.Orientation == Orientation.Horizontal);
@@ -247,8 +248,13 @@ namespace FenraNo
 					// When ItemWidth or ItemHeight is set along the line, every child gets that
 					// fixed slot instead of its desired size.
 					double layoutSlotU = useItemU ? itemU : sz.U;
-					child.Arrange(new Rect(isHorizontal ? u : v, isHorizontal ? v : u,
-						isHorizontal ? layoutSlotU : lineV, isHorizontal ? lineV : layoutSlotU));
+					Rect slot = new Rect(isHorizontal ? u : v, isHorizontal ? v : u,
+						isHorizontal ? layoutSlotU : lineV, isHorizontal ? lineV : layoutSlotU);
+					if (WrapDirection == SiERectPosition.TopRight || WrapDirection == SiERectPosition.BottomRight)
+						slot.X = finalSize.Width - slot.Right;
+					if (WrapDirection == SiERectPosition.BottomLeft || WrapDirection == SiERectPosition.BottomRight)
+						slot.Y = finalSize.Height - slot.Bottom;
+					child.Arrange(slot);
 					u += layoutSlotU;
 				}
 			}
@@ -285,7 +291,7 @@ namespace FenraNo
 					// next line.
 					if (lineSize.U + childMaximumSize.U > uvFinalSize.U) {
 						// Advance to the next line.
-						this.ArrangeLine(accumulatedV, lineSize.V, firstInLine, i, useItemU, itemU);
+						this.ArrangeLine(finalSize, accumulatedV, lineSize.V, firstInLine, i, useItemU, itemU);
 						// The full line is placed before this child starts a new one.
 						accumulatedV += lineSize.V;
 						lineSize = childMaximumSize;
@@ -294,7 +300,7 @@ namespace FenraNo
 						if (childMaximumSize.U > uvFinalSize.U) {
 							// The ++i takes up this oversized child on its own line. The loop's
 							// i++ then moves to the next child.
-							this.ArrangeLine(accumulatedV, childMaximumSize.V, i, ++i, useItemU, itemU);
+							this.ArrangeLine(finalSize, accumulatedV, childMaximumSize.V, i, ++i, useItemU, itemU);
 							accumulatedV += childMaximumSize.V;
 							lineSize = new UVSize(this.Orientation);
 						}
@@ -312,7 +318,7 @@ namespace FenraNo
 			}
 			// The last line is never closed inside the loop, so it is placed here.
 			if (firstInLine < children.Count) {
-				this.ArrangeLine(accumulatedV, lineSize.V, firstInLine, children.Count, useItemU, itemU);
+				this.ArrangeLine(finalSize, accumulatedV, lineSize.V, firstInLine, children.Count, useItemU, itemU);
 			}
 			// The panel always claims the full final size, whatever its lines use.
 			return finalSize;
