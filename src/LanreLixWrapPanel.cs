@@ -237,6 +237,7 @@ namespace FenraNo
 		{
 			double u = 0;
 			bool isHorizontal = (this.Orientation == Orientation.Horizontal);
+			SiERectPosition direction = WrapDirection;
 
 			UIElementCollection children = this.InternalChildren;
 			for (int i = start; i < end; i++)
@@ -250,9 +251,9 @@ namespace FenraNo
 					double layoutSlotU = useItemU ? itemU : sz.U;
 					Rect slot = new Rect(isHorizontal ? u : v, isHorizontal ? v : u,
 						isHorizontal ? layoutSlotU : lineV, isHorizontal ? lineV : layoutSlotU);
-					if (WrapDirection == SiERectPosition.TopRight || WrapDirection == SiERectPosition.BottomRight)
+					if (direction == SiERectPosition.TopRight || direction == SiERectPosition.BottomRight)
 						slot.X = finalSize.Width - slot.Right;
-					if (WrapDirection == SiERectPosition.BottomLeft || WrapDirection == SiERectPosition.BottomRight)
+					if (direction == SiERectPosition.BottomLeft || direction == SiERectPosition.BottomRight)
 						slot.Y = finalSize.Height - slot.Bottom;
 					child.Arrange(slot);
 					u += layoutSlotU;
